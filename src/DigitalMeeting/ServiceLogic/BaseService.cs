@@ -1,0 +1,9 @@
+namespace SydaTia.ServiceLogic
+{
+    public class BaseService
+    {
+        public BaseService()
+        {
+        }
+    }
+}

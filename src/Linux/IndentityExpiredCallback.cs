@@ -1,0 +1,9 @@
+using System.Runtime.InteropServices;
+namespace FenreVio
+{
+    public static partial class SafeNativeMethods
+    {
+        [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+        public delegate void IndentityExpiredCallback();
+    }
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace Microsoft.Shell
+{
+    public interface ISingleInstanceApp
+    {
+        bool SignalExternalCommandLineArgs(IList<string> args);
+    }
+}

@@ -1,0 +1,37 @@
+using Newtonsoft.Json;
+
+namespace SydaTia.Models.Request
+{
+    public class ConfReservationModel : BaseTokenDataModel
+    {
+        #region Constructors
+        public ConfReservationModel() { }
+        public ConfReservationModel(string userName, string password)
+            : base(userName, password)
+        {
+        }
+        #endregion
+        #region Properties
+        public string ConfName { get; set; }
+        public string HostKey { get; set; }
+        public string HostName { get; set; }
+        public string StartTime { get; set; }
+        public int Duration { get; set; }
+        public int OptionJbh { get; set; }
+        public bool IsCycle { get; set; }
+        public int OptionVideoParticipants { get; set; }
+        public int OptionVideoHost { get; set; }
+        [JsonProperty(PropertyName="watermark")]
+        public uint EnableWatermark { get; set; }
+        [JsonProperty(PropertyName="isTuiliu")]
+        public int EnableEnterpriseWebcast { get; set; }
+        [JsonProperty(PropertyName = "diyTuiliu")]
+        public int EnableCustomWebcast { get; set; }
+        public string StreamUrl { get; set; }
+        public string StreamKey { get; set; }
+        public string LiveUrl { get; set; }
+        [JsonProperty(PropertyName = "interpretation")]
+        public int EnableInterpretation { get; set; }
+        #endregion
+    }
+}

@@ -1,0 +1,6 @@
+namespace SydaTia.Models.Response
+{
+    public class InviteContactsToJoinMeetingResponse : SimpleResult
+    {
+    }
+}

@@ -1,0 +1,10 @@
+using SydaTia.Extensions;
+using SydaTia.Models.Response;
+
+namespace SydaTia.Models.Response
+{
+    public class ResultWithListNoLimitData<T> : BaseResultWithData<T>
+    {
+
+    }
+}

@@ -1,0 +1,276 @@
+using System;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+
+namespace SydaTia.Controls
+{
+    /// <summary>
+    /// MeetingCalendar.xaml 的交互逻辑
+    /// </summary>
+    public partial class MeetingCalendar : UserControl
+    {
+        public MeetingCalendar()
+        {
+            BizDebugger.Instance.Debug("Start init MeetingCalendar");
+            InitializeComponent();
+            RanderDays();
+        }
+
+        private void RanderDays()
+        {
+            DateTime theFirstDayTime = new DateTime(CurrentDate.Year, CurrentDate.Month, 1);
+            int rowIndex = 1;
+            int columnIndex = (int)theFirstDayTime.DayOfWeek;
+            for (var i = calendarItemContainer.Children.Count - 1; i >= 0; i--)
+            {
+                if (calendarItemContainer.Children[i] is Button)
+                    calendarItemContainer.Children.RemoveAt(i);
+            }
+
+            if (theFirstDayTime.Year == DateTime.Now.Year && theFirstDayTime.Month == DateTime.Now.Month)
+            {
+                this.subMonthBtn.Visibility = Visibility.Collapsed;
+            }
+            else
+            {
+                this.subMonthBtn.Visibility = Visibility.Visible;
+            }
+
+            while (theFirstDayTime.Year == CurrentDate.Year && theFirstDayTime.Month == CurrentDate.Month && rowIndex < calendarItemContainer.RowDefinitions.Count)
+            {
+                var btnItem = new Button();
+                btnItem.Tag = theFirstDayTime.Date;
+                if (AppointmentDates.Contains(theFirstDayTime.Date) && theFirstDayTime.Date >= DateTime.Now.Date)
+                {
+                    btnItem.DataContext = Visibility.Visible;
+                }
+                else
+                {
+                    btnItem.DataContext = Visibility.Collapsed;
+                }
+                btnItem.Style = this.Resources["CalendarItemWithStatusStyle"] as Style;
+                if (theFirstDayTime.DayOfWeek == DayOfWeek.Saturday || theFirstDayTime.DayOfWeek == DayOfWeek.Sunday)
+                {
+                    btnItem.Foreground = new SolidColorBrush(Color.FromArgb(255, 177, 177, 177));
+                }
+                if (theFirstDayTime.Date != DateTime.Now.Date)
+                {
+                    btnItem.BorderBrush = null;
+                }
+                if (theFirstDayTime.Date == SelectedDate.Date)
+                {
+                    this.selectedItem = btnItem;
+                    this.selectedItem.BorderBrush = new SolidColorBrush(Color.FromArgb(255, 0, 97, 228));
+                }
+                btnItem.Content = theFirstDayTime.Day.ToString();
+
+                if (theFirstDayTime.Date < DateTime.Now.Date)
+                {
+                    btnItem.IsEnabled = false;
+                }
+                this.calendarItemContainer.Children.Add(btnItem);
+                Grid.SetColumn(btnItem, columnIndex + 1);
+                Grid.SetRow(btnItem, rowIndex);
+                if (theFirstDayTime.DayOfWeek == DayOfWeek.Saturday)
+                {
+                    rowIndex++;
+                }
+
+                theFirstDayTime = theFirstDayTime.AddDays(1);
+                columnIndex = (int)theFirstDayTime.DayOfWeek;
+            }
+        }
+
+        public DateTime CurrentDate
+        {
+            get { return (DateTime)GetValue(CurrentDateProperty); }
+            set
+            {
+                SetValue(CurrentDateProperty, value);
+                RanderDays();
+            }
+        }
+
+        private Button selectedItem
+        {
+            get;
+            set;
+        }
+
+        public DateTime SelectedDate
+        {
+            get { return (DateTime)GetValue(SelectedDateProperty); }
+            set
+            {
+                DateTime oldDate = this.SelectedDate;
+                SetValue(SelectedDateProperty, value);
+
+                foreach (var item in calendarItemContainer.Children)
+                {
+                    if (item is Button)
+                    {
+                        var btnItem = item as Button;
+                        if (btnItem.Tag is DateTime)
+                        {
+                            var itemDate = (DateTime)btnItem.Tag;
+                            if (value.Date == itemDate.Date)
+                            {
+                                if (this.selectedItem != null)
+                                {
+                                    var date = (DateTime)this.selectedItem.Tag;
+                                    if (date.Date == DateTime.Now.Date)
+                                    {
+                                        this.selectedItem.BorderBrush = new SolidColorBrush(Color.FromArgb(255, 177, 177, 177));
+                                    }
+                                    else
+                                    {
+                                        this.selectedItem.BorderBrush = null;
+                                    }
+                                }
+                                this.selectedItem = btnItem;
+                                this.selectedItem.BorderBrush = new SolidColorBrush(Color.FromArgb(255, 0, 97, 228));
+                                break;
+                            }
+                        }
+                    }
+                }
+
+                this.OnPropertyChanged(new DependencyPropertyChangedEventArgs(SelectedDateProperty, oldDate, value));
+            }
+        }
+        private void calendarItemContainer_Click(object sender, RoutedEventArgs e)
+        {
+            if (e.OriginalSource is Button)
+            {
+                var button = e.OriginalSource as Button;
+                if (button.Tag is DateTime)
+                {
+                    var theDate = (DateTime)button.Tag;
+                    if (SelectedDate.Date != theDate.Date)
+                    {
+                        this.SetSelectedDate(theDate);
+                    }
+                }
+            }
+        }
+
+        public void SetSelectedDate(DateTime date)
+        {
+            if (date.Date < DateTime.Now.Date)
+            {
+                date = DateTime.Now.Date;
+            }
+            RanderDays();          
+            SetSelectedDateByOtherEvent(date, false);
+
+            if (this.SelectedDateChanged != null)
+            {
+                this.SelectedDateChanged(this.SelectedDate);
+            }
+        }
+
+        public void SetSelectedDateByOtherEvent(DateTime date, bool withEvent = true)
+        {
+            if (date.Year != this.CurrentDate.Year || date.Month != this.CurrentDate.Month)
+            {
+                this.CurrentDate = date;
+                if (withEvent && this.CalendarDateChangedByOther != null)
+                {
+                    this.CalendarDateChangedByOther();
+                }
+                this.SelectedDate = date;
+            }
+
+            if (date.Date == DateTime.Now.Date)
+            {
+                SelectedDate = new DateTime(date.Year, date.Month, date.Day, date.Hour, date.Minute, 0);
+                return;
+            }
+
+            if (date.Date == SelectedDate.Date)
+            {
+                SelectedDate = date;
+                return;
+            }
+            SelectedDate = new DateTime(date.Year, date.Month, date.Day, 8, 0, 0);
+        }
+
+        public void ResetSelectedDateWithoutEvent(DateTime date)
+        {
+            if (date.Date == DateTime.Now.Date)
+            {
+                //如果选中的是今天，则显示当前时间
+                var now = DateTime.Now;
+                this.SelectedDate = new DateTime(now.Year, now.Month, now.Day, now.Hour, now.Minute, 0);
+                return;
+            }
+            this.SelectedDate = new DateTime(date.Year, date.Month, date.Day, 8, 0, 0);
+        }
+
+        public ObservableCollection<DateTime> AppointmentDates
+        {
+            get { return (ObservableCollection<DateTime>)GetValue(AppointmentDatesProperty); }
+            set
+            {
+                SetValue(AppointmentDatesProperty, value);
+                RanderDays();
+            }
+        }
+
+        private void subMonthBtn_Click(object sender, RoutedEventArgs e)
+        {
+            #region 当前显示月份减一
+
+            this.CurrentDate = this.CurrentDate.Date.AddMonths(-1);
+            this.RanderNewMonth();
+
+            #endregion
+
+            if (this.CalendarDateChanged != null)
+            {
+                this.CalendarDateChanged();
+            }
+        }
+
+        private void RanderNewMonth()
+        {
+            if (this.CurrentDate.Year == DateTime.Now.Year && this.CurrentDate.Month == DateTime.Now.Month)
+            {
+                this.SetSelectedDateByOtherEvent(DateTime.Now);
+            }
+            else
+            {
+                this.SetSelectedDateByOtherEvent(new DateTime(this.CurrentDate.Date.Year, this.CurrentDate.Date.Month, 1));
+            }
+        }
+
+        private void addMonthBtn_Click(object sender, RoutedEventArgs e)
+        {
+            #region 当前显示月份加1
+
+            this.CurrentDate = this.CurrentDate.Date.AddMonths(1);
+            this.RanderNewMonth();
+
+            #endregion
+
+            if (this.CalendarDateChanged != null)
+            {
+                this.CalendarDateChanged();
+            }
+        }
+
+        public event Action<DateTime> SelectedDateChanged;
+
+        public event Action CalendarDateChanged;
+
+        public event Action CalendarDateChangedByOther;
+
+        public static readonly DependencyProperty CurrentDateProperty = DependencyProperty.Register("CurrentDate", typeof(DateTime), typeof(MeetingCalendar), new PropertyMetadata(DateTime.Now));
+
+        public static readonly DependencyProperty SelectedDateProperty = DependencyProperty.Register("SelectedDate", typeof(DateTime), typeof(MeetingCalendar), new PropertyMetadata(DateTime.Now));
+        public static readonly DependencyProperty AppointmentDatesProperty = DependencyProperty.Register("AppointmentDates", typeof(ObservableCollection<DateTime>), typeof(MeetingCalendar), new PropertyMetadata(new ObservableCollection<DateTime>()));
+    }
+}
