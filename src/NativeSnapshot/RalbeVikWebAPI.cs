@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using RalbeVikHttpClientWrapper;
+using static SydaTia.RalbeVikHttpClientWrapper;
 using SydaTia.Models.Request;
 using SydaTia.Models.Response;
 using SydaTia.Service;

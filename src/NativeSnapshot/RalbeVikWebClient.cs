@@ -3,7 +3,7 @@ using NLog;
 using System;
 using System.Runtime.InteropServices;
 using System.Runtime.Remoting.Messaging;
-using static RalbeVikHttpClientWrapper.UnsafeNativeMethods;
+using static SydaTia.RalbeVikHttpClientWrapper.UnsafeNativeMethods;
 
 namespace SydaTia
 {

@@ -22,7 +22,6 @@ using SydaTia.ServiceLogic;
 using SydaTia.Properties;
 using SydaTia.Models.Request;
 using System.Web;
-using SydaTia.Event_Args;
 using System.Windows.Media;
 using System.Runtime;
 using SydaTia.ViewModels;

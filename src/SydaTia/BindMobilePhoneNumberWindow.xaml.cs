@@ -10,7 +10,6 @@ using System.Collections.ObjectModel;
 using SydaTia.Models.Response;
 using SydaTia.Models.Request;
 using SydaTia.Service;
-using SydaTia.Common;
 using SydaTia.Controls;
 
 namespace SydaTia

@@ -24,6 +24,6 @@ namespace SydaTia.Service
         /// <summary>
         /// 基础服务地址。
         /// </summary>
-        public const string APIBaseUrl = "https://api.selnovias.example";
+        public static string APIBaseUrl => ConfigurationManager.AppSettings["APIBaseUrl"] ?? "https://api.selnovias.example";
     }
 }

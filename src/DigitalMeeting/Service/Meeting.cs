@@ -444,6 +444,25 @@ namespace SydaTia.Service
     class ProxyModel
     {
         private static ProxyModel _instance;
+
+        /// <summary>
+        /// 代理设置方式：0 不使用代理；1 使用浏览器设置；2 使用用户自定义配置
+        /// </summary>
+        public static class enumProxySettingType
+        {
+            public const int dontUseProxy = 0;
+            public const int useIESetting = 1;
+            public const int userSetting = 2;
+        }
+
+        /// <summary>
+        /// 用户自定义代理的类型
+        /// </summary>
+        public enum ProxySettingTypes
+        {
+            ProxySettingTypeHttp = enumProxySettingType.userSetting
+        }
+
         public int ProxySettingType { get; set; }
         public string ProxyAddress { get; set; }
         public string ProxyPort { get; set; }

@@ -1,6 +1,5 @@
 using SydaTia.Models.Request;
 using SydaTia.Models.Response;
-using SydaTia.Services;
 using SydaTia.ViewModels;
 using System;
 using System.Collections.Generic;

@@ -11,7 +11,7 @@ namespace SydaTia.Controls
     {
         #region [Fields]
 
-        public static readonly DependencyProperty GroupDateProperty = DependencyProperty.Register("GroupDate", typeof(DateTime), typeof(VideoInfoControl), new PropertyMetadata(null));
+        public static readonly DependencyProperty GroupDateProperty = DependencyProperty.Register("GroupDate", typeof(DateTime), typeof(VideoInfoControl), new PropertyMetadata(DateTime.MinValue));
 
         #endregion
 

@@ -1,17 +1,8 @@
 using System;
 using System.Windows;
-using SydaTia.Contals;
 using SydaTia.Controls;
-using SydaTia.DataSets;
 using SydaTia.Models.Response;
-using SydaTia.Pages;
-using SydaTia.Pages.Frame.ChangedPasswordPage;
-using SydaTia.Pages.Frame.Meeting;
-using SydaTia.Pages.Frame.Meeting.Detail;
-using SydaTia.Pages.Frame.ResetBoundMobilePage;
-using SydaTia.Utils;
 using System.IO;
-using SydaTia.Service.Implements;
 using SydaTia.Service;
 
 namespace SydaTia

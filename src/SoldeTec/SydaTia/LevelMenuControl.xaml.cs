@@ -1,12 +1,9 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using SydaTia.Pages.Frame.Meeting.Detail;
 using System.Windows.Threading;
 using System.Windows.Media.Animation;
-using SydaTia.Utils;
 using SydaTia.Models.Response;
-using SydaTia.Contals;
 
 namespace SydaTia
 {

@@ -689,7 +689,7 @@ namespace SydaTia.ServiceLogic
             }
         }
 
-        public bool SendMSM(string meetingNum, string language, ConfStatus confStatus, List<string> phoneNumberList)
+        public bool SendMSM(string meetingNum, string language, Models.Response.ConfStatus confStatus, List<string> phoneNumberList)
         {
             using (var service = new BaseService<ResultWithData<ResultMessageModel>>("appapi/sendMSM"))
             {
@@ -698,7 +698,7 @@ namespace SydaTia.ServiceLogic
                 param.MeetingNumber = meetingNum;
                 var offset = System.TimeZoneInfo.Local.GetUtcOffset(System.DateTime.UtcNow);
                 param.Offset = offset.TotalMilliseconds;
-                param.MessagesType = confStatus == ConfStatus.Start ? 0 : 1;
+                param.MessagesType = confStatus == Models.Response.ConfStatus.Start ? 0 : 1;
                 param.PhoneNumbers = string.Join(",", phoneNumberList);
 
                 var result = service.PostData(param);

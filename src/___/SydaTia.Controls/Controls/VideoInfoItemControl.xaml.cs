@@ -1,4 +1,3 @@
-using SydaTia.Controls.Common;
 using SydaTia.Converters;
 using System;
 using System.Linq.Expressions;

@@ -13,7 +13,6 @@ using SydaTia;
 using System.Diagnostics;
 using System.Net.Mail;
 using System.IO;
-using SydaTia.Util;
 using SydaTia.ServiceLogic;
 using SydaTia.Models.Response;
 using SydaTia.Service;

@@ -1,0 +1,14 @@
+using SydaTia.Models.Response;
+
+namespace SydaTia.Extensions
+{
+    /// <summary>
+    /// 带数据（data1）的返回结果
+    /// </summary>
+    public class BaseResultWithData1<T> : SimpleResult1
+    {
+        #region Properties
+        public T Data1 { get; set; }
+        #endregion
+    }
+}

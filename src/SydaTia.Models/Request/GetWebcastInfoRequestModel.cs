@@ -1,0 +1,7 @@
+namespace SydaTia.Models.Request
+{
+    public class GetWebcastInfoRequestModel
+    {
+        public string WebinarNo { get; set; }
+    }
+}
