@@ -1,0 +1,174 @@
+// Stand-in for the platform web API (SydaTia's appapi/clientapi endpoints): in-memory state seeded from seed.json.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
+using Newtonsoft.Json;
+
+namespace ApiServer
+{
+    /// <summary>A site (tenant) with its feature flags and concurrency pool.</summary>
+    public class Site
+    {
+        public string SiteSign, Name, Domain = "selnovias.example", GatewayCity = "";
+        public bool AdLogin, Im = true, Pstn, CallOut, AutoIncreaseCapacity;
+        public int CcCapacity, MaxCapacity = 500, InitCapacity, Watermark, LiveStreaming, EnterpriseWebcast, CustomWebcast,
+            Interpretation, MobileVerification, ForceModifyPwd, DisableInviteBySMS;
+        public string SiteUrl => SiteSign + "." + Domain;
+    }
+
+    /// <summary>A user; Password holds md5hex(password). Mode: exclusive, shared or concurrent.</summary>
+    public class User
+    {
+        public string LoginName, Password, UserId, NickName, Email = "", Site, DeptId = "", Mode = "shared", Phone = "", CountryCode = "",
+            ImAccid, ImToken, TUserId, TToken, ZoomLoginName, ZoomPassword, ZoomUserId, ZoomToken, Zak, PmiId = "", ImgFile = "";
+        public int PersonalRoom, IsFirst, ForceModifyPwd, IsSupportCreateNewUser;
+        public bool IsBindPhone => Phone != "";
+    }
+
+    public class Dept { public uint Id, Parent; public string DeptName, Site; }
+
+    /// <summary>A meeting room: shared by the site (Owner null) or held by a user.</summary>
+    public class Room
+    {
+        public int RoomId, RoomParties, BeforeTime, ShareFlag;
+        public string RoomName, Site, Owner, TUserId, TToken;
+    }
+
+    public class Terminal { public string RegistrationCode, TerminalName, Site; }
+    public class CountryEntry { public string CountryCode, Country, IsoCodes; }
+    public class VersionInfo
+    {
+        public string SystemName, ProductName, NewVersionId, UpdateTitle, UpdateTitleEN, UpdateMessage, UpdateMessageEN,
+            Remarks, UpdateUrl, FileMd5, RemindLevel;
+    }
+
+    /// <summary>A meeting. Mode exclusive (personal room), shared (site room) or concurrent (site seat pool).</summary>
+    public class Meeting
+    {
+        public string Number, Host, Mode, ConfName = "", HostKey = "", StreamUrl = "", StreamKey = "", LiveUrl = "";
+        public uint ConfId, VirConfId;
+        public int RoomId, OptionJbh = 1, OptionVideoHost = 1, OptionVideoParticipants = 1, Watermark, Interpretation, IsTuiliu, DiyTuiliu,
+            Duration, BeforeTime, Seats, ConfType = 1, StartOffsetMinutes;
+        public DateTime Start;
+        public bool Instant, Permanent, Cancelled, Live;
+        public HashSet<string> Invitees = new HashSet<string>(), Terminals = new HashSet<string>();
+        public DateTime End => Permanent ? DateTime.MaxValue : Start.AddMinutes(Duration);
+        public DateTime WindowStart => Permanent ? DateTime.MinValue : Start.AddMinutes(-BeforeTime);
+        /// <summary>In progress: started by its host and not over.</summary>
+        public bool InProgress(DateTime now) => Live && !Cancelled && now < End;
+        /// <summary>Wire value of ConfStatus: Start 0, Progressing 1, Ended 2, Cancelled 3.</summary>
+        public int Status(DateTime now) => Cancelled ? 3 : InProgress(now) ? 1 : now >= End ? 2 : 0;
+    }
+
+    public class SmsCode { public string Id, Phone, CountryCode, Code, Type; public DateTime Expires, VerifiedAt; }
+    public class SmsMessage { public string Phone, CountryCode, Text; public DateTime Time; }
+    public class EventLog { public string LoginName, Device, System, AppName, AppVersion, EventType, EventDetail; public bool Verified; public DateTime Time; }
+
+    /// <summary>All data of the stand-in, readable by tests in process.</summary>
+    public class State
+    {
+        public const string VirtualUserAuthKey = "YOUR_VIRTUAL_USER_AUTH_KEY", TokenSalt = "YOUR_TOKEN_SALT",
+            PhoneLookupKey = "YOUR_PHONE_LOOKUP_KEY", AesKey = "YOUR_AES_KEY_16B";
+
+        public List<Site> Sites = new List<Site>();
+        public List<User> Users = new List<User>();
+        public List<Dept> Departments = new List<Dept>();
+        public List<Room> Rooms = new List<Room>();
+        public List<Terminal> Terminals = new List<Terminal>();
+        public List<CountryEntry> Countries = new List<CountryEntry>();
+        public List<VersionInfo> Versions = new List<VersionInfo>();
+        public List<Meeting> Meetings = new List<Meeting>();
+        public Dictionary<string, string> PhoneAreas = new Dictionary<string, string>();
+        public int ContactsPageSize = 5, RemindMinutes = 10, SmsDailyLimit = 10;
+        public List<SmsCode> SmsCodes = new List<SmsCode>();
+        public List<SmsMessage> SmsOutbox = new List<SmsMessage>();
+        public List<EventLog> EventLogs = new List<EventLog>();
+        public Dictionary<string, byte[]> Logos = new Dictionary<string, byte[]>();
+        private long seq;
+
+        /// <summary>Reads a seed file (JSON with the lists above, camelCase).</summary>
+        public static State Load(string path)
+        {
+            var serializer = JsonSerializer.Create(new JsonSerializerSettings());
+            State s;
+            using (var reader = new JsonTextReader(new StreamReader(path, Encoding.UTF8)))
+                s = serializer.Deserialize<State>(reader);
+            DateTime now = DateTime.UtcNow;
+            now = now.AddTicks(-(now.Ticks % TimeSpan.TicksPerMinute));
+            foreach (var u in s.Users)
+            {
+                u.ImAccid = u.ImAccid ?? "im_" + u.UserId;
+                u.ImToken = u.ImToken ?? Md5("im|" + u.UserId);
+                u.TUserId = u.TUserId ?? "t" + u.UserId;
+                u.TToken = u.TToken ?? Md5("t|" + u.UserId);
+                u.ZoomLoginName = u.ZoomLoginName ?? u.LoginName + "@" + u.Site;
+                u.ZoomPassword = u.ZoomPassword ?? "Zp" + u.UserId;
+                u.ZoomUserId = u.ZoomUserId ?? "z" + u.UserId;
+                u.ZoomToken = u.ZoomToken ?? Md5("z|" + u.UserId);
+                u.Zak = u.Zak ?? Md5("zak|" + u.UserId);
+                if (u.PmiId != "" && !s.Meetings.Any(m => m.Number == u.PmiId))
+                    s.Meetings.Add(new Meeting { Number = u.PmiId, Host = u.LoginName, Mode = "exclusive", Permanent = true, RoomId = u.PersonalRoom,
+                        ConfName = u.NickName + "'s meeting room", Seats = s.Rooms.FirstOrDefault(r => r.RoomId == u.PersonalRoom)?.RoomParties ?? 0, Start = now });
+            }
+            foreach (var m in s.Meetings)
+            {
+                if (!m.Permanent) m.Start = now.AddMinutes(m.StartOffsetMinutes);
+                m.ConfId = (uint)(1000 + ++s.seq);
+                m.VirConfId = (uint)(500000 + s.seq);
+            }
+            return s;
+        }
+
+        public static string Md5(string text)
+        {
+            using (var md5 = MD5.Create())
+                return BitConverter.ToString(md5.ComputeHash(Encoding.UTF8.GetBytes(text))).Replace("-", "").ToLowerInvariant();
+        }
+
+        /// <summary>AES-128-ECB/PKCS7 with the client's key, Base64 (as PasswordCryptoAES.Decrypt reads it).</summary>
+        public static string Aes(string text)
+        {
+            using (var aes = System.Security.Cryptography.Aes.Create())
+            {
+                aes.Key = Encoding.UTF8.GetBytes(AesKey);
+                aes.Mode = CipherMode.ECB;
+                aes.Padding = PaddingMode.PKCS7;
+                var bytes = Encoding.UTF8.GetBytes(text);
+                return Convert.ToBase64String(aes.CreateEncryptor().TransformFinalBlock(bytes, 0, bytes.Length));
+            }
+        }
+
+        public User FindUser(string loginName) => Users.FirstOrDefault(u => string.Equals(u.LoginName, loginName, StringComparison.OrdinalIgnoreCase));
+        public Site SiteOf(User u) => Sites.First(s => s.SiteSign == u.Site);
+        public Meeting FindMeeting(string number) => Meetings.FirstOrDefault(m => m.Number == number && number != null);
+        public Room FindRoom(int id) => Rooms.FirstOrDefault(r => r.RoomId == id);
+
+        /// <summary>Marks a meeting as started (in progress) or ended by the video platform.</summary>
+        public void SetLive(string number, bool live) { var m = FindMeeting(number); if (m != null) m.Live = live; }
+
+        public Meeting NewMeeting(User host, string mode)
+        {
+            var m = new Meeting { Host = host.LoginName, Mode = mode, ConfId = (uint)(1000 + ++seq), VirConfId = (uint)(500000 + seq) };
+            for (long n = 81234500000L + seq; m.Number == null || FindMeeting(m.Number) != null; n++) m.Number = n.ToString();
+            Meetings.Add(m);
+            return m;
+        }
+
+        public string NextId(string prefix) => prefix + (++seq);
+
+        /// <summary>True when [a1, a2) and [b1, b2) intersect.</summary>
+        public static bool Overlaps(DateTime a1, DateTime a2, DateTime b1, DateTime b2) => a1 < b2 && b1 < a2;
+
+        /// <summary>Active (not cancelled) timed meetings whose lead-in..end window meets [from, to).</summary>
+        public IEnumerable<Meeting> ActiveIn(DateTime from, DateTime to) =>
+            Meetings.Where(m => !m.Cancelled && !m.Permanent && Overlaps(m.WindowStart, m.End, from, to));
+
+        /// <summary>Seats left in the site's concurrency pool over [from, to), not counting one meeting.</summary>
+        public int RemainingSeats(Site site, DateTime from, DateTime to, string exceptNumber) =>
+            site.CcCapacity - ActiveIn(from, to).Where(m => m.Mode == "concurrent" && m.Number != exceptNumber
+                && FindUser(m.Host)?.Site == site.SiteSign).Sum(m => m.Seats);
+    }
+}
