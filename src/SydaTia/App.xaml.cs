@@ -140,6 +140,7 @@ namespace SydaTia
                                 if (VideoSdkLoginStatus == SafeNativeMethods.SDK_LN_Logined)
                                 {
                                     VideoSdkLogoutDelegate = VideoSdkLogoutHanlderForJoinMeeting;
+                                    SafeNativeMethods.LogOut();
                                 }
                                 else
                                 {
@@ -1053,6 +1054,7 @@ namespace SydaTia
 
                 var timer = ConfRemaindTimer;
                 timer.Tag = response.excess_time;
+                timer.Tick -= (System.Windows.Application.Current as App).Timer_RemaindTime;
                 timer.Tick += (System.Windows.Application.Current as App).Timer_RemaindTime;
                 //设置定时器的间隔时长
                 timer.Interval = TimeSpan.FromSeconds(response.remaind_time);
@@ -1267,7 +1269,12 @@ namespace SydaTia
                     {
                         // 管理端再次访问时，不进行该设置，管理端程序关闭不会清除账号
                         // 登录成功后，将站点、账号写入配置
+                        bool otherUser = UserName != loginModel.LoginName;
                         loginService.SetUpUserInfo(loginModel, loginModel.LoginName, loginModel.LoginPass, rememberMe, autoLogin);
+                        if (otherUser)
+                        {
+                            LogInVideoSdkAndIM();
+                        }
 
                         MainWindow mw = Application.Current.MainWindow as MainWindow;
 
@@ -1352,6 +1359,8 @@ namespace SydaTia
         static SafeNativeMethods.VideoSDKButtonClickCallback callbackShowIncreaseDurationAndCapacityWindow = OnShowIncreaseDurationAndCapacityWindow;
         static SafeNativeMethods.MeetingHostChangedCallback callbackMeetingHostChanged = OnMeetingHostChanged;
         static SafeNativeMethods.ShareStatusCallback ShareStatusCallback = OnShareStatusChanged;
+        static SafeNativeMethods.CallbackDelegateOnRecording2MP4Done callbackRecording2MP4Done = OnRecording2MP4Done;
+        static SafeNativeMethods.CallbackDelegateRecording2MP4Processing callbackRecording2MP4Processing = OnRecording2MP4Processing;
 
         private static SafeNativeMethods.OnInviteButtonClicked InviteBtnClickedEventHandler;
         private static SafeNativeMethods.OnParingH323Result PairH323Callback;
@@ -1367,6 +1376,7 @@ namespace SydaTia
         {
             InviteBtnClickedEventHandler = delegate ()
             {
+                if (!Application.Current.Dispatcher.CheckAccess()) { Application.Current.Dispatcher.Invoke(InviteBtnClickedEventHandler); return; }
                 if (!string.IsNullOrEmpty(CurrentMeetingNumber))
                 {
                     if (InvitationWindow == null)
@@ -1575,7 +1585,7 @@ namespace SydaTia
             App app = Application.Current as App;
             if (app != null)
             {
-                app.HandleMeetingStatusChangedEvent(status, reason);
+                app.Dispatcher.Invoke(() => app.HandleMeetingStatusChangedEvent(status, reason));
             }
         }
 
@@ -1586,7 +1596,7 @@ namespace SydaTia
             App app = Application.Current as App;
             if (app != null)
             {
-                app.HandleHostChangedEvent(hostID);
+                app.Dispatcher.Invoke(() => app.HandleHostChangedEvent(hostID));
             }
         }
 
@@ -1633,6 +1643,37 @@ namespace SydaTia
                 if (IncreaseDurationAndCapacityWindow != null)
                 {
                     IncreaseDurationAndCapacityWindow.Hide();
+                }
+            }));
+        }
+
+        /// <summary>
+        /// 录制文件转换为MP4的进度：显示进度窗口
+        /// </summary>
+        private static void OnRecording2MP4Processing(int percentageOfProgress)
+        {
+            Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+            {
+                if (windowConvertProgress == null)
+                {
+                    windowConvertProgress = new RecordingFileConvertProgressWindow();
+                }
+                windowConvertProgress.SetConvertProgress(percentageOfProgress);
+                windowConvertProgress.Show();
+            }));
+        }
+
+        /// <summary>
+        /// 录制文件转换为MP4结束：隐藏进度窗口
+        /// </summary>
+        private static void OnRecording2MP4Done(bool bsuccess, int iResult, IntPtr szPath)
+        {
+            logger.Info(string.Format(CultureInfo.InvariantCulture, "recording converted to mp4, success={0}, result={1}", bsuccess, iResult));
+            Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+            {
+                if (windowConvertProgress != null)
+                {
+                    windowConvertProgress.Hide();
                 }
             }));
         }
@@ -2072,6 +2113,7 @@ namespace SydaTia
                 }
                 else if (ProtocolData.ProtocolType == ProtocolType.LaunchJoinWindow)
                 {
+                    LoginWindow?.ShowJoinPanel();
                     ShowMainWindow();
                 }
             }
@@ -2173,7 +2215,8 @@ namespace SydaTia
 
         static private void VideoSdkAuthResultDistributor(int result)
         {
-            VideoSdkAuthResultHandler?.Invoke(result);
+            // SDK 在其自身线程上回调；处理者会操作界面
+            Application.Current.Dispatcher.BeginInvoke(new Action(() => VideoSdkAuthResultHandler?.Invoke(result)));
         }
 
         static private void HandleVideoSdkAuthExpiredEvent()
@@ -2291,20 +2334,27 @@ namespace SydaTia
 
         static private void VideoSdkLoginResultBaseHandler(int loginStatus)
         {
+            VideoSdkAccountLoginPending = false;
             VideoSdkLoginStatus = loginStatus;
         }
 
         static private void VideoSdkLoginResultDistributor(int loginStatus)
         {
+            Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+            {
             VideoSdkLoginResultBaseHandler(loginStatus);
             VideoSdkLoginResultDelegate?.Invoke(loginStatus);
+            }));
         }
 
         static private void VideoSdkLogoutEventDistributor()
         {
+            Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+            {
             VideoSdkLoginStatus = SafeNativeMethods.SDK_LN_Unlogin;
 
             VideoSdkLogoutDelegate?.Invoke();
+            }));
         }
 
         static private void VideoSdkLogoutHanlderForJoinMeeting()
@@ -2438,6 +2488,9 @@ namespace SydaTia
             {
                 logger.Error("failed to init http client lib.");
             }
+
+            // 首次运行时复位设置；登录尝试的锁定列表
+            BrisaLinInitTask.Start();
 
             try
             {
@@ -2658,7 +2711,7 @@ namespace SydaTia
 
                 // Initialize the video lib
                 logger.Debug("initialize video library begin.");
-                VideoSdkInitResult = Meeting.SharedInstance.Initialize(Settings.Default.Culture, callbackMeetingStatusChanged, AuthCallback, null, null);
+                VideoSdkInitResult = Meeting.SharedInstance.Initialize(Settings.Default.Culture, callbackMeetingStatusChanged, AuthCallback, callbackRecording2MP4Done, callbackRecording2MP4Processing);
                 logger.Debug("initialize video library return, result = " + VideoSdkInitResult.ToString());
                 Meeting.SharedInstance.SetFixedRecordingPath();
 
@@ -3101,9 +3154,135 @@ namespace SydaTia
         }
         #endregion
 
+        #region Login
+        /// <summary>
+        /// 视频SDK正以账号登录，尚无结果
+        /// </summary>
+        private static bool VideoSdkAccountLoginPending = false;
+
+        /// <summary>
+        /// 账号登录成功（SetUpUserInfo）后：以该账号登录视频SDK（SDK认证成功后）和IM；已登录其他账号时先登出
+        /// </summary>
+        internal static void LogInVideoSdkAndIM()
+        {
+            if (VideoSdkLoginStatus == SafeNativeMethods.SDK_LN_Logined)
+            {
+                VideoSdkLogoutDelegate = VideoSdkLogoutHandlerForAccountLogin;
+                SafeNativeMethods.LogOut();
+            }
+            else
+            {
+                LogInVideoSdk();
+            }
+
+            if (IMLoginSuccess)
+            {
+                NIM.ClientAPI.Logout(NIM.NIMLogoutType.kNIMLogoutChangeAccout, IMLogoutHandlerForAccountLogin);
+            }
+            else
+            {
+                LogInIM();
+            }
+        }
+
+        private static void LogInVideoSdk()
+        {
+            if (string.IsNullOrEmpty(ZoomAccountName))
+            {
+                return;
+            }
+
+            VideoSdkAccountLoginPending = true;
+            if (SDKAuthResult == SafeNativeMethods.SDKAUTHRESULT_SUCCESS)
+            {
+                int ret = SafeNativeMethods.LogIn(ZoomAccountName, ZoomAccountPswd);
+                if (ret != SafeNativeMethods.SUCCESS)
+                {
+                    logger.Error("failed to log in to the video sdk, error = " + ret.ToString(CultureInfo.InvariantCulture));
+                    // 不会有登录结果回调
+                    VideoSdkAccountLoginPending = false;
+                    VideoSdkLoginResultDelegate?.Invoke(VideoSdkLoginStatus);
+                }
+            }
+            else
+            {
+                VideoSdkAuthResultHandler -= VideoSdkAuthResultHandlerForAccountLogin;
+                VideoSdkAuthResultHandler += VideoSdkAuthResultHandlerForAccountLogin;
+            }
+        }
+
+        static private void VideoSdkAuthResultHandlerForAccountLogin(int result)
+        {
+            if (result == SafeNativeMethods.SDKAUTHRESULT_SUCCESS)
+            {
+                VideoSdkAuthResultHandler -= VideoSdkAuthResultHandlerForAccountLogin;
+                LogInVideoSdk();
+            }
+        }
+
+        /// <summary>
+        /// 登录后处理启动时收到的链接；账号要登录视频SDK时，等SDK登录结果后再处理（水印会议要求SDK登录态）
+        /// </summary>
+        internal static void HandleAppProtocolAfterLogin()
+        {
+            NeedHandleAppProtocolAfterLogin = false;
+            if (!VideoSdkAccountLoginPending)
+            {
+                HandleAppProtocolWhenAuthSuccess();
+            }
+            else
+            {
+                VideoSdkLoginResultDelegate = LoginResultHandlerForAppProtocol;
+            }
+        }
+
+        static private void LoginResultHandlerForAppProtocol(int loginStatus)
+        {
+            VideoSdkLoginResultDelegate = null;
+            HandleAppProtocolWhenAuthSuccess();
+        }
+
+        static private void VideoSdkLogoutHandlerForAccountLogin()
+        {
+            VideoSdkLogoutDelegate = null;
+            LogInVideoSdk();
+        }
+
+        private static void LogInIM()
+        {
+            if (SupportIM)
+            {
+                NIM.ClientAPI.Login(IMAppKey, IMAccount, IMToken, IMLoginResultHandler);
+            }
+        }
+
+        static private void HandleIMLoginResult(NIMLoginResult result)
+        {
+            logger.Info("IM login: result = " + result.Code.ToString());
+            if (result.Code == ResponseCode.kNIMResSuccess)
+            {
+                IMLoginSuccess = true;
+                MeetingCallBusiness.UpdateIMServerTime();
+            }
+        }
+
+        static NIM.ClientAPI.LoginResultDelegate IMLoginResultHandler = HandleIMLoginResult;
+        static NIM.ClientAPI.LogoutResultDelegate IMLogoutHandlerForAccountLogin = (result) =>
+        {
+            IMLoginSuccess = false;
+            LogInIM();
+        };
+        #endregion
+
         #region Logout
         internal static void LogOut()
         {
+            // 登出后登录窗口不再自动登录，以便切换账号
+            Settings.Default.AutoLogin = false;
+            Settings.Default.Save();
+            VideoSdkAuthResultHandler -= VideoSdkAuthResultHandlerForAccountLogin;
+            VideoSdkAccountLoginPending = false;
+
             UserName = string.Empty;
             Password = string.Empty;
             MyDepartmentId = string.Empty;

@@ -1,20 +1,41 @@
 using SydaTia.Controls;
+using SydaTia.Models.Response;
+using SydaTia.ViewModels;
 using System;
+using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
 using System.Windows.Input;
+using System.Windows.Interop;
 using System.Windows.Media;
 
 namespace SydaTia
 {
     /// <summary>
-    /// Main window after login: hosts the meeting controls (each with Tag = this window) and the window-wide
-    /// overlays (message, loading, delete confirmation, invitation, disabled operation)
+    /// Main window after login: hosts the meeting controls (each with Tag = this window, Init() when its page is shown),
+    /// the user menu (profile, mobile number, password, recordings, devices, proxy, updates, log out) and the
+    /// window-wide overlays (message, loading, delete confirmation, invitation, disabled operation)
     /// </summary>
     public partial class MainWindow : Window
     {
         private static NLog.Logger logger = NLog.LogManager.GetCurrentClassLogger();
+
+        /// <summary>
+        /// Page shown by each tab button
+        /// </summary>
+        private readonly Dictionary<ToggleButton, FrameworkElement> pages = new Dictionary<ToggleButton, FrameworkElement>();
+
+        /// <summary>
+        /// User menu entries: the text key is also the item's name
+        /// </summary>
+        private static readonly string[] UserMenuItems =
+        {
+            "MainWindow_MenuProfile", "MainWindow_MenuMobilePhone", "MainWindow_MenuChangePassword", "MainWindow_MenuRecordings",
+            "MainWindow_MenuDeviceSettings", "MainWindow_MenuProxySettings", "MainWindow_MenuCheckUpdate", "MainWindow_MenuLogOut"
+        };
 
         #region Constructors
 
@@ -22,9 +43,54 @@ namespace SydaTia
         {
             InitializeComponent();
 
-            content_MyMeetings.Tag = this;
-            content_ScheduleMeeting.Tag = this;
+            // JoinMeeting is ActionMode's default value, so setting it raises no change callback: run what the callback runs
+            joinMeetingControl.SetControls();
+
+            pages.Add(myMeetingsTabBtn, content_MyMeetings);
+            pages.Add(scheduleMeetingTabBtn, content_ScheduleMeeting);
+            pages.Add(joinMeetingTabBtn, joinMeetingControl);
+            pages.Add(shareScreenTabBtn, shareScreenControl);
+            pages.Add(contactsTabBtn, contactsControl);
+            pages.Add(meetingRoomsTabBtn, meetingRoomsPage);
+            pages.Add(applyMeetingRoomTabBtn, applyMeetingRoomControl);
+            CreateQuickStartControl();
+            foreach (FrameworkElement page in pages.Values)
+            {
+                page.Tag = this;
+            }
             contactsForInvite.Tag = this;
+
+            contactsControl.SetCallBtnOperateMode(Contacts.ContactCallBtnOperateMode.MeetingCall);
+            roomDatePicker.SelectedDateChanged += RoomDatePicker_SelectedDateChanged;
+            meetingRoomSelectControl.MeetingRoomSelected += MeetingRoomSelectControl_MeetingRoomSelected;
+
+            foreach (string menuTextKey in UserMenuItems)
+            {
+                var menuItem = new SideMenuItem { Name = menuTextKey, Height = 34 };
+                menuItem.SetResourceReference(SideMenuItem.MenuTextProperty, menuTextKey);
+                userMenu.AddMenuItem(menuItem);
+            }
+            userMenu.SetSelectedMenuIndex(-1);
+            userMenu.MenuItemIndexChanged += UserMenu_MenuItemIndexChanged;
+        }
+
+        /// <summary>
+        /// Quick start page by account type: the personal room (Exclusive) or an instant meeting (Shared, Concurrent)
+        /// </summary>
+        private void CreateQuickStartControl()
+        {
+            FrameworkElement oldControl;
+            if (pages.TryGetValue(quickStartTabBtn, out oldControl))
+            {
+                pagesContainer.Children.Remove(oldControl);
+            }
+
+            UserControl quickStartControl = App.AccountType == AccountType.Exclusive
+                ? (UserControl)new MyExclusiveMeetingRoomControl() : new ShareUserQuickStartMeeting();
+            quickStartControl.Tag = this;
+            quickStartControl.Visibility = Visibility.Collapsed;
+            pagesContainer.Children.Add(quickStartControl);
+            pages[quickStartTabBtn] = quickStartControl;
         }
 
         #endregion
@@ -80,32 +146,45 @@ namespace SydaTia
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            NickName = App.NickName;
-            LoginName = App.UserName;
-            SiteURL = App.SiteURL;
-            if (App.HeadPicutureBitmapImage != null)
-            {
-                avatarImageBrush = new ImageBrush(App.HeadPicutureBitmapImage) { Stretch = Stretch.UniformToFill };
-                PreviewAvatarImageBrush = avatarImageBrush;
-            }
-            else if (!string.IsNullOrEmpty(NickName))
-            {
-                avatarTextImage = NickName.Substring(0, 1).ToUpperInvariant();
-            }
-
-            ShowUserInfo();
+            LoadUserInfo();
             SwitchToFirstTab();
         }
 
         /// <summary>
-        /// Shows the user data set from outside (after an account switch) and reloads the shown tab
+        /// Takes the user data from App (after login or a profile change) and shows it
+        /// </summary>
+        private void LoadUserInfo()
+        {
+            NickName = App.NickName;
+            LoginName = App.UserName;
+            SiteURL = App.SiteURL;
+            avatarImageBrush = App.HeadPicutureBitmapImage != null
+                ? new ImageBrush(App.HeadPicutureBitmapImage) { Stretch = Stretch.UniformToFill } : null;
+            PreviewAvatarImageBrush = avatarImageBrush;
+            avatarTextImage = string.IsNullOrEmpty(NickName) ? string.Empty : NickName.Substring(0, 1).ToUpperInvariant();
+
+            ShowUserInfo();
+        }
+
+        /// <summary>
+        /// Shows the user data set from outside (after an account switch) and reloads the pages for that user
         /// </summary>
         public void ForceRefresh()
         {
+            if (App.HeadPicutureBitmapImage == null)
+            {
+                // the caller sets only the letter then: drop the previous user's picture
+                avatarImageBrush = null;
+                PreviewAvatarImageBrush = null;
+            }
             ShowUserInfo();
 
-            UserControl content = content_ScheduleMeeting.Visibility == Visibility.Visible ? (UserControl)content_ScheduleMeeting : content_MyMeetings;
-            ((IControlBase)content).Init();
+            CreateQuickStartControl();
+            foreach (FrameworkElement page in pages.Values)
+            {
+                page.Visibility = Visibility.Collapsed;
+            }
+            SwitchToFirstTab();
         }
 
         private void ShowUserInfo()
@@ -115,6 +194,7 @@ namespace SydaTia
             avatarText.Text = avatarTextImage;
             avatarImage.Fill = avatarImageBrush;
             avatarImage.Visibility = avatarImageBrush != null ? Visibility.Visible : Visibility.Collapsed;
+            contactsTabBtn.Visibility = App.SupportIM ? Visibility.Visible : Visibility.Collapsed;
         }
 
         /// <summary>
@@ -123,32 +203,36 @@ namespace SydaTia
         public void SwitchToFirstTab()
         {
             myMeetingsTabBtn.IsChecked = true;
-            ShowContent(content_MyMeetings, myMeetingsTabBtn);
+            ShowPage(myMeetingsTabBtn);
         }
 
         private void TabBtn_Checked(object sender, RoutedEventArgs e)
         {
-            if (sender == myMeetingsTabBtn)
-            {
-                ShowContent(content_MyMeetings, myMeetingsTabBtn);
-            }
-            else
-            {
-                ShowContent(content_ScheduleMeeting, scheduleMeetingTabBtn);
-            }
+            ShowPage((ToggleButton)sender);
         }
 
-        private void ShowContent(UserControl content, RadioButton tabBtn)
+        private void ShowPage(ToggleButton tabBtn)
         {
-            if (content.Visibility == Visibility.Visible || !IsLoaded)
+            FrameworkElement page = pages[tabBtn];
+            if (page.Visibility == Visibility.Visible || !IsLoaded)
             {
                 return;
             }
 
-            content_MyMeetings.Visibility = content == content_MyMeetings ? Visibility.Visible : Visibility.Collapsed;
-            content_ScheduleMeeting.Visibility = content == content_ScheduleMeeting ? Visibility.Visible : Visibility.Collapsed;
+            foreach (FrameworkElement other in pages.Values)
+            {
+                other.Visibility = other == page ? Visibility.Visible : Visibility.Collapsed;
+            }
             titleText.Text = tabBtn.Content.ToString();
-            ((IControlBase)content).Init();
+
+            if (page == meetingRoomsPage)
+            {
+                SearchMeetingRooms();
+            }
+            else
+            {
+                ((IControlBase)page).Init();
+            }
         }
 
         /// <summary>
@@ -158,10 +242,159 @@ namespace SydaTia
         {
             if ((bool)e.NewValue)
             {
-                RadioButton tabBtn = sender == content_MyMeetings ? myMeetingsTabBtn : scheduleMeetingTabBtn;
+                ToggleButton tabBtn = sender == content_MyMeetings ? myMeetingsTabBtn : scheduleMeetingTabBtn;
                 tabBtn.IsChecked = true;
                 titleText.Text = tabBtn.Content.ToString();
             }
+        }
+
+        #endregion
+
+        #region Meeting rooms
+
+        /// <summary>
+        /// Rooms and their meetings on the chosen day (from now on when it is today)
+        /// </summary>
+        private void SearchMeetingRooms()
+        {
+            DateTime startTime = roomDatePicker.SelectedDate.Date == DateTime.Today ? DateTime.Now : roomDatePicker.SelectedDate;
+            meetingRoomSelectControl.SearchMeetingRooms(startTime, DateTime.MinValue, 0, 0);
+        }
+
+        private void RoomDatePicker_SelectedDateChanged(DateTime selectedDate)
+        {
+            SearchMeetingRooms();
+        }
+
+        /// <summary>
+        /// A room's time period was booked: schedule a meeting at that time, for that room size
+        /// </summary>
+        private void MeetingRoomSelectControl_MeetingRoomSelected(MeetingRoom room, List<DateTime> selectedPeriod, DateTime periodStartTime)
+        {
+            if (selectedPeriod == null || selectedPeriod.Count == 0)
+            {
+                ShowMessageBox(FindResource("MainWindow_SelectRoomTimePrompt").ToString(), string.Empty);
+                return;
+            }
+
+            // the period holds the first and the last selected 15-minute block
+            DateTime startTime = selectedPeriod.Min();
+            TimeSpan duration = selectedPeriod.Max().AddMinutes(15) - startTime;
+
+            scheduleMeetingTabBtn.IsChecked = true;
+            AppointmentControl schedulePage = content_ScheduleMeeting;
+            schedulePage.datePicker.SetDate(startTime);
+            schedulePage.timeInput.SetTime(startTime);
+            schedulePage.hourSelectComboBox.SelectedItem = (int)duration.TotalHours;
+            schedulePage.minuteSelectComboBox.SelectedItem = duration.Minutes;
+
+            if (App.AccountType == AccountType.Shared)
+            {
+                int capacityIndex = App.ConferenceService.GetMeetingRoomsAvailability(startTime, (int)duration.TotalMinutes)
+                    .FindIndex(p => p.Capacity == room.SeatNumber);
+                if (capacityIndex >= 0)
+                {
+                    schedulePage.CapacityWithAvailabilityComboBox.SelectedIndex = capacityIndex;
+                }
+            }
+        }
+
+        #endregion
+
+        #region User menu
+
+        private void UserMenuBtn_Click(object sender, RoutedEventArgs e)
+        {
+            userMenuPopup.IsOpen = true;
+        }
+
+        private void UserMenu_MenuItemIndexChanged(int oldIndex, int newIndex, string title, string name)
+        {
+            userMenuPopup.IsOpen = false;
+            userMenu.SetSelectedMenuIndex(-1);
+
+            switch (name)
+            {
+                case "MainWindow_MenuProfile":
+                    new ProfileWindow { Owner = this }.ShowDialog();
+                    LoadUserInfo();
+                    break;
+                case "MainWindow_MenuMobilePhone":
+                    BindMobilePhoneNumber();
+                    break;
+                case "MainWindow_MenuChangePassword":
+                    new ChangePasswordWindow { Owner = this }.ShowDialog();
+                    break;
+                case "MainWindow_MenuRecordings":
+                    MeetingRecordingFilesWindow.ShowSingleWindow();
+                    break;
+                case "MainWindow_MenuDeviceSettings":
+                    App.ConferenceService.ShowSettingDlg(new WindowInteropHelper(this).Handle, (int)Top, (int)Left, true);
+                    break;
+                case "MainWindow_MenuProxySettings":
+                    new ProxySettingsWindow { Owner = this }.ShowDialog();
+                    break;
+                case "MainWindow_MenuCheckUpdate":
+                    CheckForUpdates();
+                    break;
+                case "MainWindow_MenuLogOut":
+                    LogOut();
+                    break;
+            }
+        }
+
+        private void BindMobilePhoneNumber()
+        {
+            var bindWindow = new BindMobilePhoneNumberWindow
+            {
+                Owner = this,
+                IsFirstBind = false,
+                LoginName = App.UserName,
+                HashedPassword = App.Password
+            };
+            bindWindow.ShowDialog();
+
+            if (bindWindow.BindSuccess)
+            {
+                App.MobilePhoneNumber = bindWindow.MobilePhoneNumber;
+                App.UserHasBoundMobilePhoneNumber = true;
+            }
+        }
+
+        private void CheckForUpdates()
+        {
+            ShowLoadingBox();
+            CheckingVerstionResult newestVersion;
+            try
+            {
+                newestVersion = App.AppService.GetNewestVersionInformation();
+            }
+            finally
+            {
+                HideLoadingBox();
+            }
+
+            if (newestVersion == null || newestVersion.Data == null)
+            {
+                ShowMessageBox(FindResource("MainWindow_LatestVersionPrompt").ToString(), string.Empty);
+                return;
+            }
+
+            new UpgradePopupWindow(newestVersion) { Owner = this }.ShowDialog();
+        }
+
+        /// <summary>
+        /// Ends the session and goes back to the login window
+        /// </summary>
+        private void LogOut()
+        {
+            logger.Info("log out {0}", App.UserName);
+            App.LogOut();
+
+            var loginWindow = new LoginWindow();
+            Application.Current.MainWindow = loginWindow;
+            loginWindow.Show();
+            this.Close();
         }
 
         #endregion
@@ -205,7 +438,7 @@ namespace SydaTia
         /// </summary>
         public void ShowKickoutMessageBox()
         {
-            ShowMessageBox("Your account has signed in on another device.", string.Empty);
+            ShowMessageBox(FindResource("MainWindow_KickoutPrompt").ToString(), string.Empty);
         }
 
         public void ShowDelAppointmentConfirm(string meetingNumber)

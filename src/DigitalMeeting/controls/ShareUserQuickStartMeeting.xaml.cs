@@ -282,6 +282,11 @@ namespace SydaTia.Controls
 				appointmentDetails.EndTime = appointmentDetails.StartTime.AddHours(hourInput.SelectedNumber).AddMinutes(minuteInput.SelectedNumber);
 				if (App.AccountType == ViewModels.AccountType.SharedUser)//使用独占资源开启快速会议
 				{
+					if (availableParties.SelectedIndex < 0)//没有可用的会议室
+					{
+						mainWindow.ShowMessageBox(this.FindResource("ReserveRoomError").ToString(), "");
+						return;
+					}
 					appointmentDetails.ConfNumParties = RoomsCapacityList[availableParties.SelectedIndex].Capacity;
 				}
 				else if (App.AccountType == ViewModels.AccountType.Concurrent)//使用并发资源开启快速会议

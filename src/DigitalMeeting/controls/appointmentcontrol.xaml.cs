@@ -330,6 +330,7 @@ namespace SydaTia
             this.hostPassword_Checked(null, null);
 
             this.timeInput.SetTime(appointmentInfo.StartTime);
+            this.datePicker.SetDate(appointmentInfo.StartTime);
             
             UpdateRoomsAvailabilityWhenSelectionChange = false;
 
@@ -616,6 +617,13 @@ namespace SydaTia
                 this.ConfInfo.HostKey = string.Empty; 
             }
             #endregion
+
+            // 没有可用的会议室
+            if (this.OperateMode == AppointmentControlOperateMode.Schedule && App.AccountType == AccountType.Shared && this.CapacityWithAvailabilityComboBox.SelectedIndex < 0)
+            {
+                mainWnd.ShowMessageBox(this.FindResource("ReserveRoomError").ToString(), "");
+                return;
+            }
 
             BizDebugger debugger = new BizDebugger();
 
@@ -1212,6 +1220,7 @@ namespace SydaTia
                 if (wnd.Confirmed)
                 {
                     this.timeInput.SetTime(wnd.SelectedStartTime);
+                    this.datePicker.SetDate(wnd.SelectedStartTime);
                     this.CapacityWithAvailabilityComboBox.SelectedIndex =
                         this.RoomsCapacityList.FindIndex(p => { return p.Capacity == wnd.SelectedRoomCapacity; });
                     UpdateAvailableRooms();

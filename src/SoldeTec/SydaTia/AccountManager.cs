@@ -35,9 +35,13 @@ namespace SydaTia
     /// </summary>
     public class AccountManager
     {
-        NLog.Logger _logger;
+        NLog.Logger _logger = LogManager.GetCurrentClassLogger();
         private const string _fileName = "account.txt";
         private static string filePath;
+        /// <summary>
+        /// 定期清除 180 秒内未再尝试的账号
+        /// </summary>
+        private static System.Timers.Timer _timer;
         public AccountManager() 
         {
         }
@@ -62,6 +66,13 @@ namespace SydaTia
             catch (System.Exception ex)
             {
                 _logger.Error(ex, "Error in AccountManager.Init()");
+            }
+
+            if (_timer == null)
+            {
+                _timer = new System.Timers.Timer(30000);
+                _timer.Elapsed += _timer_Elapsed;
+                _timer.Start();
             }
         }
         /// <summary>

@@ -287,8 +287,9 @@ namespace SydaTia.Controls
                     {
                         if (this.MeetingRoomSelected != null)
                         {
-                            var selectedPeriod = (e.Source as MeetingItemControl).timePicker.SelectionPeriod;
-                            var periodStartTime = (e.Source as MeetingItemControl).timePicker.StartTime;
+                            var itemControl = this.meetingList.Children.OfType<MeetingItemControl>().First(c => c.meetingListItemBtn == button);
+                            var selectedPeriod = itemControl.timePicker.SelectionPeriod;
+                            var periodStartTime = itemControl.timePicker.StartTime;
 
                             this.MeetingRoomSelected(button.Tag as MeetingRoom, selectedPeriod, periodStartTime);
                         }

@@ -143,7 +143,7 @@ namespace SydaTia.ServiceLogic
             App.IMToken = model.ImToken;
 
             App.ZoomAccountName = model.ZoomAccountName;
-            App.ZoomAccountPswd = model.ZoomAccountPswd;
+            App.ZoomAccountPswd = PasswordCryptoAES.Decrypt(model.ZoomAccountPswd); // sent AES-encrypted, as getLoginInfoByUserAndSite's pass
             App.ZoomUserId = model.ZoomUserId;
 
             App.HeadPictureUrl = model.ImgFile;

@@ -1153,7 +1153,15 @@ namespace SydaTia
 
         private void btnCall_Click(object sender, RoutedEventArgs e)
         {
-            if (canCall)
+            if (canCall && isCancelDeviceCall)
+            {
+                App.ConferenceService.CancelCallOutH323();
+                btnCall.Background = activeBtnBGColorBrush;
+                btnCall.Content = this.TryFindResource("inviteInMeeting_outgoingCallButton").ToString();
+                deviceNotificatorContainer.Visibility = Visibility.Collapsed;
+                isCancelDeviceCall = false;
+            }
+            else if (canCall)
             {
                 int networkType = (cbxH323.IsChecked == true) ? 1 : 2;
                 App.ConferenceService.CallOutH323(txtIpAddr.Text, networkType);
@@ -1161,6 +1169,7 @@ namespace SydaTia
                 btnCall.Content = this.TryFindResource("appointment_cancel").ToString();
                 deviceNotificatorContainer.Visibility = Visibility.Visible;
                 txtDeviceCallNotificator.Text = this.TryFindResource("inviteInMeeting_phoneCalling").ToString();
+                isCancelDeviceCall = true;
             }
         }
 
@@ -1212,6 +1221,7 @@ namespace SydaTia
                     btnCall.Background = activeBtnBGColorBrush;
                     btnCall.Content = this.TryFindResource("inviteInMeeting_outgoingCallButton").ToString();
                     deviceNotificatorContainer.Visibility = Visibility.Collapsed;
+                    isCancelDeviceCall = false;
                     this.Hide();
                 }
                 else
@@ -1325,6 +1335,7 @@ namespace SydaTia
         protected override void OnSourceInitialized(EventArgs e)
         {
             base.OnSourceInitialized(e);
+            (PresentationSource.FromVisual(this) as System.Windows.Interop.HwndSource)?.AddHook(hwndSourceHook);
         }
 
         private IntPtr hwndSourceHook(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled)
@@ -1337,7 +1348,7 @@ namespace SydaTia
                     EnableMenuItem(hmenu, SC_CLOSE, MF_GRAYED);
                 }
             }
-            else if (msg == WM_CLOSE)
+            else if (msg == WM_CLOSE && !ForceClose)
             {
                 handled = true;
             }
