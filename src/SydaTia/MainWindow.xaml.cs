@@ -29,6 +29,11 @@ namespace SydaTia
         private readonly Dictionary<ToggleButton, FrameworkElement> pages = new Dictionary<ToggleButton, FrameworkElement>();
 
         /// <summary>
+        /// The window closes for good only when the user logs out; otherwise closing hides it to the tray
+        /// </summary>
+        private bool closingForLogOut;
+
+        /// <summary>
         /// User menu entries: the text key is also the item's name
         /// </summary>
         private static readonly string[] UserMenuItems =
@@ -394,7 +399,20 @@ namespace SydaTia
             var loginWindow = new LoginWindow();
             Application.Current.MainWindow = loginWindow;
             loginWindow.Show();
+            closingForLogOut = true;
             this.Close();
+        }
+
+        /// <summary>
+        /// Closing hides the window: the tray icon brings it back (App.TrayIcon_Click) and the tray menu exits the app
+        /// </summary>
+        private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+        {
+            if (!closingForLogOut)
+            {
+                e.Cancel = true;
+                this.Hide();
+            }
         }
 
         #endregion
