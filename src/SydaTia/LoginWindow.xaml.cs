@@ -109,8 +109,9 @@ namespace SydaTia
                 return;
             }
 
-            App.LogInVideoSdkAndIM();
+            // the update offer (a modal dialog) comes first: IM calls arriving during it would find no main window
             CheckForUpdate();
+            App.LogInVideoSdkAndIM();
             EnterMainWindow();
         }
 

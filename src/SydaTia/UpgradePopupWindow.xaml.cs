@@ -1,5 +1,7 @@
 using SydaTia.Models.Response;
+using SydaTia.Properties;
 using System;
+using System.Globalization;
 using System.IO;
 using System.Security.Cryptography;
 using System.Threading.Tasks;
@@ -76,8 +78,14 @@ namespace SydaTia
             }
         }
 
+        /// <summary>
+        /// "Later": the automatic check at login (App.NeedCheckUpdate) does not offer an update again for two weeks
+        /// </summary>
         private void LaterBtn_Click(object sender, RoutedEventArgs e)
         {
+            Settings.Default.NoPromptInTwoWeeks = noPromptCheckBox.IsChecked == true;
+            Settings.Default.LastCheckUpdateTime = DateTime.Now.ToString("yyyy-MM-dd", CultureInfo.CurrentCulture);
+            Settings.Default.Save();
             this.Close();
         }
 

@@ -306,6 +306,9 @@ namespace SydaTia
                 }
 
                 SetValue(confInfoProperty, value);
+                optionJbh.IsChecked = value.OptionJbh == (int)OptionJbhStatus.Yes;
+                (value.OptionVideoHost == (int)OptionVideoHostStatus.No ? hostUnchecked : hostChecked).IsChecked = true;
+                (value.OptionVideoParticipants == (int)OptionVideoParticipantsStatus.No ? attendeeUnchecked : attendeeChecked).IsChecked = true;
                 OnPropertyChanged(new DependencyPropertyChangedEventArgs(confInfoProperty, oldValue, value));
             }
         }
@@ -602,6 +605,9 @@ namespace SydaTia
 
             this.ConfInfo.EnableWatermark = this.WatermarkFeatureCheckBox.IsChecked == true;
             this.ConfInfo.EnableInterpretation = this.InterpretationFeatureCheckBox.IsChecked == true;
+            this.ConfInfo.OptionJbh = (int)(this.optionJbh.IsChecked == true ? OptionJbhStatus.Yes : OptionJbhStatus.No);
+            this.ConfInfo.OptionVideoHost = (int)(this.hostUnchecked.IsChecked == true ? OptionVideoHostStatus.No : OptionVideoHostStatus.Yes);
+            this.ConfInfo.OptionVideoParticipants = (int)(this.attendeeUnchecked.IsChecked == true ? OptionVideoParticipantsStatus.No : OptionVideoParticipantsStatus.Yes);
             #endregion
             #region check meeting password
             if (this.hostPassword.IsChecked == true)

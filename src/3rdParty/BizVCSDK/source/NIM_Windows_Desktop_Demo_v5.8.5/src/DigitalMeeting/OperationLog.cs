@@ -21,7 +21,7 @@ namespace SydaTia
         {
             if (logThread == null)
             {
-                logThread = new Thread(PostLogThread);
+                logThread = new Thread(PostLogThread) { IsBackground = true };
                 logThread.Start();
             }
 
