@@ -1376,7 +1376,12 @@ namespace SydaTia
         {
             InviteBtnClickedEventHandler = delegate ()
             {
-                if (!Application.Current.Dispatcher.CheckAccess()) { Application.Current.Dispatcher.Invoke(InviteBtnClickedEventHandler); return; }
+                // SDK 在其自身线程上回调；邀请窗口须在界面线程上创建
+                if (!Application.Current.Dispatcher.CheckAccess())
+                {
+                    Application.Current.Dispatcher.Invoke(InviteBtnClickedEventHandler);
+                    return;
+                }
                 if (!string.IsNullOrEmpty(CurrentMeetingNumber))
                 {
                     if (InvitationWindow == null)
@@ -2342,8 +2347,8 @@ namespace SydaTia
         {
             Application.Current.Dispatcher.BeginInvoke(new Action(() =>
             {
-            VideoSdkLoginResultBaseHandler(loginStatus);
-            VideoSdkLoginResultDelegate?.Invoke(loginStatus);
+                VideoSdkLoginResultBaseHandler(loginStatus);
+                VideoSdkLoginResultDelegate?.Invoke(loginStatus);
             }));
         }
 
@@ -2351,9 +2356,9 @@ namespace SydaTia
         {
             Application.Current.Dispatcher.BeginInvoke(new Action(() =>
             {
-            VideoSdkLoginStatus = SafeNativeMethods.SDK_LN_Unlogin;
+                VideoSdkLoginStatus = SafeNativeMethods.SDK_LN_Unlogin;
 
-            VideoSdkLogoutDelegate?.Invoke();
+                VideoSdkLogoutDelegate?.Invoke();
             }));
         }
 

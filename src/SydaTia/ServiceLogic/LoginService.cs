@@ -39,7 +39,7 @@ namespace SydaTia.ServiceLogic
         {
             using (var service = new BaseService<ResultWithData<LoginDataModel>>("appapi/login"))
             {
-                var result = service.PostData(new LoginRequestModel(loginName, hashedPassword));
+                var result = service.PostData(new BaseTokenDataModel(loginName, hashedPassword));
                 return TakeLoginResult(result, out loginModel, out errorMessage);
             }
         }
@@ -70,7 +70,11 @@ namespace SydaTia.ServiceLogic
         {
             using (var service = new BaseService<ResultWithData<LoginDataModel>>("appapi/loginByMeetingNumber"))
             {
-                var result = service.PostData(new LoginByMeetingNumberRequestModel { MeetingNumber = meetingNumber });
+                var result = service.PostData(new GetJoinInfoModel
+                {
+                    MeetingNumber = meetingNumber,
+                    TimeStamp = BaseTokenDataModel.GetActiveTimeStamp().ToString()
+                });
                 return TakeLoginResult(result, out loginModel, out _);
             }
         }
