@@ -34,6 +34,11 @@ namespace SydaTia
         private bool closingForLogOut;
 
         /// <summary>
+        /// Room terminals invited to the meeting of the invitation box
+        /// </summary>
+        private List<RoomsTerminalInfoBaseModel> invitedRoomTerminals = new List<RoomsTerminalInfoBaseModel>();
+
+        /// <summary>
         /// User menu entries: the text key is also the item's name
         /// </summary>
         private static readonly string[] UserMenuItems =
@@ -513,7 +518,92 @@ namespace SydaTia
             contactsForInvite.SetInitialSelectedContacts(RalbeVikWebAPI.GetMeetingHaveInvitedContacts(InviteVirtualMeetingId));
             ((IControlBase)contactsForInvite).Init();
 
+            invitePhoneNumbersBox.Text = string.Empty;
+            inviteBySmsPanel.Visibility = App.DisableInviteBySMS ? Visibility.Collapsed : Visibility.Visible;
+            if (!App.DisableInviteBySMS)
+            {
+                smsPreviewText.Text = App.ConferenceService.SMSInfo(InviteMeetingNumber, InvitationLanguage);
+            }
+            LoadRoomTerminals();
+
             inviteBoxContainer.Visibility = Visibility.Visible;
+        }
+
+        /// <summary>
+        /// The site's room terminals for the Invite* meeting: the invited ones checked
+        /// </summary>
+        private void LoadRoomTerminals()
+        {
+            invitedRoomTerminals = App.ConferenceService.GetInvitedRoomsForMeeting(InviteMeetingNumber);
+            roomTerminalsPanel.Children.Clear();
+            foreach (RoomsTerminalInfoBaseModel terminal in invitedRoomTerminals.Concat(App.ConferenceService.GetAvailableRoomsForMeeting(InviteMeetingNumber)))
+            {
+                roomTerminalsPanel.Children.Add(new CheckBox
+                {
+                    Content = terminal.TerminalName,
+                    Tag = terminal.RegistrationCode,
+                    IsChecked = invitedRoomTerminals.Contains(terminal),
+                    Margin = new Thickness(0, 0, 12, 4)
+                });
+            }
+            roomTerminalsRow.Visibility = roomTerminalsPanel.Children.Count > 0 ? Visibility.Visible : Visibility.Collapsed;
+        }
+
+        /// <summary>
+        /// Invites the checked room terminals (they are called when the meeting starts) and cancels the unchecked invited ones
+        /// </summary>
+        private void InviteRoomTerminalsBtn_Click(object sender, RoutedEventArgs e)
+        {
+            List<string> checkedCodes = roomTerminalsPanel.Children.OfType<CheckBox>()
+                .Where(c => c.IsChecked == true).Select(c => (string)c.Tag).ToList();
+            List<string> invitedCodes = invitedRoomTerminals.Select(t => t.RegistrationCode).ToList();
+            List<string> toInvite = checkedCodes.Except(invitedCodes).ToList();
+            List<string> toCancel = invitedCodes.Except(checkedCodes).ToList();
+
+            bool done = (toInvite.Count == 0 || App.ConferenceService.InviteRoomsPro(InviteMeetingNumber, toInvite))
+                && (toCancel.Count == 0 || App.ConferenceService.CancelRoomsProInvitation(InviteMeetingNumber, toCancel));
+            LoadRoomTerminals();
+            ShowMessageBox(FindResource(done ? "MainWindow_RoomTerminalsSaved" : "common_failed").ToString(), string.Empty);
+        }
+
+        /// <summary>
+        /// Language of the SMS and e-mail invitation texts: that of the user interface
+        /// </summary>
+        private static string InvitationLanguage
+        {
+            get { return Properties.Settings.Default.Culture == "zh-cn" ? "zh" : "en"; }
+        }
+
+        /// <summary>
+        /// Invites the numbers typed (separated by commas) to the meeting by SMS
+        /// </summary>
+        private void SendSmsBtn_Click(object sender, RoutedEventArgs e)
+        {
+            List<string> phoneNumbers = invitePhoneNumbersBox.Text.Split(new[] { ',', '，', ';', ' ' }, StringSplitOptions.RemoveEmptyEntries).ToList();
+            if (phoneNumbers.Count == 0)
+            {
+                return;
+            }
+
+            bool sent = App.ConferenceService.SendMSM(InviteMeetingNumber, InvitationLanguage, Models.Response.ConfStatus.Start, phoneNumbers);
+            ShowMessageBox(FindResource(sent ? "MainWindow_SmsSent" : "common_failed").ToString(), string.Empty);
+        }
+
+        /// <summary>
+        /// Puts the e-mail invitation text on the clipboard
+        /// </summary>
+        private void CopyEmailInvitationBtn_Click(object sender, RoutedEventArgs e)
+        {
+            string meetingUrl;
+            string content = App.ConferenceService.EmailInfo(InviteMeetingNumber, InvitationLanguage, out meetingUrl);
+            if (string.IsNullOrEmpty(content))
+            {
+                ShowMessageBox(FindResource("common_failed").ToString(), string.Empty);
+                return;
+            }
+
+            Clipboard.SetText(content);
+            ShowMessageBox(FindResource("inviteInMeeting_copyInviteContentSuccess").ToString(), string.Empty);
         }
 
         private void CloseInviteBox_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
