@@ -17,7 +17,11 @@ namespace ApiServer
             server.Start(port);
             Console.WriteLine("API stand-in listening on " + server.BaseUrl + " (Ctrl+C to stop)");
             var stop = new ManualResetEvent(false);
-            Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop.Set(); };
+            Console.CancelKeyPress += (sender, args) =>
+            {
+                args.Cancel = true;
+                stop.Set();
+            };
             stop.WaitOne();
             server.Stop();
             return 0;

@@ -16,48 +16,80 @@ namespace ApiServer
     /// <summary>A business failure: answered with HTTP 200 and this status and messages.</summary>
     class ApiError : Exception
     {
-        public readonly string Code, En, Cn;
-        public ApiError(string code, string en, string cn) : base(en) { Code = code; En = en; Cn = cn; }
+        public readonly string Code, English, Chinese;
+
+        public ApiError(string code, string english, string chinese) : base(english)
+        {
+            Code = code;
+            English = english;
+            Chinese = chinese;
+        }
     }
 
     /// <summary>The fields of one request, matched case-insensitively; "$"-keys are dropped.</summary>
-    class Req
+    class Request
     {
-        public readonly Dictionary<string, JToken> F = new Dictionary<string, JToken>(StringComparer.OrdinalIgnoreCase);
+        public readonly Dictionary<string, JToken> Fields = new Dictionary<string, JToken>(StringComparer.OrdinalIgnoreCase);
         public byte[] File;
 
-        public void Merge(JObject o) { foreach (var p in o.Properties()) if (!p.Name.StartsWith("$")) F[p.Name] = p.Value; }
+        public void Merge(JObject json)
+        {
+            foreach (var property in json.Properties())
+            {
+                if (!property.Name.StartsWith("$"))
+                    Fields[property.Name] = property.Value;
+            }
+        }
+
         public void Add(string key, string value)
         {
-            if (key == null || key.StartsWith("$")) return;
-            var t = value != null && value.TrimStart().StartsWith("{") ? Server.ParseJson(value) as JObject : null;
-            if (t != null) Merge(t); else F[key] = value;
+            if (key == null || key.StartsWith("$"))
+                return;
+            var json = value != null && value.TrimStart().StartsWith("{") ? Server.ParseJson(value) as JObject : null;
+            if (json != null)
+                Merge(json);
+            else
+                Fields[key] = value;
         }
-        public JToken T(params string[] names)
+
+        public JToken Token(params string[] names)
         {
-            foreach (var n in names) if (F.TryGetValue(n, out var v) && v != null && v.Type != JTokenType.Null) return v;
+            foreach (var name in names)
+            {
+                if (Fields.TryGetValue(name, out var value) && value != null && value.Type != JTokenType.Null)
+                    return value;
+            }
             return null;
         }
-        public string S(params string[] names)
+
+        public string String(params string[] names)
         {
-            var t = T(names);
-            return t == null ? null : t.Type == JTokenType.String ? (string)t : t.ToString(Formatting.None);
+            var token = Token(names);
+            return token == null ? null : token.Type == JTokenType.String ? (string)token : token.ToString(Formatting.None);
         }
-        public int I(params string[] names) => (int)D(names);
-        public double D(params string[] names)
+
+        public int Int(params string[] names) => (int)Double(names);
+
+        public double Double(params string[] names)
         {
-            var s = S(names);
-            if (s == "true") return 1;
-            return double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out var d) ? d : 0;
+            var text = String(names);
+            if (text == "true")
+                return 1;
+            return double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out var number) ? number : 0;
         }
-        public bool B(params string[] names) { var s = S(names); return s == "true" || s == "1"; }
+
+        public bool Bool(params string[] names)
+        {
+            var text = String(names);
+            return text == "true" || text == "1";
+        }
     }
 
     /// <summary>The stand-in server: start it on a loopback port, point APIBaseUrl at BaseUrl.</summary>
     public partial class Server
     {
         private HttpListener listener;
-        private readonly Dictionary<string, (Func<Req, JObject> handler, bool list)> routes;
+        private readonly Dictionary<string, (Func<Request, JObject> handler, bool list)> routes;
         private readonly object sync = new object();
 
         /// <summary>The data served; readable (and adjustable) by tests.</summary>
@@ -70,38 +102,71 @@ namespace ApiServer
         public Server(string seedPath = null)
         {
             State = State.Load(seedPath ?? Path.Combine(Path.GetDirectoryName(typeof(Server).Assembly.Location), "seed.json"));
-            routes = new Dictionary<string, (Func<Req, JObject>, bool)>(StringComparer.OrdinalIgnoreCase);
-            void R(string path, Func<Req, JObject> h, bool list = false) => routes["appapi/" + path] = (h, list);
+            routes = new Dictionary<string, (Func<Request, JObject>, bool)>(StringComparer.OrdinalIgnoreCase);
             // A. account and login
-            R("modifyUserInfoStrict", ModifyUserInfo); R("changePassword", ChangePassword); R("uploadUserLogo", UploadUserLogo);
-            R("getUserLogo", GetUserLogo); R("checkSiteSignAD", CheckSiteSignAD); R("getLoginInfoByUserAndSite", GetLoginInfoByUserAndSite);
-            R("login", Login); R("singleLogin", SingleLogin); R("loginByMeetingNumber", LoginByMeetingNumber);
+            Route("modifyUserInfoStrict", ModifyUserInfo);
+            Route("changePassword", ChangePassword);
+            Route("uploadUserLogo", UploadUserLogo);
+            Route("getUserLogo", GetUserLogo);
+            Route("checkSiteSignAD", CheckSiteSignAD);
+            Route("getLoginInfoByUserAndSite", GetLoginInfoByUserAndSite);
+            Route("login", Login);
+            Route("singleLogin", SingleLogin);
+            Route("loginByMeetingNumber", LoginByMeetingNumber);
             // M. meetings
-            R("getConfsByLoginNameAndTime", GetConfsByLoginNameAndTime, true); R("getConfBymeetingNumber", GetConfByMeetingNumber);
-            R("confReservation", ConfReservation); R("shareUserconfReservation", ShareUserConfReservation); R("confModify", Modify);
-            R("shareconfModify", Modify); R("zsconfModify", ZsConfModify); R("cancelConf", CancelConf); R("checkIstimeOn", CheckIsTimeOn);
-            R("getConfInfoBymeetingNumber", GetConfInfoByMeetingNumber); R("getEmailInfoandAccountAbility", GetEmailInfoAndAccountAbility);
-            R("getEmailInfo", GetEmailInfo); R("getAccountAbility", GetAccountAbility); R("getConfRemaindTime", GetConfRemaindTime);
-            R("getConfRemaindTimeBf", GetConfRemaindTimeBf); R("getReMainNumPartis", GetRemainNumPartis);
-            R("getConfReMainNumPartis", GetConfRemainNumPartis); R("shareOpeningconfModify", ShareOpeningConfModify);
-            R("webinarApi/getWebinarTuiliu", GetWebinarTuiliu);
+            Route("getConfsByLoginNameAndTime", GetConfsByLoginNameAndTime, true);
+            Route("getConfBymeetingNumber", GetConfByMeetingNumber);
+            Route("confReservation", ConfReservation);
+            Route("shareUserconfReservation", ShareUserConfReservation);
+            Route("confModify", Modify);
+            Route("shareconfModify", Modify);
+            Route("zsconfModify", ZsConfModify);
+            Route("cancelConf", CancelConf);
+            Route("checkIstimeOn", CheckIsTimeOn);
+            Route("getConfInfoBymeetingNumber", GetConfInfoByMeetingNumber);
+            Route("getEmailInfoandAccountAbility", GetEmailInfoAndAccountAbility);
+            Route("getEmailInfo", GetEmailInfo);
+            Route("getAccountAbility", GetAccountAbility);
+            Route("getConfRemaindTime", GetConfRemaindTime);
+            Route("getConfRemaindTimeBf", GetConfRemaindTimeBf);
+            Route("getReMainNumPartis", GetRemainNumPartis);
+            Route("getConfReMainNumPartis", GetConfRemainNumPartis);
+            Route("shareOpeningconfModify", ShareOpeningConfModify);
+            Route("webinarApi/getWebinarTuiliu", GetWebinarTuiliu);
             // R. rooms and room terminals
-            R("getAvailableRooms", GetAvailableRooms); R("getRoomsAndConfs", GetRoomsAndConfs, true); R("getConfsByRoomId", GetConfsByRoomId);
-            R("getRoomNumParties", GetRoomNumParties); R("creatRoom", CreateRoom); R("getAllBVRoomsByRoomid", GetAllBvRooms, true);
-            R("getBVRoomsByConfNo", GetBvRoomsByConfNo, true); R("getInvitedBvRooms", GetInvitedBvRooms, true);
-            R("inviteBvRooms", InviteBvRooms); R("deleteBvRooms", DeleteBvRooms);
+            Route("getAvailableRooms", GetAvailableRooms);
+            Route("getRoomsAndConfs", GetRoomsAndConfs, true);
+            Route("getConfsByRoomId", GetConfsByRoomId);
+            Route("getRoomNumParties", GetRoomNumParties);
+            Route("creatRoom", CreateRoom);
+            Route("getAllBVRoomsByRoomid", GetAllBvRooms, true);
+            Route("getBVRoomsByConfNo", GetBvRoomsByConfNo, true);
+            Route("getInvitedBvRooms", GetInvitedBvRooms, true);
+            Route("inviteBvRooms", InviteBvRooms);
+            Route("deleteBvRooms", DeleteBvRooms);
             // C. contacts
-            R("getDepttreeByLoginName", GetDeptTree, true); R("getImContacts", GetImContacts, true); R("getImContactsByPage", GetContactsByPage, true);
-            R("searchContactsByPage", SearchContactsByPage, true); R("getImIcon", GetImIcon); R("addInviters", AddInviters);
-            R("getAttendeeList", GetAttendeeList, true);
+            Route("getDepttreeByLoginName", GetDeptTree, true);
+            Route("getImContacts", GetImContacts, true);
+            Route("getImContactsByPage", GetContactsByPage, true);
+            Route("searchContactsByPage", SearchContactsByPage, true);
+            Route("getImIcon", GetImIcon);
+            Route("addInviters", AddInviters);
+            Route("getAttendeeList", GetAttendeeList, true);
             // S. SMS and mobile binding
-            R("getAllCountryCode", GetAllCountryCode, true); R("getBindUserByMobile", GetBindUserByMobile); R("sendSmsByPhone", SendSmsByPhone);
-            R("checkSmsCodeByPhone", CheckSmsCode); R("bindMobile", BindMobile); R("getSMSInfo", GetSmsInfo); R("sendMSM", SendMsm);
-            R("getConfCallerLoc", GetConfCallerLoc);
+            Route("getAllCountryCode", GetAllCountryCode, true);
+            Route("getBindUserByMobile", GetBindUserByMobile);
+            Route("sendSmsByPhone", SendSmsByPhone);
+            Route("checkSmsCodeByPhone", CheckSmsCode);
+            Route("bindMobile", BindMobile);
+            Route("getSMSInfo", GetSmsInfo);
+            Route("sendMSM", SendMsm);
+            Route("getConfCallerLoc", GetConfCallerLoc);
             // X. misc
             routes["clientapi/checkVersion"] = (CheckVersion, false);
-            R("saveEventLog", SaveEventLog);
+            Route("saveEventLog", SaveEventLog);
         }
+
+        private void Route(string path, Func<Request, JObject> handler, bool list = false) => routes["appapi/" + path] = (handler, list);
 
         /// <summary>Starts listening on http://127.0.0.1:port/ (and localhost).</summary>
         public void Start(int port)
@@ -115,54 +180,83 @@ namespace ApiServer
             {
                 while (listener != null && listener.IsListening)
                 {
-                    try { var ctx = listener.GetContext(); ThreadPool.QueueUserWorkItem(_ => Serve(ctx)); }
-                    catch (Exception) { }
+                    try
+                    {
+                        var context = listener.GetContext();
+                        ThreadPool.QueueUserWorkItem(_ => Serve(context));
+                    }
+                    catch (Exception)
+                    {
+                    }
                 }
             }) { IsBackground = true, Name = "ApiServer" }.Start();
         }
 
         public void Stop()
         {
-            var l = listener;
+            var stopping = listener;
             listener = null;
-            if (l != null) { l.Stop(); l.Close(); }
+            if (stopping != null)
+            {
+                stopping.Stop();
+                stopping.Close();
+            }
         }
 
-        private void Serve(HttpListenerContext ctx)
+        private void Serve(HttpListenerContext context)
         {
-            int code = 200;
+            int statusCode = 200;
             string status = "";
             try
             {
-                string path = ctx.Request.Url.AbsolutePath.Trim('/');
+                string path = context.Request.Url.AbsolutePath.Trim('/');
                 if (path.StartsWith("logos/", StringComparison.OrdinalIgnoreCase))
                 {
-                    byte[] img;
-                    lock (sync) State.Logos.TryGetValue(path.Substring(6), out img);
-                    if (img == null) code = 404; else Write(ctx.Response, img, ImageType(img));
+                    byte[] image;
+                    lock (sync)
+                        State.Logos.TryGetValue(path.Substring(6), out image);
+                    if (image == null)
+                        statusCode = 404;
+                    else
+                        Write(context.Response, image, ImageType(image));
                     return;
                 }
-                if (!routes.TryGetValue(path, out var route)) { code = 404; return; }
+                if (!routes.TryGetValue(path, out var route))
+                {
+                    statusCode = 404;
+                    return;
+                }
                 JObject reply;
-                var req = Parse(ctx.Request);
+                var request = Parse(context.Request);
                 lock (sync)
                 {
-                    try { reply = route.handler(req); }
-                    catch (ApiError e) { reply = Err(e.Code, e.En, e.Cn); }
+                    try
+                    {
+                        reply = route.handler(request);
+                    }
+                    catch (ApiError error)
+                    {
+                        reply = ErrorReply(error.Code, error.English, error.Chinese);
+                    }
                 }
-                if (route.list && reply["data"] == null) reply["data"] = new JArray();
+                if (route.list && reply["data"] == null)
+                    reply["data"] = new JArray();
                 status = (string)reply["status"];
-                Write(ctx.Response, Encoding.UTF8.GetBytes(reply.ToString(Formatting.Indented)), "application/json; charset=utf-8");
+                Write(context.Response, Encoding.UTF8.GetBytes(reply.ToString(Formatting.Indented)), "application/json; charset=utf-8");
             }
-            catch (Exception e)
+            catch (Exception exception)
             {
-                code = 500;
-                status = e.GetType().Name + ": " + e.Message;
+                statusCode = 500;
+                status = exception.GetType().Name + ": " + exception.Message;
             }
             finally
             {
-                if (code != 200) { ctx.Response.StatusCode = code; ctx.Response.Close(); }
-                Log?.WriteLine("{0} {1} -> {2} {3}", ctx.Request.HttpMethod, ctx.Request.Url.AbsolutePath, code, status);
+                if (statusCode != 200)
+                {
+                    context.Response.StatusCode = statusCode;
+                    context.Response.Close();
+                }
+                Log?.WriteLine("{0} {1} -> {2} {3}", context.Request.HttpMethod, context.Request.Url.AbsolutePath, statusCode, status);
             }
         }
 
@@ -174,9 +268,10 @@ namespace ApiServer
             response.Close();
         }
 
-        private static string ImageType(byte[] b) =>
-            b.Length > 3 && b[0] == 0x89 && b[1] == 'P' ? "image/png" : b.Length > 2 && b[0] == 'G' && b[1] == 'I' ? "image/gif"
-            : b.Length > 1 && b[0] == 'B' && b[1] == 'M' ? "image/bmp" : "image/jpeg";
+        private static string ImageType(byte[] bytes) =>
+            bytes.Length > 3 && bytes[0] == 0x89 && bytes[1] == 'P' ? "image/png"
+            : bytes.Length > 2 && bytes[0] == 'G' && bytes[1] == 'I' ? "image/gif"
+            : bytes.Length > 1 && bytes[0] == 'B' && bytes[1] == 'M' ? "image/bmp" : "image/jpeg";
 
         #region Parsing
 
@@ -187,151 +282,192 @@ namespace ApiServer
                 using (var reader = new JsonTextReader(new StringReader(text)) { DateParseHandling = DateParseHandling.None })
                     return JToken.ReadFrom(reader);
             }
-            catch (JsonException) { return null; }
+            catch (JsonException)
+            {
+                return null;
+            }
         }
 
         /// <summary>Credential headers, then the query string, then the body (JSON, form or multipart; raw bytes are an upload).</summary>
-        private static Req Parse(HttpListenerRequest http)
+        private static Request Parse(HttpListenerRequest http)
         {
-            var req = new Req();
-            foreach (var h in new[] { "loginName", "userName", "login_name", "token", "timeStamp" })
-                if (http.Headers[h] != null) req.F[h] = http.Headers[h];
+            var request = new Request();
+            foreach (var header in new[] { "loginName", "userName", "login_name", "token", "timeStamp" })
+            {
+                if (http.Headers[header] != null)
+                    request.Fields[header] = http.Headers[header];
+            }
             string query = http.Url.Query.TrimStart('?');
-            if (WebUtility.UrlDecode(query).TrimStart().StartsWith("{")) req.Add("", WebUtility.UrlDecode(query));
-            else AddForm(req, query);
+            if (WebUtility.UrlDecode(query).TrimStart().StartsWith("{"))
+                request.Add("", WebUtility.UrlDecode(query));
+            else
+                AddForm(request, query);
             byte[] body;
-            using (var ms = new MemoryStream()) { http.InputStream.CopyTo(ms); body = ms.ToArray(); }
-            if (body.Length == 0) return req;
+            using (var stream = new MemoryStream())
+            {
+                http.InputStream.CopyTo(stream);
+                body = stream.ToArray();
+            }
+            if (body.Length == 0)
+                return request;
             string type = http.ContentType ?? "";
-            if (type.StartsWith("multipart/", StringComparison.OrdinalIgnoreCase)) ParseMultipart(req, body, type);
-            else if (type.StartsWith("image/") || type.StartsWith("application/octet-stream")) req.File = body;
+            if (type.StartsWith("multipart/", StringComparison.OrdinalIgnoreCase))
+                ParseMultipart(request, body, type);
+            else if (type.StartsWith("image/") || type.StartsWith("application/octet-stream"))
+                request.File = body;
             else
             {
                 string text = Encoding.UTF8.GetString(body).Trim('\uFEFF', ' ', '\r', '\n', '\t');
-                if (text.StartsWith("{") && ParseJson(text) is JObject o) req.Merge(o);
-                else if (text.Contains("=") && !text.Contains("\0")) AddForm(req, text);
-                else req.File = body;
+                if (text.StartsWith("{") && ParseJson(text) is JObject json)
+                    request.Merge(json);
+                else if (text.Contains("=") && !text.Contains("\0"))
+                    AddForm(request, text);
+                else
+                    request.File = body;
             }
-            return req;
+            return request;
         }
 
-        private static void AddForm(Req req, string form)
+        private static void AddForm(Request request, string form)
         {
             foreach (var pair in form.Split('&'))
             {
-                int eq = pair.IndexOf('=');
-                if (pair.Length > 0) req.Add(WebUtility.UrlDecode(eq < 0 ? pair : pair.Substring(0, eq)), eq < 0 ? "" : WebUtility.UrlDecode(pair.Substring(eq + 1)));
+                int separator = pair.IndexOf('=');
+                if (pair.Length > 0)
+                    request.Add(WebUtility.UrlDecode(separator < 0 ? pair : pair.Substring(0, separator)),
+                        separator < 0 ? "" : WebUtility.UrlDecode(pair.Substring(separator + 1)));
             }
         }
 
         /// <summary>Fields become values; the first part with a file name (or a non-text type) is the upload.</summary>
-        private static void ParseMultipart(Req req, byte[] body, string contentType)
+        private static void ParseMultipart(Request request, byte[] body, string contentType)
         {
             string boundary = contentType.Split(';').Select(p => p.Trim()).FirstOrDefault(p => p.StartsWith("boundary=", StringComparison.OrdinalIgnoreCase));
-            if (boundary == null) return;
-            byte[] delim = Encoding.ASCII.GetBytes("--" + boundary.Substring(9).Trim('"'));
-            int pos = IndexOf(body, delim, 0);
-            while (pos >= 0)
+            if (boundary == null)
+                return;
+            byte[] delimiter = Encoding.ASCII.GetBytes("--" + boundary.Substring(9).Trim('"'));
+            int position = IndexOf(body, delimiter, 0);
+            while (position >= 0)
             {
-                int start = pos + delim.Length + 2, next = IndexOf(body, delim, start);
-                if (next < 0 || start >= body.Length) break;
+                int start = position + delimiter.Length + 2;
+                int next = IndexOf(body, delimiter, start);
+                if (next < 0 || start >= body.Length)
+                    break;
                 int headEnd = IndexOf(body, Encoding.ASCII.GetBytes("\r\n\r\n"), start);
                 if (headEnd > 0 && headEnd < next)
                 {
                     string head = Encoding.UTF8.GetString(body, start, headEnd - start);
-                    int dataStart = headEnd + 4, dataLen = Math.Max(0, next - 2 - dataStart);
-                    string name = Attr(head, "name"), file = Attr(head, "filename");
-                    bool text = !head.ToLowerInvariant().Contains("content-type:") || head.ToLowerInvariant().Contains("content-type: text/");
-                    if (file != null || !text) { if (req.File == null) req.File = body.Skip(dataStart).Take(dataLen).ToArray(); }
-                    else if (name != null) req.Add(name, Encoding.UTF8.GetString(body, dataStart, dataLen));
+                    int dataStart = headEnd + 4;
+                    int dataLength = Math.Max(0, next - 2 - dataStart);
+                    string name = HeadAttribute(head, "name");
+                    string fileName = HeadAttribute(head, "filename");
+                    bool isText = !head.ToLowerInvariant().Contains("content-type:") || head.ToLowerInvariant().Contains("content-type: text/");
+                    if (fileName != null || !isText)
+                    {
+                        if (request.File == null)
+                            request.File = body.Skip(dataStart).Take(dataLength).ToArray();
+                    }
+                    else if (name != null)
+                        request.Add(name, Encoding.UTF8.GetString(body, dataStart, dataLength));
                 }
-                pos = next;
+                position = next;
             }
         }
 
-        private static string Attr(string head, string key)
+        private static string HeadAttribute(string head, string key)
         {
-            int i = head.IndexOf("; " + key + "=\"", StringComparison.OrdinalIgnoreCase);
-            if (i < 0) return null;
-            i += key.Length + 4;
-            return head.Substring(i, head.IndexOf('"', i) - i);
+            int index = head.IndexOf("; " + key + "=\"", StringComparison.OrdinalIgnoreCase);
+            if (index < 0)
+                return null;
+            index += key.Length + 4;
+            return head.Substring(index, head.IndexOf('"', index) - index);
         }
 
-        private static int IndexOf(byte[] hay, byte[] needle, int from)
+        private static int IndexOf(byte[] haystack, byte[] needle, int from)
         {
-            for (int i = from; i <= hay.Length - needle.Length; i++)
+            for (int i = from; i <= haystack.Length - needle.Length; i++)
             {
                 int j = 0;
-                while (j < needle.Length && hay[i + j] == needle[j]) j++;
-                if (j == needle.Length) return i;
+                while (j < needle.Length && haystack[i + j] == needle[j])
+                    j++;
+                if (j == needle.Length)
+                    return i;
             }
             return -1;
         }
 
         /// <summary>Parses a UTC time sent as yyyy-MM-dd HH:mm[:ss] (also with 'T', '.' as time separator or a trailing Z).</summary>
-        private static DateTime? Time(string s)
+        private static DateTime? ParseTime(string text)
         {
-            if (string.IsNullOrWhiteSpace(s)) return null;
-            s = s.Trim().TrimEnd('Z').Replace('T', ' ');
-            if (s.Length > 10) s = s.Substring(0, 10) + s.Substring(10).Replace('.', ':');
-            return DateTime.TryParseExact(s, new[] { "yyyy-MM-dd HH:mm:ss", "yyyy-MM-dd HH:mm", "yyyy-MM-dd H:mm:ss", "yyyy-MM-dd H:mm", "yyyy-MM-dd" },
-                CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal, out var d) ? d : (DateTime?)null;
+            if (string.IsNullOrWhiteSpace(text))
+                return null;
+            text = text.Trim().TrimEnd('Z').Replace('T', ' ');
+            if (text.Length > 10)
+                text = text.Substring(0, 10) + text.Substring(10).Replace('.', ':');
+            return DateTime.TryParseExact(text, new[] { "yyyy-MM-dd HH:mm:ss", "yyyy-MM-dd HH:mm", "yyyy-MM-dd H:mm:ss", "yyyy-MM-dd H:mm", "yyyy-MM-dd" },
+                CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal, out var time) ? time : (DateTime?)null;
         }
 
-        private static DateTime NeedTime(Req r, params string[] names) =>
-            Time(r.S(names)) ?? throw new ApiError("103", "Invalid time: " + names[0], "时间格式错误：" + names[0]);
+        private static DateTime RequireTime(Request request, params string[] names) =>
+            ParseTime(request.String(names)) ?? throw new ApiError("103", "Invalid time: " + names[0], "时间格式错误：" + names[0]);
 
         #endregion
 
         #region Replies
 
         /// <summary>UTC time on the wire.</summary>
-        private static string D(DateTime t) => t.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+        private static string FormatTime(DateTime time) => time.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
 
         /// <summary>A JSON object from name/value pairs (DateTime as UTC text; lists of JToken as arrays; null values skipped).</summary>
-        private static JObject O(params object[] kv)
+        private static JObject Json(params object[] namesAndValues)
         {
-            var o = new JObject();
-            for (int i = 0; i + 1 < kv.Length; i += 2)
+            var json = new JObject();
+            for (int i = 0; i + 1 < namesAndValues.Length; i += 2)
             {
-                object v = kv[i + 1];
-                if (v == null) continue;
-                o[(string)kv[i]] = v is JToken t ? t : v is DateTime d ? D(d) : v is IEnumerable<JToken> list ? new JArray(list) : new JValue(v);
+                object value = namesAndValues[i + 1];
+                if (value == null)
+                    continue;
+                json[(string)namesAndValues[i]] = value is JToken token ? token
+                    : value is DateTime time ? FormatTime(time)
+                    : value is IEnumerable<JToken> list ? new JArray(list)
+                    : new JValue(value);
             }
-            return o;
+            return json;
         }
 
-        private static JObject Ok(params object[] kv)
+        private static JObject Success(params object[] namesAndValues)
         {
-            var o = O("status", "100", "message", "", "messageEN", "", "messageCH", "");
-            o.Merge(O(kv));
-            return o;
+            var json = Json("status", "100", "message", "", "messageEN", "", "messageCH", "");
+            json.Merge(Json(namesAndValues));
+            return json;
         }
 
-        private static JObject Err(string code, string en, string cn) =>
-            O("status", code, "message", en, "messageEN", en, "messageCH", cn, "message_en", en, "message_cn", cn);
+        private static JObject ErrorReply(string code, string english, string chinese) =>
+            Json("status", code, "message", english, "messageEN", english, "messageCH", chinese, "message_en", english, "message_cn", chinese);
 
-        private static ApiError E(string code, string en, string cn) => new ApiError(code, en, cn);
+        private static ApiError Error(string code, string english, string chinese) => new ApiError(code, english, chinese);
 
         #endregion
 
         #region Authentication
 
         /// <summary>Rule A: token = md5(loginName|md5(password)|timeStamp), checked against the stored hash.</summary>
-        private User Auth(Req r)
+        private User Authenticate(Request request)
         {
-            string name = r.S("loginName", "userName", "login_name"), ts = r.S("timeStamp"), token = r.S("token");
-            var u = name == null ? null : State.FindUser(name);
-            if (u == null || ts == null || !string.Equals(token, State.Md5(name + "|" + u.Password + "|" + ts), StringComparison.OrdinalIgnoreCase))
-                throw E("102", "Invalid or expired token, please log in again", "令牌无效，请重新登录");
-            return u;
+            string name = request.String("loginName", "userName", "login_name");
+            string timeStamp = request.String("timeStamp");
+            string token = request.String("token");
+            var user = name == null ? null : State.FindUser(name);
+            if (user == null || timeStamp == null || !string.Equals(token, State.Md5(name + "|" + user.Password + "|" + timeStamp), StringComparison.OrdinalIgnoreCase))
+                throw Error("102", "Invalid or expired token, please log in again", "令牌无效，请重新登录");
+            return user;
         }
 
         /// <summary>Rule B: a keyed token, md5 of the given text.</summary>
-        private static void Keyed(Req r, string text)
+        private static void CheckKeyedToken(Request request, string text)
         {
-            if (!string.Equals(r.S("token"), State.Md5(text), StringComparison.OrdinalIgnoreCase))
-                throw E("102", "Invalid token", "令牌无效");
+            if (!string.Equals(request.String("token"), State.Md5(text), StringComparison.OrdinalIgnoreCase))
+                throw Error("102", "Invalid token", "令牌无效");
         }
 
         #endregion

@@ -28,7 +28,11 @@ namespace ApiServer
         public bool IsBindPhone => Phone != "";
     }
 
-    public class Dept { public uint Id, Parent; public string DeptName, Site; }
+    public class Dept
+    {
+        public uint Id, Parent;
+        public string DeptName, Site;
+    }
 
     /// <summary>A meeting room: shared by the site (Owner null) or held by a user.</summary>
     public class Room
@@ -37,8 +41,16 @@ namespace ApiServer
         public string RoomName, Site, Owner, TUserId, TToken;
     }
 
-    public class Terminal { public string RegistrationCode, TerminalName, Site; }
-    public class CountryEntry { public string CountryCode, Country, IsoCodes; }
+    public class Terminal
+    {
+        public string RegistrationCode, TerminalName, Site;
+    }
+
+    public class CountryEntry
+    {
+        public string CountryCode, Country, IsoCodes;
+    }
+
     public class VersionInfo
     {
         public string SystemName, ProductName, NewVersionId, UpdateTitle, UpdateTitleEN, UpdateMessage, UpdateMessageEN,
@@ -63,9 +75,24 @@ namespace ApiServer
         public int Status(DateTime now) => Cancelled ? 3 : InProgress(now) ? 1 : now >= End ? 2 : 0;
     }
 
-    public class SmsCode { public string Id, Phone, CountryCode, Code, Type; public DateTime Expires, VerifiedAt; }
-    public class SmsMessage { public string Phone, CountryCode, Text; public DateTime Time; }
-    public class EventLog { public string LoginName, Device, System, AppName, AppVersion, EventType, EventDetail; public bool Verified; public DateTime Time; }
+    public class SmsCode
+    {
+        public string Id, Phone, CountryCode, Code, Type;
+        public DateTime Expires, VerifiedAt;
+    }
+
+    public class SmsMessage
+    {
+        public string Phone, CountryCode, Text;
+        public DateTime Time;
+    }
+
+    public class EventLog
+    {
+        public string LoginName, Device, System, AppName, AppVersion, EventType, EventDetail;
+        public bool Verified;
+        public DateTime Time;
+    }
 
     /// <summary>All data of the stand-in, readable by tests in process.</summary>
     public class State
@@ -93,33 +120,34 @@ namespace ApiServer
         public static State Load(string path)
         {
             var serializer = JsonSerializer.Create(new JsonSerializerSettings());
-            State s;
+            State state;
             using (var reader = new JsonTextReader(new StreamReader(path, Encoding.UTF8)))
-                s = serializer.Deserialize<State>(reader);
+                state = serializer.Deserialize<State>(reader);
             DateTime now = DateTime.UtcNow;
             now = now.AddTicks(-(now.Ticks % TimeSpan.TicksPerMinute));
-            foreach (var u in s.Users)
+            foreach (var user in state.Users)
             {
-                u.ImAccid = u.ImAccid ?? "im_" + u.UserId;
-                u.ImToken = u.ImToken ?? Md5("im|" + u.UserId);
-                u.TUserId = u.TUserId ?? "t" + u.UserId;
-                u.TToken = u.TToken ?? Md5("t|" + u.UserId);
-                u.ZoomLoginName = u.ZoomLoginName ?? u.LoginName + "@" + u.Site;
-                u.ZoomPassword = u.ZoomPassword ?? "Zp" + u.UserId;
-                u.ZoomUserId = u.ZoomUserId ?? "z" + u.UserId;
-                u.ZoomToken = u.ZoomToken ?? Md5("z|" + u.UserId);
-                u.Zak = u.Zak ?? Md5("zak|" + u.UserId);
-                if (u.PmiId != "" && !s.Meetings.Any(m => m.Number == u.PmiId))
-                    s.Meetings.Add(new Meeting { Number = u.PmiId, Host = u.LoginName, Mode = "exclusive", Permanent = true, RoomId = u.PersonalRoom,
-                        ConfName = u.NickName + "'s meeting room", Seats = s.Rooms.FirstOrDefault(r => r.RoomId == u.PersonalRoom)?.RoomParties ?? 0, Start = now });
+                user.ImAccid = user.ImAccid ?? "im_" + user.UserId;
+                user.ImToken = user.ImToken ?? Md5("im|" + user.UserId);
+                user.TUserId = user.TUserId ?? "t" + user.UserId;
+                user.TToken = user.TToken ?? Md5("t|" + user.UserId);
+                user.ZoomLoginName = user.ZoomLoginName ?? user.LoginName + "@" + user.Site;
+                user.ZoomPassword = user.ZoomPassword ?? "Zp" + user.UserId;
+                user.ZoomUserId = user.ZoomUserId ?? "z" + user.UserId;
+                user.ZoomToken = user.ZoomToken ?? Md5("z|" + user.UserId);
+                user.Zak = user.Zak ?? Md5("zak|" + user.UserId);
+                if (user.PmiId != "" && !state.Meetings.Any(m => m.Number == user.PmiId))
+                    state.Meetings.Add(new Meeting { Number = user.PmiId, Host = user.LoginName, Mode = "exclusive", Permanent = true, RoomId = user.PersonalRoom,
+                        ConfName = user.NickName + "'s meeting room", Seats = state.Rooms.FirstOrDefault(r => r.RoomId == user.PersonalRoom)?.RoomParties ?? 0, Start = now });
             }
-            foreach (var m in s.Meetings)
+            foreach (var meeting in state.Meetings)
             {
-                if (!m.Permanent) m.Start = now.AddMinutes(m.StartOffsetMinutes);
-                m.ConfId = (uint)(1000 + ++s.seq);
-                m.VirConfId = (uint)(500000 + s.seq);
+                if (!meeting.Permanent)
+                    meeting.Start = now.AddMinutes(meeting.StartOffsetMinutes);
+                meeting.ConfId = (uint)(1000 + ++state.seq);
+                meeting.VirConfId = (uint)(500000 + state.seq);
             }
-            return s;
+            return state;
         }
 
         public static string Md5(string text)
@@ -142,25 +170,31 @@ namespace ApiServer
         }
 
         public User FindUser(string loginName) => Users.FirstOrDefault(u => string.Equals(u.LoginName, loginName, StringComparison.OrdinalIgnoreCase));
-        public Site SiteOf(User u) => Sites.First(s => s.SiteSign == u.Site);
+        public Site SiteOf(User user) => Sites.First(s => s.SiteSign == user.Site);
         public Meeting FindMeeting(string number) => Meetings.FirstOrDefault(m => m.Number == number && number != null);
         public Room FindRoom(int id) => Rooms.FirstOrDefault(r => r.RoomId == id);
 
         /// <summary>Marks a meeting as started (in progress) or ended by the video platform.</summary>
-        public void SetLive(string number, bool live) { var m = FindMeeting(number); if (m != null) m.Live = live; }
+        public void SetLive(string number, bool live)
+        {
+            var meeting = FindMeeting(number);
+            if (meeting != null)
+                meeting.Live = live;
+        }
 
         public Meeting NewMeeting(User host, string mode)
         {
-            var m = new Meeting { Host = host.LoginName, Mode = mode, ConfId = (uint)(1000 + ++seq), VirConfId = (uint)(500000 + seq) };
-            for (long n = 81234500000L + seq; m.Number == null || FindMeeting(m.Number) != null; n++) m.Number = n.ToString();
-            Meetings.Add(m);
-            return m;
+            var meeting = new Meeting { Host = host.LoginName, Mode = mode, ConfId = (uint)(1000 + ++seq), VirConfId = (uint)(500000 + seq) };
+            for (long number = 81234500000L + seq; meeting.Number == null || FindMeeting(meeting.Number) != null; number++)
+                meeting.Number = number.ToString();
+            Meetings.Add(meeting);
+            return meeting;
         }
 
         public string NextId(string prefix) => prefix + (++seq);
 
-        /// <summary>True when [a1, a2) and [b1, b2) intersect.</summary>
-        public static bool Overlaps(DateTime a1, DateTime a2, DateTime b1, DateTime b2) => a1 < b2 && b1 < a2;
+        /// <summary>True when [start1, end1) and [start2, end2) intersect.</summary>
+        public static bool Overlaps(DateTime start1, DateTime end1, DateTime start2, DateTime end2) => start1 < end2 && start2 < end1;
 
         /// <summary>Active (not cancelled) timed meetings whose lead-in..end window meets [from, to).</summary>
         public IEnumerable<Meeting> ActiveIn(DateTime from, DateTime to) =>
