@@ -1222,6 +1222,7 @@ namespace SydaTia
             }
             catch (RalbeVikSDKException ex)
             {
+                ReleaseMeeting();
                 ShowSDKStyleMessageBox(Application.Current.TryFindResource("JoinMeetingErrorPrompt").ToString() + " " + ex.Message, 10);
 
                 return false;

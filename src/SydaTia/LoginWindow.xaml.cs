@@ -223,6 +223,14 @@ namespace SydaTia
             ShowPanel(false);
         }
 
+        /// <summary>
+        /// Every web call, the login included, goes through the proxy: a user who needs one sets it before logging in
+        /// </summary>
+        private void ProxySettings_Click(object sender, RoutedEventArgs e)
+        {
+            new ProxySettingsWindow { Owner = this }.ShowDialog();
+        }
+
         private void btnReturnLogin_Click(object sender, RoutedEventArgs e)
         {
             ShowPanel(true);

@@ -73,6 +73,7 @@ namespace SydaTia
             contactsControl.SetCallBtnOperateMode(Contacts.ContactCallBtnOperateMode.MeetingCall);
             roomDatePicker.SelectedDateChanged += RoomDatePicker_SelectedDateChanged;
             meetingRoomSelectControl.MeetingRoomSelected += MeetingRoomSelectControl_MeetingRoomSelected;
+            meetingRoomSelectControl.PageChanged += MeetingRoomSelectControl_PageChanged;
 
             foreach (string menuTextKey in UserMenuItems)
             {
@@ -274,6 +275,20 @@ namespace SydaTia
         private void RoomDatePicker_SelectedDateChanged(DateTime selectedDate)
         {
             SearchMeetingRooms();
+        }
+
+        /// <summary>
+        /// Another page of rooms was loaded (or page 1 again after the paging bar's reset): show their bookings from the
+        /// chosen day, as the first search does
+        /// </summary>
+        private void MeetingRoomSelectControl_PageChanged(List<Appointment> appointments)
+        {
+            DateTime startTime = meetingRoomSelectControl.StartTime;
+            DateTime scrollTime = startTime.Date == DateTime.Today ? startTime : startTime.Date.AddHours(8);
+            foreach (MeetingItemControl item in meetingRoomSelectControl.meetingList.Children.OfType<MeetingItemControl>())
+            {
+                item.timePicker.GenerateTimes(scrollTime, true);
+            }
         }
 
         /// <summary>

@@ -1,4 +1,5 @@
-// Stand-in for the platform web API: account and login endpoints (API.md A1-A9) and the misc ones (X1 version check, X2 event log).
+// Stand-in for the platform web API: account and login endpoints (A1-A9) and the misc ones (X1 version check, X2 event log).
+// The numbers name the routes in the order of Server's route table.
 using System;
 using System.Linq;
 using System.Text.RegularExpressions;

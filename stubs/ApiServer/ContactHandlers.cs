@@ -1,5 +1,6 @@
-// Stand-in for the platform web API: contacts, departments and invitations (API.md C1-C7), SMS codes, mobile binding,
+// Stand-in for the platform web API: contacts, departments and invitations (C1-C7), SMS codes, mobile binding,
 // SMS invitations into an in-memory outbox and the dial-zero check (S1-S8).
+// The numbers name the routes in the order of Server's route table.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,6 @@
-// Stand-in for the platform web API: meeting endpoints (API.md M1-M19) -- booking with the 104 topic, 202 overlap and
+// Stand-in for the platform web API: meeting endpoints (M1-M19) -- booking with the 104 topic, 202 overlap and
 // 101 concurrent-seat rules, edits, cancellation (105 while in progress), join checks, invitation texts, reminders, extension.
+// The numbers name the routes in the order of Server's route table.
 using System;
 using System.Linq;
 using System.Text.RegularExpressions;

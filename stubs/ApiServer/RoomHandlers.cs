@@ -1,4 +1,5 @@
-// Stand-in for the platform web API: rooms and their bookings, and "BV" room terminals (API.md R1-R10).
+// Stand-in for the platform web API: rooms and their bookings, and "BV" room terminals (R1-R10).
+// The numbers name the routes in the order of Server's route table.
 using System;
 using System.Linq;
 using Newtonsoft.Json.Linq;

@@ -9,7 +9,7 @@
  * here: Meeting reads them with Marshal.PtrToStringAuto, which under Mono on Linux reads ANSI (UTF-8), not UTF-16.
  *
  * State: initialised, auth result, SDK login, meeting status/number/password, my user id, host, participants.
- * Values agree with CONTRACT.md and SafeNativeMethods' constants: 0 = success; refusals 2 = wrong usage (e.g. not in a
+ * Values agree with SafeNativeMethods' constants and what its callers expect: 0 = success; refusals 2 = wrong usage (e.g. not in a
  * meeting, already in one), 3 = invalid parameter (e.g. empty or non-numeric meeting number), 7 = not initialised,
  * 8 = not authenticated. Auth result 0 = SDKAUTHRESULT_SUCCESS (-1 = none yet); login status 2 = SDK_LN_Logined,
  * 0 = SDK_LN_Unlogin; meeting status CONNECTING 1, INMEETING 3, ENDED 7 (reason 0 = left by self).

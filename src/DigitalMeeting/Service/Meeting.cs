@@ -328,7 +328,7 @@ namespace SydaTia.Service
         /// <param name="name">名字</param>
         /// <param name="ip">ip</param>
         /// <param name="e164num">字符串的号码(如果有) 否则为空</param>
-        /// <param name="type">呼叫类型 1=H323, 2=sip</param>
+        /// <param name="type">呼叫类型 0=H323, 1=sip</param>
         /// <returns></returns>
         public int CallOutH323(string name, string ip, string e164num, int type)
         {

@@ -711,7 +711,7 @@ namespace SydaTia.Controls
             if (string.IsNullOrEmpty(textBoxSearchContacts.Text) || string.IsNullOrWhiteSpace(textBoxSearchContacts.Text))
             {
                 ContactsForSearchContainer.Visibility = System.Windows.Visibility.Hidden;
-                btnLoadMoreContacts.Visibility = Visibility.Hidden;
+                btnLoadMoreSearchResult.Visibility = Visibility.Hidden;
                 ContactCollectionForSearch.Clear();
                 btnSearchContact.IsEnabled = false;
             }

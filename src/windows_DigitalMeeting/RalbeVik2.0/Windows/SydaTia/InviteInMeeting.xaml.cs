@@ -1335,7 +1335,6 @@ namespace SydaTia
         protected override void OnSourceInitialized(EventArgs e)
         {
             base.OnSourceInitialized(e);
-            (PresentationSource.FromVisual(this) as System.Windows.Interop.HwndSource)?.AddHook(hwndSourceHook);
         }
 
         private IntPtr hwndSourceHook(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled)
@@ -1348,7 +1347,7 @@ namespace SydaTia
                     EnableMenuItem(hmenu, SC_CLOSE, MF_GRAYED);
                 }
             }
-            else if (msg == WM_CLOSE && !ForceClose)
+            else if (msg == WM_CLOSE)
             {
                 handled = true;
             }
