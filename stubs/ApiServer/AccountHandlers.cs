@@ -144,32 +144,15 @@ namespace ApiServer
             if (!newer)
                 throw Error("201", "You have the latest version", "当前已是最新版本");
             return Success("data", Json("newVersionId", version.NewVersionId, "updateTitle", version.UpdateTitle, "updateTitleEN", version.UpdateTitleEN,
-                "updateMessage", version.UpdateMessage, "updateMessageEN", version.UpdateMessageEN, "remarks", version.Remarks, "updateUrl", version.UpdateUrl,
+                "updateMessage", version.UpdateMessage, "updateMessageEN", version.UpdateMessageEN, "remarks", version.Remarks, "updateUrl", BaseUrl + "/downloads/" + version.InstallerFile,
                 "fileMd5", version.FileMd5, "remindLevel", version.RemindLevel));
         }
 
-        /// <summary>X2: always 100; entries whose token does not check out (also md5("||"+ts) before login) are kept as unverified.</summary>
+        /// <summary>X2: keeps the event when its token checks out (also before login).</summary>
         private JObject SaveEventLog(Request request)
         {
-            string name = request.String("loginName");
-            bool verified;
-            if (name == null)
-            {
-                verified = SameText(request.String("token"), State.Md5("||" + request.String("timeStamp")));
-            }
-            else
-            {
-                try
-                {
-                    Authenticate(request);
-                    verified = true;
-                }
-                catch (ApiError)
-                {
-                    verified = false;
-                }
-            }
-            State.EventLogs.Add(new EventLog { LoginName = name, Verified = verified, Device = request.String("device"), System = request.String("system"),
+            AuthenticateOrAnonymous(request);
+            State.EventLogs.Add(new EventLog { LoginName = request.String("loginName"), Device = request.String("device"), System = request.String("system"),
                 AppName = request.String("appName"), AppVersion = request.String("appVersion"), EventType = request.String("eventType"),
                 EventDetail = request.String("eventDetail"), Time = DateTime.UtcNow });
             return Success();

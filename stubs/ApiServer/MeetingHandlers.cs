@@ -190,7 +190,7 @@ namespace ApiServer
             Room room = null;
             if (user.Mode == "shared")
             {
-                room = State.Rooms.Where(x => x.Site == user.Site && x.Owner == null && x.RoomParties == seats).FirstOrDefault(x => RoomFree(x, from, to, null))
+                room = SiteRooms(user).Where(x => x.RoomParties == seats).FirstOrDefault(x => RoomFree(x, from, to, null))
                     ?? throw Error("201", "No meeting room of this size is free at that time", "该时间段没有此容量的空闲会议室");
             }
             else
@@ -299,9 +299,10 @@ namespace ApiServer
                 "beforeTime", meeting.BeforeTime, "maxCapacity", site.MaxCapacity);
         }
 
-        /// <summary>M11 (no login): the invitation and the host site's abilities.</summary>
+        /// <summary>M11 (login not needed): the invitation and the host site's abilities.</summary>
         private JObject GetEmailInfoAndAccountAbility(Request request)
         {
+            AuthenticateOrAnonymous(request);
             var meeting = RequireMeeting(request.String("meetingNumber"));
             var site = State.SiteOf(State.FindUser(meeting.Host));
             return Success("data", Json("startTime", meeting.Permanent ? (object)null : meeting.Start,
@@ -326,12 +327,10 @@ namespace ApiServer
             return Success("data", Json("pstn", site.Pstn, "callOut", site.CallOut, "im", site.Im));
         }
 
-        /// <summary>M14 (no token): seconds until the reminder, minutes left then; isStart "true" marks the meeting in progress.</summary>
+        /// <summary>M14 (no token): seconds until the reminder, minutes left then.</summary>
         private JObject GetConfRemaindTime(Request request)
         {
             var meeting = RequireMeeting(request.String("meetingNumber"));
-            if (request.String("isStart") == "true")
-                meeting.Live = true;
             int seconds = meeting.Permanent ? 0 : (int)Math.Max(0, (meeting.End.AddMinutes(-State.RemindMinutes) - Now).TotalSeconds);
             return Success("remaind_time", seconds, "excess_time", State.RemindMinutes);
         }

@@ -1,6 +1,7 @@
 // Stand-in for the platform web API: rooms and their bookings, and "BV" room terminals (R1-R10).
 // The numbers name the routes in the order of Server's route table.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 
@@ -14,16 +15,19 @@ namespace ApiServer
         private JArray RoomConfs(Room room, User viewer, DateTime from, DateTime to) =>
             new JArray(State.ActiveIn(from, to).Where(m => m.RoomId == room.RoomId).OrderBy(m => m.Start).Select(m => BasicData(m, viewer)));
 
+        /// <summary>The site's listed shared rooms (neither a user's own nor hidden): the rooms R1, R2 and M4 answer from.</summary>
+        private IEnumerable<Room> SiteRooms(User user) => State.Rooms.Where(x => x.Site == user.Site && x.Owner == null && x.ShareFlag == 0);
+
         private static JObject TerminalJson(Terminal terminal) => Json("registrationCode", terminal.RegistrationCode, "terminalName", terminal.TerminalName);
 
-        /// <summary>R1: per capacity of the site's shared rooms, how many are free over [start - beforeTime, start + duration).</summary>
+        /// <summary>R1: per capacity of the site's rooms, how many are free over [start - beforeTime, start + duration).</summary>
         private JObject GetAvailableRooms(Request request)
         {
             var user = Authenticate(request);
             var start = RequireTime(request, "startTime");
             DateTime from = start.AddMinutes(-request.Int("beforeTime"));
             DateTime to = start.AddMinutes(request.Int("duration"));
-            var classes = State.Rooms.Where(x => x.Site == user.Site && x.Owner == null).GroupBy(x => x.RoomParties).OrderBy(g => g.Key)
+            var classes = SiteRooms(user).GroupBy(x => x.RoomParties).OrderBy(g => g.Key)
                 .Select(g => Json("num_partis", g.Key, "num_counts", g.Count(x => RoomFree(x, from, to, null))));
             return Success("data", Json("numParties", classes));
         }
@@ -40,7 +44,7 @@ namespace ApiServer
             int min = request.Int("numberParticipant");
             int page = Math.Max(1, request.Int("pageNo"));
             int size = request.Int("pageSize") > 0 ? request.Int("pageSize") : 10;
-            var rooms = State.Rooms.Where(x => x.Site == user.Site && x.Owner == null && x.ShareFlag == 0 && x.RoomParties >= min
+            var rooms = SiteRooms(user).Where(x => x.RoomParties >= min
                 && (expected == null || duration <= 0 || RoomFree(x, expected.Value, expected.Value.AddMinutes(duration), null)))
                 .OrderBy(x => x.RoomParties).ThenBy(x => x.RoomId).ToList();
             var data = rooms.Skip((page - 1) * size).Take(size).Select(x =>

@@ -1,5 +1,5 @@
 // Stand-in for the platform web API (SydaTia's appapi/clientapi endpoints): HttpListener on a loopback port, routing,
-// request parsing (JSON body with "$type", query string, form or multipart, keys case-insensitive) and JSON replies.
+// the uploaded logos and the offered installer as files, request parsing (JSON body with "$type", query string, form or multipart, keys case-insensitive) and JSON replies.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -219,6 +219,15 @@ namespace ApiServer
                         statusCode = 404;
                     else
                         Write(context.Response, image, ImageType(image));
+                    return;
+                }
+                if (path.StartsWith("downloads/", StringComparison.OrdinalIgnoreCase))
+                {
+                    var version = State.Versions.FirstOrDefault(x => SameText(x.InstallerFile, path.Substring(10)));
+                    if (version == null)
+                        statusCode = 404;
+                    else
+                        Write(context.Response, version.Installer, "application/octet-stream");
                     return;
                 }
                 if (!routes.TryGetValue(path, out var route))
@@ -461,6 +470,15 @@ namespace ApiServer
             if (user == null || timeStamp == null || !string.Equals(token, State.Md5(name + "|" + user.Password + "|" + timeStamp), StringComparison.OrdinalIgnoreCase))
                 throw Error("102", "Invalid or expired token, please log in again", "令牌无效，请重新登录");
             return user;
+        }
+
+        /// <summary>Rule A when a login name is sent; before login, the token the client signs with empty credentials, md5("||"+timeStamp).</summary>
+        private User AuthenticateOrAnonymous(Request request)
+        {
+            if (request.String("loginName", "userName", "login_name") != null)
+                return Authenticate(request);
+            CheckKeyedToken(request, "||" + request.String("timeStamp"));
+            return null;
         }
 
         /// <summary>Rule B: a keyed token, md5 of the given text.</summary>

@@ -51,10 +51,12 @@ namespace ApiServer
         public string CountryCode, Country, IsoCodes;
     }
 
+    /// <summary>A newer version on offer; its installer is a file beside the seed, served at BaseUrl/downloads/InstallerFile.</summary>
     public class VersionInfo
     {
         public string SystemName, ProductName, NewVersionId, UpdateTitle, UpdateTitleEN, UpdateMessage, UpdateMessageEN,
-            Remarks, UpdateUrl, FileMd5, RemindLevel;
+            Remarks, InstallerFile, FileMd5, RemindLevel;
+        public byte[] Installer;
     }
 
     /// <summary>A meeting. Mode exclusive (personal room), shared (site room) or concurrent (site seat pool).</summary>
@@ -69,7 +71,8 @@ namespace ApiServer
         public HashSet<string> Invitees = new HashSet<string>(), Terminals = new HashSet<string>();
         public DateTime End => Permanent ? DateTime.MaxValue : Start.AddMinutes(Duration);
         public DateTime WindowStart => Permanent ? DateTime.MinValue : Start.AddMinutes(-BeforeTime);
-        /// <summary>In progress: started by its host and not over.</summary>
+        /// <summary>In progress: seeded as live and not over. There is no meeting server to say when a host starts or leaves
+        /// a meeting, so only the seed makes one live.</summary>
         public bool InProgress(DateTime now) => Live && !Cancelled && now < End;
         /// <summary>Wire value of ConfStatus: Start 0, Progressing 1, Ended 2, Cancelled 3.</summary>
         public int Status(DateTime now) => Cancelled ? 3 : InProgress(now) ? 1 : now >= End ? 2 : 0;
@@ -90,7 +93,6 @@ namespace ApiServer
     public class EventLog
     {
         public string LoginName, Device, System, AppName, AppVersion, EventType, EventDetail;
-        public bool Verified;
         public DateTime Time;
     }
 
@@ -140,6 +142,11 @@ namespace ApiServer
                     state.Meetings.Add(new Meeting { Number = user.PmiId, Host = user.LoginName, Mode = "exclusive", Permanent = true, RoomId = user.PersonalRoom,
                         ConfName = user.NickName + "'s meeting room", Seats = state.Rooms.FirstOrDefault(r => r.RoomId == user.PersonalRoom)?.RoomParties ?? 0, Start = now });
             }
+            foreach (var version in state.Versions)
+            {
+                version.Installer = File.ReadAllBytes(Path.Combine(Path.GetDirectoryName(Path.GetFullPath(path)), version.InstallerFile));
+                version.FileMd5 = Md5(version.Installer);
+            }
             foreach (var meeting in state.Meetings)
             {
                 if (!meeting.Permanent)
@@ -150,10 +157,12 @@ namespace ApiServer
             return state;
         }
 
-        public static string Md5(string text)
+        public static string Md5(string text) => Md5(Encoding.UTF8.GetBytes(text));
+
+        public static string Md5(byte[] bytes)
         {
             using (var md5 = MD5.Create())
-                return BitConverter.ToString(md5.ComputeHash(Encoding.UTF8.GetBytes(text))).Replace("-", "").ToLowerInvariant();
+                return BitConverter.ToString(md5.ComputeHash(bytes)).Replace("-", "").ToLowerInvariant();
         }
 
         /// <summary>AES-128-ECB/PKCS7 with the client's key, Base64 (as PasswordCryptoAES.Decrypt reads it).</summary>
@@ -173,14 +182,6 @@ namespace ApiServer
         public Site SiteOf(User user) => Sites.First(s => s.SiteSign == user.Site);
         public Meeting FindMeeting(string number) => Meetings.FirstOrDefault(m => m.Number == number && number != null);
         public Room FindRoom(int id) => Rooms.FirstOrDefault(r => r.RoomId == id);
-
-        /// <summary>Marks a meeting as started (in progress) or ended by the video platform.</summary>
-        public void SetLive(string number, bool live)
-        {
-            var meeting = FindMeeting(number);
-            if (meeting != null)
-                meeting.Live = live;
-        }
 
         public Meeting NewMeeting(User host, string mode)
         {

@@ -15,7 +15,7 @@ namespace SydaTia.Tests
             var result = new AppService().GetNewestVersionInformation();
 
             Assert.Equal("1.1.0", result.Data.NewVersionId);
-            Assert.Equal("https://download.selnovias.example/SydaTia-1.1.0.exe", result.Data.UpdateUrl);
+            Assert.Equal(SydaTia.Service.Config.APIBaseUrl + "/downloads/SydaTia-1.1.0.exe", result.Data.UpdateUrl);
         }
     }
 }

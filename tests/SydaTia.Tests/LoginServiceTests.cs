@@ -48,7 +48,7 @@ namespace SydaTia.Tests
         public void LoginByMeetingNumberLogsInItsHost()
         {
             Assert.True(service.LoginByMeetingNumber("81234599002", out var user));
-            Assert.Equal("carol", user.LoginName);
+            Assert.Equal("frank", user.LoginName);
             Assert.True(user.IsConcurrentMode);
         }
     }

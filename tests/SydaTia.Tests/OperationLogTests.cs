@@ -43,7 +43,6 @@ namespace SydaTia.Tests
 
             Assert.NotNull(entry);
             Assert.Equal("alice", entry.LoginName);
-            Assert.True(entry.Verified);
             Assert.Equal("login", entry.EventType);
         }
     }

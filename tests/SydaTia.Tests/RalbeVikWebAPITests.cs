@@ -41,7 +41,7 @@ namespace SydaTia.Tests
         [Fact]
         public void MeetingCommonInfoDescribesTheMeetingAndItsHost()
         {
-            var info = RalbeVikWebAPI.GetMeetingCommonInfo("81234599002", "u1003");
+            var info = RalbeVikWebAPI.GetMeetingCommonInfo("81234599002", "u1005");
 
             Assert.Equal("100", info.Status);
             Assert.Equal("Design sync", info.MeetingName);
