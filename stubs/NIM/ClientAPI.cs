@@ -1,11 +1,15 @@
-// Stand-in for the NetEase IM SDK (NIM.ClientAPI): only the members SydaTia calls; in-process, no network.
+// Stand-in for the NetEase IM SDK (NIM.ClientAPI): only the members SydaTia calls; between the clients on one machine, through local folders (see Mailbox), no network.
 using System;
 using System.Threading;
 
 namespace NIM
 {
     /// <summary>
-    /// Client state of the IM stand-in: init, login (records the account), logout, kick-out handler and server time.
+    /// Client state of the IM stand-in: init, login, logout, kick-out handler and server time.
+    /// A login takes the account's folder over (Mailbox) and receives the messages left there, including those sent while
+    /// nobody was logged in as it. A client logged in as the same account earlier, in this or another process on this
+    /// machine, then stops receiving and gets the kick-out handler called once, on a pool thread, with
+    /// KickReason = kNIMKickReasonLoggedInElsewhere. Logout, Cleanup and the kick-out end the receiving.
     /// </summary>
     public static class ClientAPI
     {
@@ -16,6 +20,7 @@ namespace NIM
 
         private static readonly object sync = new object();
         private static bool initialized;
+        private static Mailbox mailbox;
 
         /// <summary>Handler answering GetServerCurrentTimeAsync.</summary>
         public static GetServerTimeDelegate GetServerTimeHandler;
@@ -41,7 +46,10 @@ namespace NIM
             }
         }
 
-        /// <summary>Logs in asynchronously; fails when not initialised or account/token is empty.</summary>
+        /// <summary>
+        /// Logs in (ending this process's earlier login) and reports the result asynchronously; fails when not initialised,
+        /// when account or token is empty, or when the account's folder can't be written.
+        /// </summary>
         public static void Login(string appKey, string account, string token, LoginResultDelegate handler = null)
         {
             ResponseCode code;
@@ -51,7 +59,19 @@ namespace NIM
                     ? ResponseCode.kNIMResSuccess : ResponseCode.kNIMResUidPassError;
                 if (code == ResponseCode.kNIMResSuccess)
                 {
-                    LoggedInAccount = account;
+                    EndLogin();
+                    var box = new Mailbox(account);
+                    try
+                    {
+                        box.Open();
+                        mailbox = box;
+                        LoggedInAccount = account;
+                    }
+                    catch (Exception e) when (Mailbox.IsFileError(e))
+                    {
+                        box.Stop();
+                        code = ResponseCode.kNIMResLocalFolderError;
+                    }
                 }
             }
             if (handler != null)
@@ -75,23 +95,55 @@ namespace NIM
             }
         }
 
-        /// <summary>Logs out synchronously (waits at most timeout seconds).</summary>
+        /// <summary>Logs out synchronously (waits at most timeout seconds): no more messages are received.</summary>
         public static void Logout(NIMLogoutType type, int timeout)
         {
             lock (sync)
             {
-                LoggedInAccount = null;
+                EndLogin();
             }
         }
 
+        /// <summary>Logs out and forgets the init and the kick-out handler.</summary>
         public static void Cleanup()
         {
             lock (sync)
             {
-                LoggedInAccount = null;
+                EndLogin();
                 initialized = false;
                 KickoutHandler = null;
             }
+        }
+
+        /// <summary>Called by a mailbox that found its account taken over: ends that login and calls the kick-out handler.</summary>
+        internal static void OnKickedOut(Mailbox kicked)
+        {
+            KickoutResultHandler handler;
+            lock (sync)
+            {
+                if (mailbox != kicked)
+                {
+                    return; // that login had already ended
+                }
+                mailbox = null;
+                LoggedInAccount = null;
+                handler = KickoutHandler;
+            }
+            if (handler != null)
+            {
+                handler(new NIMKickoutResult { ClientType = NIMClientType.kNIMClientTypeDesktop, KickReason = NIMKickReason.kNIMKickReasonLoggedInElsewhere });
+            }
+        }
+
+        /// <summary>Stops receiving for the current login, if any (call holding sync).</summary>
+        private static void EndLogin()
+        {
+            if (mailbox != null)
+            {
+                mailbox.Stop();
+                mailbox = null;
+            }
+            LoggedInAccount = null;
         }
 
         /// <summary>Answers through GetServerTimeHandler, asynchronously, with the current time in ms since 1970 (UTC).</summary>

@@ -18,10 +18,5 @@ namespace NIM
         public bool NeedPush { get; set; }
         public bool NeedPushNick { get; set; }
         public string PushContent { get; set; }
-
-        internal NIMIMMessage Copy()
-        {
-            return (NIMIMMessage)MemberwiseClone();
-        }
     }
 }
