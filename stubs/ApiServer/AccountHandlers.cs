@@ -144,8 +144,8 @@ namespace ApiServer
             if (!newer)
                 throw Error("201", "You have the latest version", "当前已是最新版本");
             return Success("data", Json("newVersionId", version.NewVersionId, "updateTitle", version.UpdateTitle, "updateTitleEN", version.UpdateTitleEN,
-                "updateMessage", version.UpdateMessage, "updateMessageEN", version.UpdateMessageEN, "remarks", version.Remarks, "updateUrl", BaseUrl + "/downloads/" + version.InstallerFile,
-                "fileMd5", version.FileMd5, "remindLevel", version.RemindLevel));
+                "updateMessage", version.UpdateMessage, "updateMessageEN", version.UpdateMessageEN, "remarks", version.Remarks,
+                "updateUrl", BaseUrl + "/downloads/" + version.InstallerFile, "fileMd5", version.FileMd5, "remindLevel", version.RemindLevel));
         }
 
         /// <summary>X2: keeps the event when its token checks out (also before login).</summary>

@@ -1,5 +1,6 @@
 // Stand-in for the platform web API (SydaTia's appapi/clientapi endpoints): HttpListener on a loopback port, routing,
-// the uploaded logos and the offered installer as files, request parsing (JSON body with "$type", query string, form or multipart, keys case-insensitive) and JSON replies.
+// the uploaded logos and the offered installer as files, request parsing (JSON body with "$type", query string, form or
+// multipart, keys case-insensitive) and JSON replies.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -473,12 +474,12 @@ namespace ApiServer
         }
 
         /// <summary>Rule A when a login name is sent; before login, the token the client signs with empty credentials, md5("||"+timeStamp).</summary>
-        private User AuthenticateOrAnonymous(Request request)
+        private void AuthenticateOrAnonymous(Request request)
         {
             if (request.String("loginName", "userName", "login_name") != null)
-                return Authenticate(request);
-            CheckKeyedToken(request, "||" + request.String("timeStamp"));
-            return null;
+                Authenticate(request);
+            else
+                CheckKeyedToken(request, "||" + request.String("timeStamp"));
         }
 
         /// <summary>Rule B: a keyed token, md5 of the given text.</summary>

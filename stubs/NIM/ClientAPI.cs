@@ -1,4 +1,5 @@
-// Stand-in for the NetEase IM SDK (NIM.ClientAPI): only the members SydaTia calls; between the clients on one machine, through local folders (see Mailbox), no network.
+// Stand-in for the NetEase IM SDK (NIM.ClientAPI): only the members SydaTia calls;
+// carried between the clients on one machine through local folders (see Mailbox), no network.
 using System;
 using System.Threading;
 
@@ -131,7 +132,11 @@ namespace NIM
             }
             if (handler != null)
             {
-                handler(new NIMKickoutResult { ClientType = NIMClientType.kNIMClientTypeDesktop, KickReason = NIMKickReason.kNIMKickReasonLoggedInElsewhere });
+                handler(new NIMKickoutResult
+                {
+                    ClientType = NIMClientType.kNIMClientTypeDesktop,
+                    KickReason = NIMKickReason.kNIMKickReasonLoggedInElsewhere
+                });
             }
         }
 

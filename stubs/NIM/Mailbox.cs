@@ -84,7 +84,8 @@ namespace NIM
             string text = message is NIMTextMessage textMessage ? textMessage.TextContent ?? string.Empty : string.Empty;
             string receiverFolder = AccountFolder(message.ReceiverID);
             // time first, so that the names sort in the order sent
-            string name = string.Format(CultureInfo.InvariantCulture, "{0:D15}-{1:D10}-{2:N}", time, Interlocked.Increment(ref sequence), Guid.NewGuid());
+            string name = string.Format(CultureInfo.InvariantCulture, "{0:D15}-{1:D10}-{2:N}",
+                time, Interlocked.Increment(ref sequence), Guid.NewGuid());
             try
             {
                 Directory.CreateDirectory(receiverFolder);

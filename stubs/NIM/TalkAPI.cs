@@ -1,4 +1,5 @@
-// Stand-in for the NetEase IM SDK (NIM.TalkAPI): only the members SydaTia calls; between the clients on one machine, through local folders (see Mailbox), no network.
+// Stand-in for the NetEase IM SDK (NIM.TalkAPI): only the members SydaTia calls;
+// carried between the clients on one machine through local folders (see Mailbox), no network.
 using System;
 
 namespace NIM
