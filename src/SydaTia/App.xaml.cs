@@ -2822,7 +2822,7 @@ namespace SydaTia
             }
         }
 
-        private void LoadProxySettings()
+        internal static void LoadProxySettings()
         {
             ProxyModel.Instance = new ProxyModel()
             {

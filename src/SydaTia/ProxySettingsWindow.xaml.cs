@@ -6,7 +6,8 @@ namespace SydaTia
 {
     /// <summary>
     /// Proxy settings (none, the system's, or a custom HTTP proxy with optional credentials), saved in Settings.
-    /// They are read once at start-up (App.LoadProxySettings, Meeting.Init), so they take effect at the next start.
+    /// The web calls, the login included, use them from OK on (App.LoadProxySettings); the video SDK reads them when it
+    /// starts (Meeting.Init), so for meetings they take effect at the next start.
     /// </summary>
     public partial class ProxySettingsWindow : Window
     {
@@ -48,6 +49,7 @@ namespace SydaTia
             Settings.Default.ProxyUserName = proxyUserNameTextBox.Text.Trim();
             Settings.Default.ProxyPassword = proxyPasswordBox.Password;
             Settings.Default.Save();
+            App.LoadProxySettings();
 
             DialogResult = true;
         }
