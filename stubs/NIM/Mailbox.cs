@@ -3,7 +3,6 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Text;
 using System.Threading;
 
 namespace NIM
@@ -13,9 +12,9 @@ namespace NIM
     /// Every account has a folder under <see cref="Root"/>. A message to the account is written there as a ".tmp" file and
     /// moved to ".msg" once complete, so a reader never sees half a message; its name starts with the server time. The file
     /// "owner" holds the id of the client that logged in to the account last. The logged-in client looks at its account's
-    /// folder every 0.2 s: it takes the ".msg" files in the order sent (an exclusive marker file makes sure that only one
-    /// client takes each), reads and deletes them and hands the messages to TalkAPI. When "owner" holds another client's id,
-    /// a newer login has taken the account over: it stops looking and reports the kick-out once.
+    /// folder every 0.2 s: it takes the ".msg" files in the order sent, reads and deletes them and hands the messages to
+    /// TalkAPI. When "owner" holds another client's id, a newer login has taken the account over: it stops looking and
+    /// reports the kick-out once.
     /// </summary>
     internal sealed class Mailbox
     {
@@ -55,22 +54,10 @@ namespace NIM
             }
         }
 
-        /// <summary>Folder of an account: letters, digits, '_' and '-' kept, any other character written as '~' and 4 hex digits.</summary>
+        /// <summary>Folder of an account (IM accounts are "im_" + the user id).</summary>
         public static string AccountFolder(string account)
         {
-            var name = new StringBuilder();
-            foreach (char c in account)
-            {
-                if ((c < 128 && char.IsLetterOrDigit(c)) || c == '_' || c == '-')
-                {
-                    name.Append(c);
-                }
-                else
-                {
-                    name.Append('~').Append(((int)c).ToString("x4", CultureInfo.InvariantCulture));
-                }
-            }
-            return Path.Combine(Root, name.ToString());
+            return Path.Combine(Root, account);
         }
 
         /// <summary>
@@ -104,18 +91,7 @@ namespace NIM
         public void Open()
         {
             Directory.CreateDirectory(folder);
-            for (int attempt = 1; ; attempt++)
-            {
-                try
-                {
-                    File.WriteAllText(ownerPath, clientId);
-                    break;
-                }
-                catch (IOException) when (attempt < 20)
-                {
-                    Thread.Sleep(50); // another login is writing it at the same moment
-                }
-            }
+            File.WriteAllText(ownerPath, clientId);
 
             lock (sync)
             {
@@ -212,7 +188,6 @@ namespace NIM
             try
             {
                 return Directory.GetFiles(folder, "*" + MessageExtension)
-                    .Where(path => path.EndsWith(MessageExtension, StringComparison.OrdinalIgnoreCase))
                     .OrderBy(path => path, StringComparer.Ordinal)
                     .ToArray();
             }
@@ -222,48 +197,20 @@ namespace NIM
             }
         }
 
-        /// <summary>
-        /// Takes one message file: creates "name.msg.taken" (CreateNew, which only one client can do; File.Move can't serve,
-        /// Mono makes it a link and an unlink that two clients can both do), reads and deletes the message, then the marker.
-        /// Null when another client has it, or it can't be read now (tried again at the next look), or it is not a message.
-        /// </summary>
+        /// <summary>Takes one message file: reads and deletes it. Null when it is gone or can't be read now (tried again at the
+        /// next look), or it is not a message.</summary>
         private NIMTextMessage Take(string path)
         {
-            string marker = path + ".taken";
             try
             {
-                new FileStream(marker, FileMode.CreateNew, FileAccess.Write).Dispose();
+                string content = File.ReadAllText(path);
+                File.Delete(path);
+                return Parse(content);
             }
             catch (Exception e) when (IsFileError(e))
             {
                 return null;
             }
-
-            string content = null;
-            bool removed = false;
-            try
-            {
-                content = File.ReadAllText(path);
-                File.Delete(path);
-                removed = true;
-            }
-            catch (Exception e) when (IsFileError(e))
-            {
-                // gone already (another client had listed and taken it), or not readable now
-            }
-            if (content == null || removed)
-            {
-                try
-                {
-                    File.Delete(marker);
-                }
-                catch (Exception e) when (IsFileError(e))
-                {
-                    // a leftover marker is harmless
-                }
-            }
-            // a message read but not deleted keeps its marker, so that nobody takes it again
-            return content == null ? null : Parse(content);
         }
 
         /// <summary>Message from a file's content: sender, server time, client message id, then the text (newlines included).</summary>
