@@ -186,6 +186,7 @@ namespace SydaTia
                     return; // directly return
                 }
 
+                IsHandingMessage = true;
                 Application.Current.Dispatcher.BeginInvoke(new Action<MeetingCallCommand>((cmdReceived) =>
                 {
                     IsHandingMessage = true;

@@ -54,7 +54,7 @@ namespace SydaTia
                 return;
             }
 
-            string[] arrParams = strMessage.Split('~');
+            string[] arrParams = strMessage.Split(new[] { '~' }, 4);
             if (arrParams.Length != 3 && arrParams.Length != 4)
             {
                 return;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 using static SydaTia.RalbeVikHttpClientWrapper;
@@ -186,7 +187,7 @@ namespace SydaTia
             using (BaseService<LeftConcurrentCountModel> service = new BaseService<LeftConcurrentCountModel>("appapi/getReMainNumPartis"))
             {
                 GetLeftConcurrentCountModel model = new GetLeftConcurrentCountModel(App.UserName, App.Password);
-                model.StartTime = startTime.ToUniversalTime().ToString("yyyy-MM-dd HH:mm:ss");
+                model.StartTime = startTime.ToUniversalTime().ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
                 model.Duration = duration;
                 model.BeforeTime = spanStartAhead;
                 model.ConfNumber = meetingNumber;
@@ -533,7 +534,7 @@ namespace SydaTia
                 requestModel.ConfNo = meetingNumber;
 
                 ResultWithListData<RoomsTerminalInfoBaseModel> response = service.PostData(requestModel);
-                if (response != null)
+                if (response != null && response.Status == "100")
                 {
                     return response.Data;
                 }

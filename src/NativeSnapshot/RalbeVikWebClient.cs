@@ -155,6 +155,7 @@ namespace SydaTia
             {
                 Logger logger = LogManager.GetCurrentClassLogger();
                 logger.Error(ex);
+                return 0;
             }
 
             return lenghOfPackage;
@@ -243,6 +244,15 @@ namespace SydaTia
                         Logger logger = LogManager.GetCurrentClassLogger();
                         logger.Error(errorMsg);
                         throw new RalbeVikNetworkException(errorMsg);
+                    }
+
+                    if (response_code_http == 407)
+                    {
+                        throw new RalbeVikProxyServerException();
+                    }
+                    else if (response_code_http != 200)
+                    {
+                        throw new RalbeVikInternalServerException("HTTP " + response_code_http);
                     }
 
                     return ret;

@@ -24,6 +24,7 @@ namespace Microsoft.Shell
         private static NamedPipeServerStream pipeServer;
         private static string pipeName;
         private static volatile bool listening;
+        private static readonly object listeningLock = new object();
 
         #region Public methods
 
@@ -58,10 +59,13 @@ namespace Microsoft.Shell
         /// </summary>
         public static void Cleanup()
         {
-            listening = false;
-
-            NamedPipeServerStream server = pipeServer;
-            pipeServer = null;
+            NamedPipeServerStream server;
+            lock (listeningLock)
+            {
+                listening = false;
+                server = pipeServer;
+                pipeServer = null;
+            }
             if (server != null)
             {
                 server.Dispose();
@@ -121,12 +125,15 @@ namespace Microsoft.Shell
                 server.Dispose();
             }
 
-            if (!listening)
+            lock (listeningLock)
             {
-                return;
-            }
+                if (!listening)
+                {
+                    return;
+                }
 
-            WaitForNextInstance();
+                WaitForNextInstance();
+            }
 
             Application application = Application.Current;
             if (application != null && args.Count > 0)

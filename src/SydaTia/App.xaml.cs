@@ -470,6 +470,7 @@ namespace SydaTia
         {
             if (!string.IsNullOrEmpty(arg))
             {
+                string rawArg = arg;
                 arg = HttpUtility.UrlDecode(arg);
                 int type = 0;
                 if (arg.IndexOf("/start?", StringComparison.OrdinalIgnoreCase) > 0)
@@ -490,13 +491,14 @@ namespace SydaTia
                     type = ProtocolType.LaunchJoinWindow;
                 }
 
-                int index = arg.IndexOf('?');
-                string[] parameters = arg.Substring(index + 1).Split('&');
+                // 参数值在拆分后再解码，值中编码的 & 与 = 不被当作分隔符
+                int index = rawArg.IndexOf('?');
+                string[] parameters = rawArg.Substring(index + 1).Split('&');
 
                 ProtocolData = new ProtocolModel();
                 foreach (string parameter in parameters)
                 {
-                    string[] parts = parameter.Split('=');
+                    string[] parts = parameter.Split(new[] { '=' }, 2).Select(HttpUtility.UrlDecode).ToArray();
                     if (parts.Length == 2)
                     {
                         if (parts[0].Equals("confno", StringComparison.OrdinalIgnoreCase) || parts[0].Equals("conf_no", StringComparison.OrdinalIgnoreCase))
@@ -2755,6 +2757,13 @@ namespace SydaTia
                 }
 
                 var commonInfo = RalbeVikWebAPI.GetMeetingCommonInfo(meetingNo, string.Empty);
+                if (commonInfo == null)
+                {
+                    ShowMainWindow();
+
+                    ShowSDKStyleMessageBox(Application.Current.TryFindResource("common_connectionFailed").ToString(), 10);
+                    return false;
+                }
 
                 if (string.IsNullOrEmpty(UserName))
                 {
@@ -3145,6 +3154,7 @@ namespace SydaTia
 
         private static void DisplayMeetingTimeIsRunningOutPromptWindowTimer_Tick(object sender, EventArgs e)
         {
+            ((DispatcherTimer)sender).Stop();
             DisplayMeetingTimeIsRunningOutPromptWindow();
         }
 

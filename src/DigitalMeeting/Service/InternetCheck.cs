@@ -34,23 +34,25 @@ namespace SydaTia.Service
         {
             try
             {
-                Ping objPingSender = new Ping();
-                PingOptions objPinOptions = new PingOptions();
-                objPinOptions.DontFragment = true;
-                string data = "";
-                byte[] buffer = Encoding.UTF8.GetBytes(data);
+                using (Ping objPingSender = new Ping())
+                {
+                    PingOptions objPinOptions = new PingOptions();
+                    objPinOptions.DontFragment = true;
+                    string data = "";
+                    byte[] buffer = Encoding.UTF8.GetBytes(data);
 
-                //设置超时时间为120毫秒
-                int intTimeout = 120;
-                PingReply pr = objPingSender.Send(strIpOrDName, intTimeout, buffer, objPinOptions);
-                string strInfo = pr.Status.ToString();
-                if (strInfo == "Success")
-                {
-                    return true;
-                }
-                else
-                {
-                    return false;
+                    //设置超时时间为120毫秒
+                    int intTimeout = 120;
+                    PingReply pr = objPingSender.Send(strIpOrDName, intTimeout, buffer, objPinOptions);
+                    string strInfo = pr.Status.ToString();
+                    if (strInfo == "Success")
+                    {
+                        return true;
+                    }
+                    else
+                    {
+                        return false;
+                    }
                 }
             }
             catch (Exception)

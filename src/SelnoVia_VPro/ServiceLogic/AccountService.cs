@@ -166,11 +166,14 @@ namespace SydaTia.ServiceLogic
 
             if (!string.IsNullOrEmpty(compressedPath))
             {
-                GetPicThumbnail(imagePath, compressedPath, compressRatio);
-                FileInfo fileInfo = new FileInfo(compressedPath);
-                if (fileInfo.Length > 256 * 1024)
+                if (!GetPicThumbnail(imagePath, compressedPath, compressRatio))
                 {
-                    CompressImageToAvalialeSize(imagePath, compressRatio - 10);
+                    return imagePath;
+                }
+                FileInfo fileInfo = new FileInfo(compressedPath);
+                if (fileInfo.Length > 256 * 1024 && compressRatio >= 10)
+                {
+                    return CompressImageToAvalialeSize(imagePath, compressRatio - 10);
                 }
                 imagePath = compressedPath;
             }

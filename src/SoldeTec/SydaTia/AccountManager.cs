@@ -42,6 +42,10 @@ namespace SydaTia
         /// 定期清除 180 秒内未再尝试的账号
         /// </summary>
         private static System.Timers.Timer _timer;
+        /// <summary>
+        /// 定时清除与登录尝试不同时读写账号文件
+        /// </summary>
+        private static readonly object _fileLock = new object();
         public AccountManager() 
         {
         }
@@ -112,23 +116,26 @@ namespace SydaTia
             timer.Stop();
             try
             {
-                if (!File.Exists(filePath))
+                lock (_fileLock)
                 {
-                    File.Create(filePath).Dispose();
-                }
-                List<AccountInfo> list = GetAllAccountsFromFile();
-                List<AccountInfo> listNew = new List<AccountInfo>();
-                foreach(AccountInfo info in list)
-                {
-                    TimeSpan ts = DateTime.Now.Subtract(info.LastTryTime);
-                    if (ts.TotalSeconds < 180)
+                    if (!File.Exists(filePath))
                     {
-                        listNew.Add(info);
+                        File.Create(filePath).Dispose();
                     }
-                }
-                if (listNew.Count != list.Count)
-                {
-                    WriteAccountsIntoFile(listNew);
+                    List<AccountInfo> list = GetAllAccountsFromFile();
+                    List<AccountInfo> listNew = new List<AccountInfo>();
+                    foreach(AccountInfo info in list)
+                    {
+                        TimeSpan ts = DateTime.Now.Subtract(info.LastTryTime);
+                        if (ts.TotalSeconds < 180)
+                        {
+                            listNew.Add(info);
+                        }
+                    }
+                    if (listNew.Count != list.Count)
+                    {
+                        WriteAccountsIntoFile(listNew);
+                    }
                 }
             }
             catch (System.Exception ex)
@@ -147,44 +154,47 @@ namespace SydaTia
         /// <returns>账号是否允许尝试登陆 </returns>
         public bool AddAccount(string accountID)
         {
-            if (!File.Exists(filePath))
+            lock (_fileLock)
             {
-                File.Create(filePath).Dispose();
-            }
-            try
-            {
-
-                List<AccountInfo> list = GetAllAccountsFromFile();
-
-                AccountInfo info = list.Where(a => a.Name.Equals(accountID, System.StringComparison.OrdinalIgnoreCase)).FirstOrDefault();
-                if (info == null)
+                if (!File.Exists(filePath))
                 {
-                    string lineToSave = string.Format("{0}\t{1}\t{2}", accountID, DateTime.Now.ToString(),1);
-                    using (StreamWriter writer = new StreamWriter(filePath, true))
-                    {
-                        writer.WriteLine(lineToSave);
-                    }
+                    File.Create(filePath).Dispose();
                 }
-                else
+                try
                 {
-                    if (info.Times >= 3)
+
+                    List<AccountInfo> list = GetAllAccountsFromFile();
+
+                    AccountInfo info = list.Where(a => a.Name.Equals(accountID, System.StringComparison.OrdinalIgnoreCase)).FirstOrDefault();
+                    if (info == null)
                     {
-                        TimeSpan ts = DateTime.Now.Subtract(info.LastTryTime);
-                        if (ts.TotalSeconds < 180)
+                        string lineToSave = string.Format("{0}\t{1}\t{2}", accountID, DateTime.Now.ToString(),1);
+                        using (StreamWriter writer = new StreamWriter(filePath, true))
                         {
-                            return false;
+                            writer.WriteLine(lineToSave);
                         }
                     }
-                    info.Times++;
-                    info.LastTryTime = DateTime.Now;
-                    WriteAccountsIntoFile(list);
+                    else
+                    {
+                        if (info.Times >= 3)
+                        {
+                            TimeSpan ts = DateTime.Now.Subtract(info.LastTryTime);
+                            if (ts.TotalSeconds < 180)
+                            {
+                                return false;
+                            }
+                        }
+                        info.Times++;
+                        info.LastTryTime = DateTime.Now;
+                        WriteAccountsIntoFile(list);
+                    }
                 }
+                catch (System.Exception ex)
+                {
+                    _logger.Error(ex, "Error in AccountManager.AddAccount()");
+                }
+                return true;
             }
-            catch (System.Exception ex)
-            {
-                _logger.Error(ex, "Error in AccountManager.AddAccount()");
-            }
-            return true;
         }
 
         /// <summary>

@@ -114,7 +114,7 @@ namespace SydaTia.ServiceLogic
             {
                 Settings.Default.HistoryConferenceIDs = new StringCollection();
             }
-            if (Settings.Default.HistoryConferenceIDs.Count == 10)
+            if (Settings.Default.HistoryConferenceIDs.Count == 10 && !Settings.Default.HistoryConferenceIDs.Contains(historyInfo))
             {
                 Settings.Default.HistoryConferenceIDs.RemoveAt(0);
             }
@@ -207,8 +207,8 @@ namespace SydaTia.ServiceLogic
 
                 startDate = startDate.ToUniversalTime();
 
-                param.StartTime = startDate.Date.ToString("yyyy-MM-dd HH:mm:ss");
-                param.EndTime = startDate.Date.AddDays(2).AddSeconds(-1).ToString("yyyy-MM-dd HH:mm:ss");
+                param.StartTime = startDate.Date.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+                param.EndTime = startDate.Date.AddDays(2).AddSeconds(-1).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
                 var result = service.GetData(param);
 
                 if (result.HandleResult() && result.Data != null)
@@ -235,8 +235,8 @@ namespace SydaTia.ServiceLogic
 
                 startDate = startDate.ToUniversalTime();
 
-                param.StartTime = startDate.Date.ToString("yyyy-MM-dd HH:mm:ss");
-                param.EndTime = startDate.Date.AddDays(2).AddSeconds(-1).ToString("yyyy-MM-dd HH:mm:ss");
+                param.StartTime = startDate.Date.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+                param.EndTime = startDate.Date.AddDays(2).AddSeconds(-1).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
                 var result = service.GetData(param);
 
                 if (result.HandleResult() && result.Data != null)
@@ -262,8 +262,8 @@ namespace SydaTia.ServiceLogic
                 param.RoomId = roomId;
 
                 var date = DateTime.Now.ToUniversalTime();
-                param.StartTime = date.Date.ToString("yyyy-MM-dd HH:mm:ss");
-                param.EndTime = date.Date.AddDays(2).AddSeconds(-1).ToString("yyyy-MM-dd HH:mm:ss");
+                param.StartTime = date.Date.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+                param.EndTime = date.Date.AddDays(2).AddSeconds(-1).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
 
                 var result = service.GetData(param);
 
@@ -289,12 +289,12 @@ namespace SydaTia.ServiceLogic
                 var param = new QueryRoomsWithConfsModel(App.UserName, App.Password);
 
                 var endTime = theStartTime.Date.AddHours(24);
-                param.StartTime = theStartTime.ToUniversalTime().ToString("yyyy-MM-dd HH:mm:ss");
-                param.EndTime = endTime.ToUniversalTime().ToString("yyyy-MM-dd HH:mm:ss");
+                param.StartTime = theStartTime.ToUniversalTime().ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+                param.EndTime = endTime.ToUniversalTime().ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
 
                 if (expectedTime != DateTime.MinValue)
                 {
-                    param.ExpectedTime = expectedTime.ToUniversalTime().ToString("yyyy-MM-dd HH:mm:ss");
+                    param.ExpectedTime = expectedTime.ToUniversalTime().ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
                 }
                 if (duration > 0)
                 {
@@ -342,8 +342,8 @@ namespace SydaTia.ServiceLogic
             {
                 var param = new QueryRoomsWithConfsModel(App.UserName, App.Password);
 
-                param.StartTime = startTime.ToUniversalTime().ToString("yyyy-MM-dd HH:mm:ss");
-                param.EndTime = endTime.ToUniversalTime().ToString("yyyy-MM-dd HH:mm:ss");
+                param.StartTime = startTime.ToUniversalTime().ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+                param.EndTime = endTime.ToUniversalTime().ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
                 param.PageNo = pageIndex;
                 param.PageSize = pageSize;
 
@@ -422,7 +422,7 @@ namespace SydaTia.ServiceLogic
                 var param = new ShareUserConfReservationModel(App.UserName, App.Password);
                 param.ConfName = info.ConfName;
                 param.HostKey = info.HostKey;
-                param.StartTime = info.StartTime.ToUniversalTime().ToString("yyyy-MM-dd HH:mm:ss");
+                param.StartTime = info.StartTime.ToUniversalTime().ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
                 param.Duration = (info.Duration.Days * 24 + info.Duration.Hours) * 60 + info.Duration.Minutes;
                 param.OptionJbh = info.OptionJbh;
                 param.OptionVideoHost = info.OptionVideoHost;
@@ -465,7 +465,7 @@ namespace SydaTia.ServiceLogic
                 var param = new ConfReservationModel(App.UserName, App.Password);
                 param.ConfName = info.ConfName;
                 param.HostKey = info.HostKey;
-                param.StartTime = info.StartTime.ToUniversalTime().ToString("yyyy-MM-dd HH:mm:ss");
+                param.StartTime = info.StartTime.ToUniversalTime().ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
                 param.Duration = (info.Duration.Days * 24 + info.Duration.Hours) * 60 + info.Duration.Minutes;
                 param.OptionJbh = info.OptionJbh;
                 param.IsCycle = info.IsCycle;
@@ -563,7 +563,7 @@ namespace SydaTia.ServiceLogic
                 param.MeetingNumber = info.MeetingNumber;
                 param.ConfName = info.ConfName;
                 param.HostKey = info.HostKey;
-                param.StartTime = info.StartTime.ToUniversalTime().ToString("yyyy-MM-dd HH:mm:ss");
+                param.StartTime = info.StartTime.ToUniversalTime().ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
                 param.Duration = (info.Duration.Days * 24 + info.Duration.Hours) * 60 + info.Duration.Minutes;
                 param.OptionJbh = info.OptionJbh;
                 param.OptionVideoHost = info.OptionVideoHost;
@@ -804,7 +804,7 @@ namespace SydaTia.ServiceLogic
             {
                 var param = new GetAvailableRoomsModel(App.UserName, App.Password);
 
-                param.StartTime = startTime.ToUniversalTime().ToString("yyyy-MM-dd HH:mm:ss");
+                param.StartTime = startTime.ToUniversalTime().ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
                 param.Duration = duration;
                 param.BeforeTime = ahead;
 

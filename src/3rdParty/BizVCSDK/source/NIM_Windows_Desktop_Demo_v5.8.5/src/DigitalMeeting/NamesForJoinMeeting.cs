@@ -37,6 +37,9 @@ namespace SydaTia
 
         public static void SetName(string loginName, string nameToJoinMeeting)
         {
+            if (!nameItems.Any())
+                InitFromFile();
+
             if (string.IsNullOrEmpty(loginName))
                 return;
             var hashedLoginName = BaseTokenDataModel.MD5Hash(loginName + Salt);
