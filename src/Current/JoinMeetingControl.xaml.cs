@@ -40,7 +40,7 @@ namespace SydaTia.Controls
 
         private void OnPasteMeetingID(object sender, DataObjectPastingEventArgs e)
         {
-            string txt = e.DataObject.GetData(DataFormats.UnicodeText) as string;
+            string txt = e.DataObject.GetData(DataFormats.UnicodeText) as string ?? string.Empty;
             txt = txt.Trim();
             txt = txt.Replace(" ", string.Empty);
             txt = txt.Replace("-", string.Empty);

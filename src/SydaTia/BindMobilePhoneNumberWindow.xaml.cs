@@ -98,9 +98,12 @@ namespace SydaTia
                     this.CountryCallingCodesComboBox.SelectedIndex = 0;
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                NLog.LogManager.GetCurrentClassLogger().Error(ex);
 
+                string strErrorMessage = this.TryFindResource("common_connectionFailed").ToString();
+                this.ShowFloatTips(strErrorMessage);
             }
 
         }
@@ -118,9 +121,9 @@ namespace SydaTia
                 }
 
                 //发送验证码以前，必须先查，该号码是不是有其他用户已绑定
-                this.ISOCountryCode = this.CountryCallingCodes[this.CountryCallingCodesComboBox.SelectedIndex].ISOCodes;
+                string strISOCountryCode = this.CountryCallingCodes[this.CountryCallingCodesComboBox.SelectedIndex].ISOCodes;
                 string strMobilePhoneNumber = this.MobilePhoneNumberTextBox.Text;
-                if (string.IsNullOrEmpty(this.ISOCountryCode) ||
+                if (string.IsNullOrEmpty(strISOCountryCode) ||
                     string.IsNullOrEmpty(strMobilePhoneNumber))
                 {
                     return;
@@ -129,7 +132,7 @@ namespace SydaTia
                 string strErrorMessage = string.Empty;
 
                 //检查该号码是否已被其他号码绑定
-                if (RalbeVikWebAPI.GetUserByMobilePhoneNumber(this.ISOCountryCode, strMobilePhoneNumber))
+                if (RalbeVikWebAPI.GetUserByMobilePhoneNumber(strISOCountryCode, strMobilePhoneNumber))
                 {
                     strErrorMessage = this.TryFindResource("BindMobilePhoneNumberWindow_PhoneNumberBoundToAnotherUser").ToString();
                     this.ShowFloatTips(strErrorMessage);
@@ -137,13 +140,14 @@ namespace SydaTia
                 }
 
                 string verificationCodeId;
-                if (!RalbeVikWebAPI.SendVerificationCode(this.ISOCountryCode, strMobilePhoneNumber, out verificationCodeId))
+                if (!RalbeVikWebAPI.SendVerificationCode(strISOCountryCode, strMobilePhoneNumber, out verificationCodeId))
                 {
                     strErrorMessage = this.TryFindResource("BindMobilePhoneNumberWindow_VerificationCodeSendFailedPrompt").ToString();
                     this.ShowFloatTips(strErrorMessage);
                     return;
                 }
 
+                this.ISOCountryCode = strISOCountryCode;
                 this.MobilePhoneNumber = strMobilePhoneNumber;
                 this.VerificationCodeId = verificationCodeId;
 

@@ -11,6 +11,7 @@ namespace Microsoft.Office.Interop.Outlook
         public DateTime Start { get; set; }
         public DateTime End { get; set; }
         public string Body { get; set; }
+        public string Location { get; set; }
         public Inspector GetInspector { get; } = new AppointmentInspector();
     }
 }

@@ -11,6 +11,7 @@ namespace Microsoft.Office.Interop.Outlook
         DateTime Start { get; set; }
         DateTime End { get; set; }
         string Body { get; set; }
+        string Location { get; set; }
         Inspector GetInspector { get; }
     }
 }

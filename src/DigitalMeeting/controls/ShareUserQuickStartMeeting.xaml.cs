@@ -88,6 +88,11 @@ namespace SydaTia.Controls
 		private void OnPasteToMeetingTopic(object sender, DataObjectPastingEventArgs e)
 		{
 			String copyString = (e.DataObject.GetData(DataFormats.UnicodeText)) as string;
+			if (copyString == null)
+			{
+				e.CancelCommand();
+				return;
+			}
 			if ((txtTopic.Text.Length - txtTopic.SelectionLength + copyString.Length) > 128)
 			{
 				e.CancelCommand();

@@ -31,6 +31,8 @@ namespace SydaTia
 
         private void meetingListBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
+            if (meetingListBox.SelectedItem == null)
+                return;
             txtMeetingID.Text = (meetingListBox.SelectedItem as ListBoxItem).Content.ToString();
             meetingListPopup.IsOpen = false;
         }

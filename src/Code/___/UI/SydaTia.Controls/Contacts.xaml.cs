@@ -353,6 +353,7 @@ namespace SydaTia.Controls
         private void UpdateContactListInRootDepartment()
         {
             ClearDepartmentPath();
+            ContactCollection.Clear();
             if (CurrentDepartment != null)
             {
                 // 获取联系人，有的时候能够找到部门，但是该部门下为0，返回的联系人个数也是0，所以这里没有用完整的寻找返回法找到路径。
@@ -656,7 +657,15 @@ namespace SydaTia.Controls
                     bi.BeginInit();
                     bi.CacheOption = BitmapCacheOption.OnLoad;
                     bi.StreamSource = ms;
-                    bi.EndInit();
+                    try
+                    {
+                        bi.EndInit();
+                    }
+                    catch (Exception exp)
+                    {
+                        NLog.LogManager.GetCurrentClassLogger().Error(exp, "error ocured when load contact avatar picture.");
+                        bi = null;
+                    }
                     ImageBrush brush = new ImageBrush();
                     if (bi != null)
                     {
@@ -670,7 +679,7 @@ namespace SydaTia.Controls
                             }
                         }
                     }
-                    bi.Freeze();
+                    bi?.Freeze();
                 }
             }
             LoadContactAvatar();
@@ -1480,8 +1489,8 @@ namespace SydaTia.Controls
             // 选择当前部门和所有子部门的用户，加入已选列表中
             foreach (ContactsListItemModel item in ContactCollection)
             {
-                // 文件夹是子部门
-                if (!item.IsDepartment)
+                // 文件夹是子部门，自己不加入呼叫列表
+                if (!item.IsDepartment && item.ImAccid != App.IMAccount)
                 {
                     ContactsListItemModel selected;
                     try

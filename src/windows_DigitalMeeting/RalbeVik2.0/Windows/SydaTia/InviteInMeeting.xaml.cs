@@ -424,9 +424,17 @@ namespace SydaTia
                 isLoadingData = false;
                 finishLoading = true;
             }
-            catch (Exception)
+            catch (Exception exp)
             {
                 isLoadingData = false;
+                logger.Error(exp);
+                this.Dispatcher.BeginInvoke((Action)(() =>
+                {
+                    if (this.IsVisible)
+                    {
+                        System.Windows.MessageBox.Show(this.TryFindResource("common_connectionFailed").ToString(), "RalbeVik Video Pro", MessageBoxButton.OK, MessageBoxImage.Warning);
+                    }
+                }));
             }
         }
 
@@ -800,8 +808,9 @@ namespace SydaTia
                     RefreshNotification();
                 }
             }
-            catch (System.Exception)
+            catch (System.Exception exp)
             {
+                logger.Error(exp);
             }
         }
 
@@ -841,6 +850,11 @@ namespace SydaTia
         /// <param name="language"></param>
         private void InviteByEmail(string language)
         {
+            if (Meeting == null)
+            {
+                System.Windows.MessageBox.Show(this.TryFindResource("common_connectionFailed").ToString(), "RalbeVik Video Pro", MessageBoxButton.OK, MessageBoxImage.Warning);
+                return;
+            }
             string meetingParas = this.MeetingID + ";" + language;
             Action<Object> dele = new Action<Object>(cb);
             Task.Factory.StartNew(dele, meetingParas); 
@@ -873,6 +887,7 @@ namespace SydaTia
                     t.End = end;
                 }
                 t.Body = body;
+                t.Location = location;
                 t.GetInspector.Activate();
                 return true;
             }
@@ -967,6 +982,7 @@ namespace SydaTia
                                 notification = "inviteInMeeting_phoneFailedBlockTooFrequent";
                                 break;
                             default:
+                                notification = "inviteInMeeting_phoneFailedUnknownReason";
                                 break;
                         }
                     }
@@ -989,7 +1005,7 @@ namespace SydaTia
 
             this.Dispatcher.BeginInvoke((Action<string, int>)((msgId, pStatus) =>
             {
-                string message = this.TryFindResource(msgId).ToString();
+                string message = this.TryFindResource(msgId)?.ToString();
                 txtNotificator.Text = message;
 
                 if (pStatus > 2)
