@@ -50,59 +50,64 @@ namespace SydaTia.Controls
 
             mw.ShowLoadingBox();
 
-            var start = new DateTime(meetingCalendar.SelectedDate.Year, meetingCalendar.SelectedDate.Month, 1);
-            var end = start.AddMonths(1);
-            var list = App.ConferenceService.GetConfsByLoginNameAndTime(start, end, true);
-
-            list.Sort(delegate(MeetingDataModel x, MeetingDataModel y)
+            try
             {
-                return DateTime.Compare(x.StartTime, y.StartTime);
-            });
+                var start = new DateTime(meetingCalendar.SelectedDate.Year, meetingCalendar.SelectedDate.Month, 1);
+                var end = start.AddMonths(1);
+                var list = App.ConferenceService.GetConfsByLoginNameAndTime(start, end, true);
 
-            MyAppointment.Clear();
-
-            foreach (var item in list)
-            {
-                var appointment = new Appointment()
+                list.Sort(delegate(MeetingDataModel x, MeetingDataModel y)
                 {
-                    StartTime = item.StartTime,
-                    EndTime = item.StartTime.AddMinutes(item.Duration),
-                    SpanStartAhead = item.BeforeTime,
-                    MeetingNumber = item.MeetingNumber,
-                    IsCycleMeeting = (item.ConfType == 2),
-                    ConfName = item.ConfName,
-                    HostName = item.HostName,
-                    TToken = item.TToken,
-                    TUserID = item.TUserID,
-                    IsOwn = (item.BeInvited == 0),
-                    VirtualConfId = item.VirtualConfId,
-                    Password = item.Password,
-                    MeetingCapacity = item.MeetingCapacity,
-                    EnableWatermark = item.Watermark != 0,
-                    AppointmentDateVisibility = Visibility.Collapsed,
+                    return DateTime.Compare(x.StartTime, y.StartTime);
+                });
 
-                };
-                MyAppointment.Add(appointment);
+                MyAppointment.Clear();
+
+                foreach (var item in list)
+                {
+                    var appointment = new Appointment()
+                    {
+                        StartTime = item.StartTime,
+                        EndTime = item.StartTime.AddMinutes(item.Duration),
+                        SpanStartAhead = item.BeforeTime,
+                        MeetingNumber = item.MeetingNumber,
+                        IsCycleMeeting = (item.ConfType == 2),
+                        ConfName = item.ConfName,
+                        HostName = item.HostName,
+                        TToken = item.TToken,
+                        TUserID = item.TUserID,
+                        IsOwn = (item.BeInvited == 0),
+                        VirtualConfId = item.VirtualConfId,
+                        Password = item.Password,
+                        MeetingCapacity = item.MeetingCapacity,
+                        EnableWatermark = item.Watermark != 0,
+                        AppointmentDateVisibility = Visibility.Collapsed,
+
+                    };
+                    MyAppointment.Add(appointment);
+                }
+
+                var appointmentDateGroup = from a in MyAppointment
+                                           group a by a.StartTime.Date into g
+                                           select g;
+                var appointmentDateGroup2 = from a in MyAppointment
+                                            group a by a.EndTime.Date into g
+                                            select g;
+                var appointmentDates = appointmentDateGroup.Union(appointmentDateGroup2);
+                meetingCalendar.AppointmentDates = new ObservableCollection<DateTime>(
+                    (from g in appointmentDates
+                    select g.Key).Distinct());
+
+                if (meetingCalendar.SelectedDate.Date < DateTime.Now.Date)
+                {
+                    meetingCalendar.SetSelectedDate(DateTime.Now.Date);
+                }
+                this.SelectedDate = meetingCalendar.SelectedDate;
             }
-
-            var appointmentDateGroup = from a in MyAppointment
-                                       group a by a.StartTime.Date into g
-                                       select g;
-            var appointmentDateGroup2 = from a in MyAppointment
-                                        group a by a.EndTime.Date into g
-                                        select g;
-            var appointmentDates = appointmentDateGroup.Union(appointmentDateGroup2);
-            meetingCalendar.AppointmentDates = new ObservableCollection<DateTime>(
-                from g in appointmentDates
-                select g.Key);
-
-            if (meetingCalendar.SelectedDate.Date < DateTime.Now.Date)
+            finally
             {
-                meetingCalendar.SetSelectedDate(DateTime.Now.Date);
+                mw.HideLoadingBox();
             }
-            this.SelectedDate = meetingCalendar.SelectedDate;
-
-            mw.HideLoadingBox();
         }
 
         /// <summary>

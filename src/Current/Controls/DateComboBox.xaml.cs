@@ -34,6 +34,7 @@ namespace SydaTia.Controls
         {
             BizDebugger.Instance.Debug("Start init DateComboBox");
             InitializeComponent();
+            SetCurrentValue(SelectedDateProperty, DateTime.Now.Date);
             calendar.DisplayDateStart = DateTime.Now;
         }
 
@@ -62,7 +63,7 @@ namespace SydaTia.Controls
 
         private void calendar_SelectedDatesChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
         {
-            if (SelectedDate.Date != calendar.SelectedDate.Value.Date)
+            if (calendar.SelectedDate.HasValue && SelectedDate.Date != calendar.SelectedDate.Value.Date)
             {
                 DateTime date;
                 if (calendar.SelectedDate.Value.Date == DateTime.Now.Date)

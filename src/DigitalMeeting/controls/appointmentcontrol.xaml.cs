@@ -509,7 +509,7 @@ namespace SydaTia
             // 1.2 检查会议时长合法性
             this.ConfInfo.StartTime = this.timeInput.SelectedTime;
             int hourNum = this.HourSelectList[this.hourSelectComboBox.SelectedIndex];
-            int minNum = this.MinuteSelectList[this.minuteSelectComboBox.SelectedIndex];
+            int minNum = this.minuteSelectComboBox.Visibility == Visibility.Visible ? this.MinuteSelectList[this.minuteSelectComboBox.SelectedIndex] : 0;
             if (OperateMode == AppointmentControlOperateMode.Edit
                 && this.minuteSelectComboBoxForEditMeeting.Visibility == Visibility.Visible)
             {
@@ -569,6 +569,7 @@ namespace SydaTia
                 else if (this.CustomWebcastRadioBtn.IsChecked == true)
                 {
                     this.ConfInfo.EnableCustomWebcast = true;
+                    this.ConfInfo.EnableEnterpriseWebcast = false;
                     this.ConfInfo.StreamUrl = this.StreamServerTextBox.Text;
                     if (StreamKeyPasswordBox.Visibility == Visibility.Visible)
                     {
@@ -1012,7 +1013,9 @@ namespace SydaTia
         private void UpdateAvailableRooms()
         {
             int hourNum = this.HourSelectList[this.hourSelectComboBox.SelectedIndex];
-            int minNum = this.MinuteSelectList[this.minuteSelectComboBox.SelectedIndex];
+            int minNum = this.minuteSelectComboBox.Visibility == Visibility.Visible
+                ? this.MinuteSelectList[this.minuteSelectComboBox.SelectedIndex]
+                : this.MinuteSelectListForEditMeeting[this.minuteSelectComboBoxForEditMeeting.SelectedIndex];
             int meetingDuration = hourNum * 60 + minNum;
 
             int leadTime = this.StartAheadSpanList[StartMeetingAheadComboBox.SelectedIndex];
@@ -1218,7 +1221,7 @@ namespace SydaTia
                 int hourNum = this.HourSelectList[this.hourSelectComboBox.SelectedIndex];
                 int minNum = this.MinuteSelectList[this.minuteSelectComboBox.SelectedIndex];
                 wnd.MeetingDuration = new TimeSpan(hourNum, minNum, 0);
-                wnd.SelectedRoomCapacity = this.RoomsCapacityList[this.CapacityWithAvailabilityComboBox.SelectedIndex].Capacity;
+                wnd.SelectedRoomCapacity = this.CapacityWithAvailabilityComboBox.SelectedIndex < 0 ? 0 : this.RoomsCapacityList[this.CapacityWithAvailabilityComboBox.SelectedIndex].Capacity;
                 wnd.RoomList = roomList;
                 wnd.RoomCapacityList = new ObservableCollection<int>(from p in RoomsCapacityList select p.Capacity);
                 wnd.InitUI();
@@ -1287,7 +1290,9 @@ namespace SydaTia
         private void UpdateLeftConcurrentCount()
         {
             int hourNum = this.HourSelectList[this.hourSelectComboBox.SelectedIndex];
-            int minNum = this.MinuteSelectList[this.minuteSelectComboBox.SelectedIndex];
+            int minNum = this.minuteSelectComboBox.Visibility == Visibility.Visible
+                ? this.MinuteSelectList[this.minuteSelectComboBox.SelectedIndex]
+                : this.MinuteSelectListForEditMeeting[this.minuteSelectComboBoxForEditMeeting.SelectedIndex];
             int meetingDuration = hourNum * 60 + minNum;
             int startLeadTime = this.StartAheadSpanList[StartMeetingAheadComboBox.SelectedIndex];
             string confMeetingNumber = null;

@@ -101,9 +101,13 @@ namespace SydaTia.Controls
                     theDay = "0" + theDay;
                 }
 
-                DateTime.TryParseExact(theSelectedTime.Year.ToString() + "-" + theMouth + "-" + theDay + " " + H + ":" + M, 
+                DateTime parsedTime;
+                if (DateTime.TryParseExact(theSelectedTime.Year.ToString() + "-" + theMouth + "-" + theDay + " " + H + ":" + M, 
                     "yyyy-MM-dd HH:mm", 
-                    CultureInfo.CurrentCulture, DateTimeStyles.None, out theSelectedTime);
+                    CultureInfo.InvariantCulture, DateTimeStyles.None, out parsedTime))
+                {
+                    theSelectedTime = parsedTime;
+                }
 
                 return theSelectedTime;
             }
@@ -399,7 +403,8 @@ namespace SydaTia.Controls
         {
             var currentValue = textBox_H.Text.Trim();
 
-            var oldValue = int.Parse(currentValue);
+            int oldValue;
+            int.TryParse(currentValue, out oldValue);
 
             if (currentValue.Length == 2)
             {
@@ -425,7 +430,8 @@ namespace SydaTia.Controls
         {
             var currentValue = textBox_M.Text.Trim();
 
-            var oldValue = int.Parse(currentValue);
+            int oldValue;
+            int.TryParse(currentValue, out oldValue);
 
             if (currentValue.Length == 2)
             {

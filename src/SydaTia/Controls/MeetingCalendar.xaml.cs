@@ -1,5 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
+using System.Collections.Specialized;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -16,6 +17,8 @@ namespace SydaTia.Controls
         {
             BizDebugger.Instance.Debug("Start init MeetingCalendar");
             InitializeComponent();
+            SetCurrentValue(SelectedDateProperty, DateTime.Now);
+            SetCurrentValue(CurrentDateProperty, DateTime.Now);
             RanderDays();
         }
 
@@ -90,7 +93,6 @@ namespace SydaTia.Controls
             set
             {
                 SetValue(CurrentDateProperty, value);
-                RanderDays();
             }
         }
 
@@ -105,7 +107,6 @@ namespace SydaTia.Controls
             get { return (DateTime)GetValue(SelectedDateProperty); }
             set
             {
-                DateTime oldDate = this.SelectedDate;
                 SetValue(SelectedDateProperty, value);
 
                 foreach (var item in calendarItemContainer.Children)
@@ -137,8 +138,6 @@ namespace SydaTia.Controls
                         }
                     }
                 }
-
-                this.OnPropertyChanged(new DependencyPropertyChangedEventArgs(SelectedDateProperty, oldDate, value));
             }
         }
         private void calendarItemContainer_Click(object sender, RoutedEventArgs e)
@@ -174,6 +173,7 @@ namespace SydaTia.Controls
 
         public void SetSelectedDateByOtherEvent(DateTime date, bool withEvent = true)
         {
+            DateTime previousDate = this.SelectedDate;
             if (date.Year != this.CurrentDate.Year || date.Month != this.CurrentDate.Month)
             {
                 this.CurrentDate = date;
@@ -190,7 +190,7 @@ namespace SydaTia.Controls
                 return;
             }
 
-            if (date.Date == SelectedDate.Date)
+            if (date.Date == previousDate.Date)
             {
                 SelectedDate = date;
                 return;
@@ -216,8 +216,31 @@ namespace SydaTia.Controls
             set
             {
                 SetValue(AppointmentDatesProperty, value);
-                RanderDays();
             }
+        }
+
+        private static void OnCurrentDateChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ((MeetingCalendar)d).RanderDays();
+        }
+
+        private static void OnAppointmentDatesChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var calendar = (MeetingCalendar)d;
+            if (e.OldValue != null)
+            {
+                ((ObservableCollection<DateTime>)e.OldValue).CollectionChanged -= calendar.AppointmentDates_CollectionChanged;
+            }
+            if (e.NewValue != null)
+            {
+                ((ObservableCollection<DateTime>)e.NewValue).CollectionChanged += calendar.AppointmentDates_CollectionChanged;
+            }
+            calendar.RanderDays();
+        }
+
+        private void AppointmentDates_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            RanderDays();
         }
 
         private void subMonthBtn_Click(object sender, RoutedEventArgs e)
@@ -268,9 +291,9 @@ namespace SydaTia.Controls
 
         public event Action CalendarDateChangedByOther;
 
-        public static readonly DependencyProperty CurrentDateProperty = DependencyProperty.Register("CurrentDate", typeof(DateTime), typeof(MeetingCalendar), new PropertyMetadata(DateTime.Now));
+        public static readonly DependencyProperty CurrentDateProperty = DependencyProperty.Register("CurrentDate", typeof(DateTime), typeof(MeetingCalendar), new PropertyMetadata(DateTime.Now, OnCurrentDateChanged));
 
         public static readonly DependencyProperty SelectedDateProperty = DependencyProperty.Register("SelectedDate", typeof(DateTime), typeof(MeetingCalendar), new PropertyMetadata(DateTime.Now));
-        public static readonly DependencyProperty AppointmentDatesProperty = DependencyProperty.Register("AppointmentDates", typeof(ObservableCollection<DateTime>), typeof(MeetingCalendar), new PropertyMetadata(new ObservableCollection<DateTime>()));
+        public static readonly DependencyProperty AppointmentDatesProperty = DependencyProperty.Register("AppointmentDates", typeof(ObservableCollection<DateTime>), typeof(MeetingCalendar), new PropertyMetadata(new ObservableCollection<DateTime>(), OnAppointmentDatesChanged));
     }
 }

@@ -249,13 +249,13 @@ namespace SydaTia.Controls
                 {
                     _SelectionPeriod.Remove(_SelectionPeriod.First());
                     BizDebugger.Instance.Debug("AddSelectionPeriodTime 1.0:" + blockTime.ToString("HH:mm"));
-                    AddSelectionPeriodTime(blockTime, updateUI);
+                    AddSelectionPeriodTime(blockTime, false);
                 }
                 else if (blockTime > _SelectionPeriod.Last())
                 {
                     _SelectionPeriod.Remove(_SelectionPeriod.Last());
                     BizDebugger.Instance.Debug("AddSelectionPeriodTime 1.1:" + blockTime.ToString("HH:mm"));
-                    AddSelectionPeriodTime(blockTime, updateUI);
+                    AddSelectionPeriodTime(blockTime, false);
                 }
             }
 

@@ -427,6 +427,11 @@ namespace SydaTia
                 return;
             }
 
+            if (CurrentDuration + Duration * 60 > 1440)
+            {
+                return;
+            }
+
             int minutes = (int)(Duration * 60);
 
             IncreaseMeetingDurationAndCapacityResponseData response;
