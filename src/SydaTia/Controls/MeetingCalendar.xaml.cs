@@ -107,6 +107,7 @@ namespace SydaTia.Controls
             get { return (DateTime)GetValue(SelectedDateProperty); }
             set
             {
+                DateTime oldDate = this.SelectedDate;
                 SetValue(SelectedDateProperty, value);
 
                 foreach (var item in calendarItemContainer.Children)
@@ -138,6 +139,8 @@ namespace SydaTia.Controls
                         }
                     }
                 }
+
+                this.OnPropertyChanged(new DependencyPropertyChangedEventArgs(SelectedDateProperty, oldDate, value));
             }
         }
         private void calendarItemContainer_Click(object sender, RoutedEventArgs e)
