@@ -1,7 +1,7 @@
 /*
  * Plain stand-in of the video SDK bVideoSDK.dll (a meeting engine and renderer that can't be had here), built as
- * libbVideoSDK.so for Mono: only the exports FenreVio.SafeNativeMethods declares (src/Windows/SafeNativeMethods.cs,
- * delegates in src/Linux/), with their parameter types. No meeting window, no media, no networking.
+ * libbVideoSDK.so for Mono: only the exports FenreVio.SafeNativeMethods declares (src/FenreVio/SafeNativeMethods.cs,
+ * delegates in src/FenreVio/), with their parameter types. No meeting window, no media, no networking.
  *
  * Types: strings in are UTF-16 (CharSet.Unicode -> uint16_t*); [MarshalAs(I1)] bools are 1 byte (uint8_t); plain bools
  * (WantHandleLiveStreamClickedEvent, ref bool of CheckCanShare/IsShareDisabled) are 4-byte BOOLs; callbacks are Cdecl.
