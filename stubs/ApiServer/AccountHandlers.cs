@@ -1,5 +1,4 @@
-// Stand-in for the platform web API: account and login endpoints (A1-A9) and the misc ones (X1 version check, X2 event log).
-// The numbers name the routes in the order of Server's route table.
+// Stand-in for the platform web API: account and login endpoints and the misc ones (version check, event log).
 using System;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -28,7 +27,7 @@ namespace ApiServer
                 "autoIncreaseCapacity", site.AutoIncreaseCapacity, "initCapacity", site.InitCapacity);
         }
 
-        /// <summary>A7 password login: the token trio signed with md5(password).</summary>
+        /// <summary>Password login: the token trio signed with md5(password).</summary>
         private JObject Login(Request request)
         {
             User user;
@@ -43,7 +42,7 @@ namespace ApiServer
             return Success("data", LoginData(user));
         }
 
-        /// <summary>A8 single sign-on: token = md5(uid|siteSign|VIRTUAL_USER_AUTH_KEY|timeStamp).</summary>
+        /// <summary>Single sign-on: token = md5(uid|siteSign|VIRTUAL_USER_AUTH_KEY|timeStamp).</summary>
         private JObject SingleLogin(Request request)
         {
             string uid = request.String("uid");
@@ -54,7 +53,7 @@ namespace ApiServer
             return Success("data", LoginData(user));
         }
 
-        /// <summary>A9 login as the host of a meeting: token = md5(meetingNumber|VIRTUAL_USER_AUTH_KEY|timeStamp).</summary>
+        /// <summary>Login as the host of a meeting: token = md5(meetingNumber|VIRTUAL_USER_AUTH_KEY|timeStamp).</summary>
         private JObject LoginByMeetingNumber(Request request)
         {
             string number = request.String("meetingNumber");
@@ -62,7 +61,7 @@ namespace ApiServer
             return Success("data", LoginData(State.FindUser(RequireMeeting(number).Host)));
         }
 
-        /// <summary>A1: display name 1-32 characters, e-mail well formed and not used by another user of the site.</summary>
+        /// <summary>Display name 1-32 characters, e-mail well formed and not used by another user of the site.</summary>
         private JObject ModifyUserInfo(Request request)
         {
             var user = Authenticate(request);
@@ -79,7 +78,7 @@ namespace ApiServer
             return Success("data", new JObject());
         }
 
-        /// <summary>A2: oldPassword is md5(old), newPassword plain (6-32 characters); afterwards tokens use md5(new).</summary>
+        /// <summary>oldPassword is md5(old), newPassword plain (6-32 characters); afterwards tokens use md5(new).</summary>
         private JObject ChangePassword(Request request)
         {
             var user = Authenticate(request);
@@ -94,7 +93,7 @@ namespace ApiServer
             return Success("data", new JObject());
         }
 
-        /// <summary>A3: stores the image (PNG, JPEG, GIF or BMP) and serves it at BaseUrl/logos/...</summary>
+        /// <summary>Stores the image (PNG, JPEG, GIF or BMP) and serves it at BaseUrl/logos/...</summary>
         private JObject UploadUserLogo(Request request)
         {
             var user = Authenticate(request);
@@ -109,10 +108,9 @@ namespace ApiServer
             return Success("data", Json("imgFile", user.ImgFile));
         }
 
-        /// <summary>A4</summary>
         private JObject GetUserLogo(Request request) => Success("data", Json("imgFile", Authenticate(request).ImgFile));
 
-        /// <summary>A5: token = md5(siteSign|VIRTUAL_USER_AUTH_KEY|timeStamp); 100 when the site allows domain accounts.</summary>
+        /// <summary>token = md5(siteSign|VIRTUAL_USER_AUTH_KEY|timeStamp); 100 when the site allows domain accounts.</summary>
         private JObject CheckSiteSignAD(Request request)
         {
             string siteSign = request.String("siteSign");
@@ -124,7 +122,7 @@ namespace ApiServer
             return Success();
         }
 
-        /// <summary>A6: the user's video-SDK account; the token follows rule A (md5(loginName|md5(password)|timeStamp)).</summary>
+        /// <summary>The user's video-SDK account; token = md5(loginName|md5(password)|timeStamp).</summary>
         private JObject GetLoginInfoByUserAndSite(Request request)
         {
             var user = Authenticate(request);
@@ -134,7 +132,7 @@ namespace ApiServer
                 "zoomToken", user.ZoomToken, "zak", user.Zak);
         }
 
-        /// <summary>X1: data only when a newer version exists for (systemName, productName); otherwise 201.</summary>
+        /// <summary>Data only when a newer version exists for (systemName, productName); otherwise 201.</summary>
         private JObject CheckVersion(Request request)
         {
             var version = State.Versions.FirstOrDefault(x => SameText(x.SystemName, request.String("systemName"))
@@ -148,7 +146,7 @@ namespace ApiServer
                 "updateUrl", BaseUrl + "/downloads/" + version.InstallerFile, "fileMd5", version.FileMd5, "remindLevel", version.RemindLevel));
         }
 
-        /// <summary>X2: keeps the event when its token checks out (also before login).</summary>
+        /// <summary>Keeps the event when its token checks out (also before login).</summary>
         private JObject SaveEventLog(Request request)
         {
             AuthenticateOrAnonymous(request);

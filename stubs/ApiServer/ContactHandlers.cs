@@ -1,6 +1,5 @@
-// Stand-in for the platform web API: contacts, departments and invitations (C1-C7), SMS codes, mobile binding,
-// SMS invitations into an in-memory outbox and the dial-zero check (S1-S8).
-// The numbers name the routes in the order of Server's route table.
+// Stand-in for the platform web API: contacts, departments and invitations, SMS codes, mobile binding,
+// SMS invitations into an in-memory outbox and the dial-zero check.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -39,7 +38,7 @@ namespace ApiServer
             State.Meetings.FirstOrDefault(m => !m.Cancelled && m.VirConfId.ToString() == id)
             ?? throw Error("201", "Meeting not found or cancelled", "会议不存在或已取消");
 
-        /// <summary>C1: the site's department tree as one root ("perent" as the client spells it; children never null).</summary>
+        /// <summary>The site's department tree as one root ("perent" as the client spells it; children never null).</summary>
         private JObject GetDeptTree(Request request)
         {
             var user = Authenticate(request);
@@ -50,10 +49,9 @@ namespace ApiServer
             return Success("data", departments.Where(d => d.Parent == 0).Take(1).Select(d => Node(d, 1)));
         }
 
-        /// <summary>C2</summary>
         private JObject GetImContacts(Request request) => Success("data", Contacts(Authenticate(request)).Select(ContactJson));
 
-        /// <summary>C3: users directly in deptId; the root ("0", empty or the root id) also shows users without a department.</summary>
+        /// <summary>Users directly in deptId; the root ("0", empty or the root id) also shows users without a department.</summary>
         private JObject GetContactsByPage(Request request)
         {
             var user = Authenticate(request);
@@ -63,7 +61,7 @@ namespace ApiServer
             return ContactPage(Contacts(user).Where(x => x.DeptId == dept || isRoot && (x.DeptId == "" || x.DeptId == root)), request.Int("page"));
         }
 
-        /// <summary>C4: case-insensitive substring of name, login name, phone or e-mail.</summary>
+        /// <summary>Case-insensitive substring of name, login name, phone or e-mail.</summary>
         private JObject SearchContactsByPage(Request request)
         {
             var user = Authenticate(request);
@@ -72,7 +70,6 @@ namespace ApiServer
             return ContactPage(Contacts(user).Where(x => Has(x.NickName) || Has(x.LoginName) || Has(x.Phone) || Has(x.Email)), request.Int("page"));
         }
 
-        /// <summary>C5</summary>
         private JObject GetImIcon(Request request)
         {
             Authenticate(request);
@@ -80,7 +77,7 @@ namespace ApiServer
             return Success("data", Json("nickName", contact.NickName, "imgFile", contact.ImgFile));
         }
 
-        /// <summary>C6: the host adds site users (comma-separated userIds) as invitees.</summary>
+        /// <summary>The host adds site users (comma-separated userIds) as invitees.</summary>
         private JObject AddInviters(Request request)
         {
             var user = Authenticate(request);
@@ -94,7 +91,7 @@ namespace ApiServer
             return Success();
         }
 
-        /// <summary>C7: the invitees, for the host or an invitee.</summary>
+        /// <summary>The invitees, for the host or an invitee.</summary>
         private JObject GetAttendeeList(Request request)
         {
             var user = Authenticate(request);
@@ -104,11 +101,10 @@ namespace ApiServer
             return Success("data", State.Users.Where(x => meeting.Invitees.Contains(x.UserId)).Select(ContactJson));
         }
 
-        /// <summary>S1</summary>
         private JObject GetAllCountryCode(Request request) =>
             Success("data", State.Countries.Select(c => Json("countryCode", c.CountryCode, "country", c.Country, "isoCodes", c.IsoCodes)));
 
-        /// <summary>S2: token = md5(mobile|PHONE_LOOKUP_KEY|timeStamp); 100 when some user is bound to the phone.</summary>
+        /// <summary>token = md5(mobile|PHONE_LOOKUP_KEY|timeStamp); 100 when some user is bound to the phone.</summary>
         private JObject GetBindUserByMobile(Request request)
         {
             string mobile = request.String("mobile");
@@ -118,7 +114,7 @@ namespace ApiServer
             return Success();
         }
 
-        /// <summary>S3: a 6-digit code valid 5 minutes, "sent" to the outbox.</summary>
+        /// <summary>A 6-digit code valid 5 minutes, "sent" to the outbox.</summary>
         private JObject SendSmsByPhone(Request request)
         {
             string mobile = request.String("mobile", "phoneNumber", "phone") ?? "";
@@ -135,7 +131,7 @@ namespace ApiServer
             return Success("smsCodeId", code.Id);
         }
 
-        /// <summary>S4: a right, unexpired code marks the phone verified.</summary>
+        /// <summary>A right, unexpired code marks the phone verified.</summary>
         private JObject CheckSmsCode(Request request)
         {
             var code = State.SmsCodes.FirstOrDefault(x => x.Id == request.String("smsCodeId", "verificationCodeId", "id"))
@@ -148,7 +144,7 @@ namespace ApiServer
             return Success();
         }
 
-        /// <summary>S5: needs a code for this phone verified in the last 10 minutes and a phone not bound to another user.</summary>
+        /// <summary>Needs a code for this phone verified in the last 10 minutes and a phone not bound to another user.</summary>
         private JObject BindMobile(Request request)
         {
             var user = Authenticate(request);
@@ -162,7 +158,6 @@ namespace ApiServer
             return Success("smsCodeId", code.Id);
         }
 
-        /// <summary>S6</summary>
         private JObject GetSmsInfo(Request request)
         {
             Authenticate(request);
@@ -170,7 +165,7 @@ namespace ApiServer
             return Success("data", Json("content", Invitation(meeting, request.String("language"), true), "startTime", meeting.Permanent ? Now : meeting.Start));
         }
 
-        /// <summary>S7: one message per phone (start time in the sender's offset, ms); at most SmsDailyLimit per phone and day.</summary>
+        /// <summary>One message per phone (start time in the sender's offset, ms); at most SmsDailyLimit per phone and day.</summary>
         private JObject SendMsm(Request request)
         {
             var user = Authenticate(request);
@@ -195,7 +190,7 @@ namespace ApiServer
             return Success("data", Json("resultMessage", sent + " of " + phones.Count + " sent"));
         }
 
-        /// <summary>S8: token = md5(confNumber|phone|TOKEN_SALT|timeStamp); true when the number's home area (PhoneAreas, longest
+        /// <summary>token = md5(confNumber|phone|TOKEN_SALT|timeStamp); true when the number's home area (PhoneAreas, longest
         /// prefix) differs from the dial-out gateway city of the host's site.</summary>
         private JObject GetConfCallerLoc(Request request)
         {

@@ -1,6 +1,5 @@
-// Stand-in for the platform web API: meeting endpoints (M1-M19) -- booking with the 104 topic, 202 overlap and
+// Stand-in for the platform web API: meeting endpoints -- booking with the 104 topic, 202 overlap and
 // 101 concurrent-seat rules, edits, cancellation (105 while in progress), join checks, invitation texts, reminders, extension.
-// The numbers name the routes in the order of Server's route table.
 using System;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -147,7 +146,7 @@ namespace ApiServer
 
         #endregion
 
-        /// <summary>M1: own meetings meeting the window, and those the user is invited to.</summary>
+        /// <summary>Own meetings meeting the window, and those the user is invited to.</summary>
         private JObject GetConfsByLoginNameAndTime(Request request)
         {
             var user = Authenticate(request);
@@ -156,11 +155,11 @@ namespace ApiServer
                 "meetingsToJoin", all.Where(m => m.Invitees.Contains(user.UserId) && !SameText(m.Host, user.LoginName)).Select(m => MeetingData(m, user)));
         }
 
-        /// <summary>M2 (host only; the personal meeting number resolves too).</summary>
+        /// <summary>Host only; the personal meeting number resolves too.</summary>
         private JObject GetConfByMeetingNumber(Request request) =>
             Success("data", ConfigData(RequireOwnMeeting(Authenticate(request), request.String("meetingNumber"))));
 
-        /// <summary>M3: exclusive accounts book in their personal room; isCycle gives confType 2.</summary>
+        /// <summary>Exclusive accounts book in their personal room; isCycle gives confType 2.</summary>
         private JObject ConfReservation(Request request)
         {
             var user = Authenticate(request);
@@ -175,7 +174,7 @@ namespace ApiServer
             return Success("data", ConfigData(meeting));
         }
 
-        /// <summary>M4: shared accounts take a free site room of the chosen size; concurrent accounts take seats from the site pool (101).</summary>
+        /// <summary>Shared accounts take a free site room of the chosen size; concurrent accounts take seats from the site pool (101).</summary>
         private JObject ShareUserConfReservation(Request request)
         {
             var user = Authenticate(request);
@@ -207,7 +206,7 @@ namespace ApiServer
             return Success("data", ConfigData(meeting));
         }
 
-        /// <summary>M5 confModify and M6 shareconfModify: host only, not while in progress (105); concurrent meetings re-check seats (101).</summary>
+        /// <summary>confModify and shareconfModify: host only, not while in progress (105); concurrent meetings re-check seats (101).</summary>
         private JObject Modify(Request request)
         {
             var user = Authenticate(request);
@@ -237,7 +236,7 @@ namespace ApiServer
             return Success("data", Json("meetingNumber", meeting.Number));
         }
 
-        /// <summary>M7: personal meeting options (optionJbh 1/0, video 1 on / 2 off, hostKey).</summary>
+        /// <summary>Personal meeting options (optionJbh 1/0, video 1 on / 2 off, hostKey).</summary>
         private JObject ZsConfModify(Request request)
         {
             var meeting = RequireOwnMeeting(Authenticate(request), request.String("meetingNumber"));
@@ -251,7 +250,7 @@ namespace ApiServer
             return Success();
         }
 
-        /// <summary>M8: host only; 105 while in progress; frees the room or seats.</summary>
+        /// <summary>Host only; 105 while in progress; frees the room or seats.</summary>
         private JObject CancelConf(Request request)
         {
             var user = Authenticate(request);
@@ -266,7 +265,7 @@ namespace ApiServer
             return Success("data", new JObject());
         }
 
-        /// <summary>M9 (read raw by the client): confName on success, message_cn/message_en otherwise.</summary>
+        /// <summary>Read raw by the client: confName on success, message_cn/message_en otherwise.</summary>
         private JObject CheckIsTimeOn(Request request)
         {
             string number = request.String("meetingNumber");
@@ -283,7 +282,7 @@ namespace ApiServer
             return Success("confName", meeting.ConfName);
         }
 
-        /// <summary>M10: token = md5(meetingNumber|hostId|TOKEN_SALT|timeStamp).</summary>
+        /// <summary>token = md5(meetingNumber|hostId|TOKEN_SALT|timeStamp).</summary>
         private JObject GetConfInfoByMeetingNumber(Request request)
         {
             string number = request.String("meetingNumber");
@@ -299,7 +298,7 @@ namespace ApiServer
                 "beforeTime", meeting.BeforeTime, "maxCapacity", site.MaxCapacity);
         }
 
-        /// <summary>M11 (login not needed): the invitation and the host site's abilities.</summary>
+        /// <summary>Login not needed: the invitation and the host site's abilities.</summary>
         private JObject GetEmailInfoAndAccountAbility(Request request)
         {
             AuthenticateOrAnonymous(request);
@@ -310,7 +309,6 @@ namespace ApiServer
                 "password", meeting.HostKey, "pstn", site.Pstn, "callOut", site.CallOut, "im", site.Im, "duration", meeting.Duration));
         }
 
-        /// <summary>M12</summary>
         private JObject GetEmailInfo(Request request)
         {
             Authenticate(request);
@@ -319,7 +317,6 @@ namespace ApiServer
                 "startTime", meeting.Permanent ? Now : meeting.Start, "joinUrl", JoinUrl(meeting)));
         }
 
-        /// <summary>M13</summary>
         private JObject GetAccountAbility(Request request)
         {
             Authenticate(request);
@@ -327,7 +324,7 @@ namespace ApiServer
             return Success("data", Json("pstn", site.Pstn, "callOut", site.CallOut, "im", site.Im));
         }
 
-        /// <summary>M14 (no token): seconds until the reminder, minutes left then.</summary>
+        /// <summary>No token: seconds until the reminder, minutes left then.</summary>
         private JObject GetConfRemaindTime(Request request)
         {
             var meeting = RequireMeeting(request.String("meetingNumber"));
@@ -335,14 +332,14 @@ namespace ApiServer
             return Success("remaind_time", seconds, "excess_time", State.RemindMinutes);
         }
 
-        /// <summary>M15 (no token): seconds until the end.</summary>
+        /// <summary>No token: seconds until the end.</summary>
         private JObject GetConfRemaindTimeBf(Request request)
         {
             var meeting = RequireMeeting(request.String("meetingNumber"));
             return Success("leftTime", meeting.Permanent ? int.MaxValue : (int)Math.Max(0, (meeting.End - Now).TotalSeconds));
         }
 
-        /// <summary>M16: site pool minus the seats of concurrent meetings meeting [start - beforeTime, start + duration), confNumber excluded.</summary>
+        /// <summary>Site pool minus the seats of concurrent meetings meeting [start - beforeTime, start + duration), confNumber excluded.</summary>
         private JObject GetRemainNumPartis(Request request)
         {
             var user = Authenticate(request);
@@ -352,7 +349,7 @@ namespace ApiServer
             return Success("remainNumPartis", Math.Max(0, left));
         }
 
-        /// <summary>M17: as M16 over the meeting's own window; token = md5(confNumber|hostId|TOKEN_SALT|timeStamp).</summary>
+        /// <summary>As getReMainNumPartis over the meeting's own window; token = md5(confNumber|hostId|TOKEN_SALT|timeStamp).</summary>
         private JObject GetConfRemainNumPartis(Request request)
         {
             string number = request.String("confNumber", "meetingNumber");
@@ -362,7 +359,7 @@ namespace ApiServer
             return Success("remainNumPartis", Math.Max(0, State.RemainingSeats(site, meeting.WindowStart, meeting.End, meeting.Number)));
         }
 
-        /// <summary>M18: adds minutes and seats to a concurrent meeting (101 when the pool or maxCapacity does not allow it).</summary>
+        /// <summary>Adds minutes and seats to a concurrent meeting (101 when the pool or maxCapacity does not allow it).</summary>
         private JObject ShareOpeningConfModify(Request request)
         {
             string number = request.String("meetingNumber");
@@ -383,7 +380,7 @@ namespace ApiServer
             return Success("data1", data, "data", data.DeepClone());
         }
 
-        /// <summary>M19: the meeting's own stream (diyTuiliu), a platform stream (isTuiliu), or empty strings.</summary>
+        /// <summary>The meeting's own stream (diyTuiliu), a platform stream (isTuiliu), or empty strings.</summary>
         private JObject GetWebinarTuiliu(Request request)
         {
             var meeting = RequireMeeting(request.String("webinarNo", "meetingNumber"));

@@ -1,5 +1,4 @@
-// Stand-in for the platform web API: rooms and their bookings, and "BV" room terminals (R1-R10).
-// The numbers name the routes in the order of Server's route table.
+// Stand-in for the platform web API: rooms and their bookings, and "BV" room terminals.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -15,12 +14,12 @@ namespace ApiServer
         private JArray RoomConfs(Room room, User viewer, DateTime from, DateTime to) =>
             new JArray(State.ActiveIn(from, to).Where(m => m.RoomId == room.RoomId).OrderBy(m => m.Start).Select(m => BasicData(m, viewer)));
 
-        /// <summary>The site's listed shared rooms (neither a user's own nor hidden): the rooms R1, R2 and M4 answer from.</summary>
+        /// <summary>The site's listed shared rooms (neither a user's own nor hidden): the rooms getAvailableRooms, getRoomsAndConfs and shareUserconfReservation answer from.</summary>
         private IEnumerable<Room> SiteRooms(User user) => State.Rooms.Where(x => x.Site == user.Site && x.Owner == null && x.ShareFlag == 0);
 
         private static JObject TerminalJson(Terminal terminal) => Json("registrationCode", terminal.RegistrationCode, "terminalName", terminal.TerminalName);
 
-        /// <summary>R1: per capacity of the site's rooms, how many are free over [start - beforeTime, start + duration).</summary>
+        /// <summary>Per capacity of the site's rooms, how many are free over [start - beforeTime, start + duration).</summary>
         private JObject GetAvailableRooms(Request request)
         {
             var user = Authenticate(request);
@@ -32,7 +31,7 @@ namespace ApiServer
             return Success("data", Json("numParties", classes));
         }
 
-        /// <summary>R2: the site's listed shared rooms (roomParties at least numberParticipant; free at expectedTime for duration when
+        /// <summary>The site's listed shared rooms (roomParties at least numberParticipant; free at expectedTime for duration when
         /// both are given), paged, each with its meetings in [startTime, endTime).</summary>
         private JObject GetRoomsAndConfs(Request request)
         {
@@ -56,7 +55,7 @@ namespace ApiServer
             return Success("data", data, "totalPage", (rooms.Count + size - 1) / size, "totalNumber", rooms.Count, "currentPage", page, "pageSize", size);
         }
 
-        /// <summary>R3: a site room (or the user's own) and its meetings in [startTime, endTime).</summary>
+        /// <summary>A site room (or the user's own) and its meetings in [startTime, endTime).</summary>
         private JObject GetConfsByRoomId(Request request)
         {
             var user = Authenticate(request);
@@ -68,14 +67,14 @@ namespace ApiServer
             return Success("data", Json("room", RoomJson(room), "confs", RoomConfs(room, user, RequireTime(request, "startTime"), RequireTime(request, "endTime"))));
         }
 
-        /// <summary>R4: capacities of the rooms the user holds.</summary>
+        /// <summary>Capacities of the rooms the user holds.</summary>
         private JObject GetRoomNumParties(Request request)
         {
             var user = Authenticate(request);
             return Success("data", Json("numParties", new JArray(State.Rooms.Where(x => SameText(x.Owner, user.LoginName)).Select(x => x.RoomParties))));
         }
 
-        /// <summary>R5: a room of 10, 25, 50, 100, 200 or 500 seats held by the user.</summary>
+        /// <summary>A room of 10, 25, 50, 100, 200 or 500 seats held by the user.</summary>
         private JObject CreateRoom(Request request)
         {
             var user = Authenticate(request);
@@ -88,14 +87,14 @@ namespace ApiServer
             return Success("data", Json("roomId", room.RoomId));
         }
 
-        /// <summary>R6: all terminals of the user's site.</summary>
+        /// <summary>All terminals of the user's site.</summary>
         private JObject GetAllBvRooms(Request request)
         {
             var user = Authenticate(request);
             return Success("data", State.Terminals.Where(t => t.Site == user.Site).Select(TerminalJson));
         }
 
-        /// <summary>R7: the site's terminals not invited to this meeting and not in another meeting in progress.</summary>
+        /// <summary>The site's terminals not invited to this meeting and not in another meeting in progress.</summary>
         private JObject GetBvRoomsByConfNo(Request request)
         {
             var user = Authenticate(request);
@@ -105,7 +104,6 @@ namespace ApiServer
                 && !busy.Contains(t.RegistrationCode)).Select(TerminalJson));
         }
 
-        /// <summary>R8</summary>
         private JObject GetInvitedBvRooms(Request request)
         {
             Authenticate(request);
@@ -113,7 +111,7 @@ namespace ApiServer
             return Success("data", State.Terminals.Where(t => meeting.Terminals.Contains(t.RegistrationCode)).Select(TerminalJson));
         }
 
-        /// <summary>R9: data = [{code, autoCall}], codes of the host's site.</summary>
+        /// <summary>data = [{code, autoCall}], codes of the host's site.</summary>
         private JObject InviteBvRooms(Request request)
         {
             var user = Authenticate(request);
@@ -126,7 +124,7 @@ namespace ApiServer
             return Success();
         }
 
-        /// <summary>R10: registrationcodes is comma-separated.</summary>
+        /// <summary>registrationcodes is comma-separated.</summary>
         private JObject DeleteBvRooms(Request request)
         {
             var meeting = RequireOwnMeeting(Authenticate(request), request.String("confNo"));

@@ -104,7 +104,7 @@ namespace ApiServer
         {
             State = State.Load(seedPath ?? Path.Combine(Path.GetDirectoryName(typeof(Server).Assembly.Location), "seed.json"));
             routes = new Dictionary<string, (Func<Request, JObject>, bool)>(StringComparer.OrdinalIgnoreCase);
-            // A. account and login
+            // account and login
             Route("modifyUserInfoStrict", ModifyUserInfo);
             Route("changePassword", ChangePassword);
             Route("uploadUserLogo", UploadUserLogo);
@@ -114,7 +114,7 @@ namespace ApiServer
             Route("login", Login);
             Route("singleLogin", SingleLogin);
             Route("loginByMeetingNumber", LoginByMeetingNumber);
-            // M. meetings
+            // meetings
             Route("getConfsByLoginNameAndTime", GetConfsByLoginNameAndTime, true);
             Route("getConfBymeetingNumber", GetConfByMeetingNumber);
             Route("confReservation", ConfReservation);
@@ -134,7 +134,7 @@ namespace ApiServer
             Route("getConfReMainNumPartis", GetConfRemainNumPartis);
             Route("shareOpeningconfModify", ShareOpeningConfModify);
             Route("webinarApi/getWebinarTuiliu", GetWebinarTuiliu);
-            // R. rooms and room terminals
+            // rooms and room terminals
             Route("getAvailableRooms", GetAvailableRooms);
             Route("getRoomsAndConfs", GetRoomsAndConfs, true);
             Route("getConfsByRoomId", GetConfsByRoomId);
@@ -145,7 +145,7 @@ namespace ApiServer
             Route("getInvitedBvRooms", GetInvitedBvRooms, true);
             Route("inviteBvRooms", InviteBvRooms);
             Route("deleteBvRooms", DeleteBvRooms);
-            // C. contacts
+            // contacts
             Route("getDepttreeByLoginName", GetDeptTree, true);
             Route("getImContacts", GetImContacts, true);
             Route("getImContactsByPage", GetContactsByPage, true);
@@ -153,7 +153,7 @@ namespace ApiServer
             Route("getImIcon", GetImIcon);
             Route("addInviters", AddInviters);
             Route("getAttendeeList", GetAttendeeList, true);
-            // S. SMS and mobile binding
+            // SMS and mobile binding
             Route("getAllCountryCode", GetAllCountryCode, true);
             Route("getBindUserByMobile", GetBindUserByMobile);
             Route("sendSmsByPhone", SendSmsByPhone);
@@ -162,7 +162,7 @@ namespace ApiServer
             Route("getSMSInfo", GetSmsInfo);
             Route("sendMSM", SendMsm);
             Route("getConfCallerLoc", GetConfCallerLoc);
-            // X. misc
+            // misc
             routes["clientapi/checkVersion"] = (CheckVersion, false);
             Route("saveEventLog", SaveEventLog);
         }
@@ -461,7 +461,7 @@ namespace ApiServer
 
         #region Authentication
 
-        /// <summary>Rule A: token = md5(loginName|md5(password)|timeStamp), checked against the stored hash.</summary>
+        /// <summary>token = md5(loginName|md5(password)|timeStamp), checked against the stored hash.</summary>
         private User Authenticate(Request request)
         {
             string name = request.String("loginName", "userName", "login_name");
@@ -473,7 +473,7 @@ namespace ApiServer
             return user;
         }
 
-        /// <summary>Rule A when a login name is sent; before login, the token the client signs with empty credentials, md5("||"+timeStamp).</summary>
+        /// <summary>Authenticate when a login name is sent; before login, the token the client signs with empty credentials, md5("||"+timeStamp).</summary>
         private void AuthenticateOrAnonymous(Request request)
         {
             if (request.String("loginName", "userName", "login_name") != null)
@@ -482,7 +482,7 @@ namespace ApiServer
                 CheckKeyedToken(request, "||" + request.String("timeStamp"));
         }
 
-        /// <summary>Rule B: a keyed token, md5 of the given text.</summary>
+        /// <summary>A keyed token: md5 of the given text.</summary>
         private static void CheckKeyedToken(Request request, string text)
         {
             if (!string.Equals(request.String("token"), State.Md5(text), StringComparison.OrdinalIgnoreCase))
