@@ -17,9 +17,9 @@ namespace ApiServer
             server.Start(port);
             Console.WriteLine("API stand-in listening on " + server.BaseUrl + " (Ctrl+C to stop)");
             var stop = new ManualResetEvent(false);
-            Console.CancelKeyPress += (sender, args) =>
+            Console.CancelKeyPress += (sender, e) =>
             {
-                args.Cancel = true;
+                e.Cancel = true;
                 stop.Set();
             };
             stop.WaitOne();
