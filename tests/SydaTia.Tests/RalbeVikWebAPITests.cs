@@ -23,9 +23,9 @@ namespace SydaTia.Tests
         /// <summary>A concurrent meeting of carol's (site acme, 50 seats in the pool) far from the seeded ones.</summary>
         private ApiServer.Meeting ConcurrentMeeting(int days, int seats)
         {
-            var m = server.State.NewMeeting(server.State.FindUser("carol"), "concurrent");
-            (m.ConfName, m.Start, m.Duration, m.Seats) = ("test", DateTime.UtcNow.Date.AddDays(days), 60, seats);
-            return m;
+            var meeting = server.State.NewMeeting(server.State.FindUser("carol"), "concurrent");
+            (meeting.ConfName, meeting.Start, meeting.Duration, meeting.Seats) = ("test", DateTime.UtcNow.Date.AddDays(days), 60, seats);
+            return meeting;
         }
 
         [Fact]
