@@ -115,15 +115,15 @@ namespace SydaTia.Service
             if (ProxyModel.Instance != null)
             {
                 //0 使用对接方设置；1 使用浏览器设置；2 使用用户自定义配置
-                if (ProxyModel.Instance.ProxySettingType == 0)
+                if (ProxyModel.Instance.ProxySettingType == ProxyModel.enumProxySettingType.dontUseProxy)
                 {
                     useIESettings = false;
                 }
-                else if (ProxyModel.Instance.ProxySettingType == 1)
+                else if (ProxyModel.Instance.ProxySettingType == ProxyModel.enumProxySettingType.useIESetting)
                 {
                     useIESettings = true;
                 }
-                else if (ProxyModel.Instance.ProxySettingType == 2)
+                else if (ProxyModel.Instance.ProxySettingType == ProxyModel.enumProxySettingType.userSetting)
                 {
                     useIESettings = false;
                     proxyServer = ProxyModel.Instance.ProxyAddress;
@@ -145,7 +145,7 @@ namespace SydaTia.Service
             //认证SDK文件
             ret = SafeNativeMethods.AuthSdk(Config.RalbeVikSDKChannelID, Config.RalbeVikSDKKey);
 
-            if (ret != 0)
+            if (ret != (int)AuthSdkErrorCode.AUTHSDKERROR_SUCC)
             {
                 logger.Error("Failed to auth SDK：" + ret.ToString());
             }
@@ -186,7 +186,7 @@ namespace SydaTia.Service
 
             int ret = 0;
 
-            if (App.VideoSdkLoginStatus == 2)
+            if (App.VideoSdkLoginStatus == SafeNativeMethods.SDK_LN_Logined)
             {
                 ret = SafeNativeMethods.LoggedInUserStartMeeting2(meetingNo, cuid, username);
             }
@@ -195,7 +195,7 @@ namespace SydaTia.Service
                 ret = SafeNativeMethods.StartMeeting(userId, username, token, meetingNo, cuid, zak);
             }
 
-            if (ret != 0)
+            if (ret != SafeNativeMethods.SUCCESS)
             {
                 logger.Error("failed to start meeting, error = " + ret.ToString());
                 throw new RalbeVikSDKException(ret.ToString(CultureInfo.InvariantCulture));
@@ -209,12 +209,12 @@ namespace SydaTia.Service
             MakeSureSDKInitialized();
             PresetWebinarRegisterInfo(App.UserEmail, userName);
             int ret = SafeNativeMethods.JoinMeeting2(userName, meetingNo, turnOffVideo, turnOffAudio, uid, cuid, password, webinarToken);
-            if (ret !=0)
+            if (ret != SafeNativeMethods.SUCCESS)
             {
                 logger.Error("加入会议失败：" + ret);
                 throw new RalbeVikSDKException(ret.ToString());
             }
-            return ret == 0;
+            return ret == SafeNativeMethods.SUCCESS;
         }
 
         private void PresetWebinarRegisterInfo(string email, string userName)
