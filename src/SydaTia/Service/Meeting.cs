@@ -83,25 +83,25 @@ namespace SydaTia.Service
         private int Init(string language)
         {
 
-            int type = 0;
+            int languageId = 0;
             string appName = "drabevik Pro";
             switch (language)
             {
                 case "zh-cn":
-                    type = 2;
+                    languageId = 2;
                     break;
                 case "zh-tw":
-                    type = 3;
+                    languageId = 3;
                     break;
                 case "en-us":
-                    type = 1;
+                    languageId = 1;
                     break;
                 default:
-                    type = 1;
+                    languageId = 1;
                     appName = "SelnoVias Pro";
                     break;
             }
-            int ret = SafeNativeMethods.InitializeSDK(IntPtr.Zero, 0, 0, appName, Config.SupportUrl, type);
+            int ret = SafeNativeMethods.InitializeSDK(IntPtr.Zero, 0, 0, appName, Config.SupportUrl, languageId);
             if (ret != 0)
             {
                 logger.Error("failed to init video SDK, error code = " + ret.ToString());
