@@ -39,9 +39,9 @@ namespace SydaTia.ServiceLogic
         public Dictionary<string, string> GetSystemTimeZones()
         {
             var timeZoneInfoRecords = new Dictionary<string, string>();
-            var readOnlyCollection = TimeZoneInfo.GetSystemTimeZones();
+            var systemTimeZones = TimeZoneInfo.GetSystemTimeZones();
 
-            foreach (var info in readOnlyCollection)
+            foreach (var info in systemTimeZones)
             {
                 var stardarName = info.StandardName;
                 var displayName = info.DisplayName.Substring(0, info.DisplayName.IndexOf(')') + 1);
@@ -169,7 +169,7 @@ namespace SydaTia.ServiceLogic
                     foreach (MeetingDataModel data in result.Data)
                     {
                         data.StartTime = data.StartTime.ToLocalTime();
-                        data.EndTime = data.StartTime.AddMinutes((double)data.Duration);
+                        data.EndTime = data.StartTime.AddMinutes(data.Duration);
                         data.BeInvited = 0;
                     }
                     if (combineMeetingsToJoin)
@@ -180,7 +180,7 @@ namespace SydaTia.ServiceLogic
                             foreach (MeetingDataModel data in result.MeetingsToJoin)
                             {
                                 data.StartTime = data.StartTime.ToLocalTime();
-                                data.EndTime = data.StartTime.AddMinutes((double)data.Duration);
+                                data.EndTime = data.StartTime.AddMinutes(data.Duration);
                                 data.BeInvited = 1;
                             }
                             allList.AddRange(result.MeetingsToJoin);
@@ -513,12 +513,12 @@ namespace SydaTia.ServiceLogic
             }
         }
 
-        public ConfigDataModel GetConfBymeetingNumber(string meetingRoom)
+        public ConfigDataModel GetConfBymeetingNumber(string meetingNumber)
         {
             using (var service = new BaseService<ResultWithData<ConfigDataModel>>("appapi/getConfBymeetingNumber"))
             {
                 var param = new QueryConfModel(App.UserName, App.Password);
-                param.MeetingNumber = meetingRoom;
+                param.MeetingNumber = meetingNumber;
                 var result = service.GetData(param);
 
                 if (result.HandleResult())
@@ -840,10 +840,10 @@ namespace SydaTia.ServiceLogic
                 }
                 else
                 {
-                    var o = Newtonsoft.Json.Linq.JObject.Parse(result);
-                    if (o["status"].ToString() == "100")
+                    var json = Newtonsoft.Json.Linq.JObject.Parse(result);
+                    if (json["status"].ToString() == ((int)RalbeVikResultCode.RALBEVIK_SUCCESS).ToString())
                     {
-                        meetingTopic = o["confName"].ToString();
+                        meetingTopic = json["confName"].ToString();
 
                         return true;
                     }
@@ -851,11 +851,11 @@ namespace SydaTia.ServiceLogic
                     {
                         if (Settings.Default.Culture.Trim().ToLower() == "zh-cn")
                         {
-                            message = o["message_cn"].ToString();
+                            message = json["message_cn"].ToString();
                         }
                         else
                         {
-                            message = o["message_en"].ToString();
+                            message = json["message_en"].ToString();
                         }
                         return false;
                     }
@@ -920,7 +920,7 @@ namespace SydaTia.ServiceLogic
                 var result = service.PostData(param);
                 if (result != null)
                 {
-                    return result.Status.Equals("100");
+                    return result.Status.Equals(((int)RalbeVikResultCode.RALBEVIK_SUCCESS).ToString());
                 }
 
                 return false;
@@ -946,7 +946,7 @@ namespace SydaTia.ServiceLogic
                 var result = service.PostData(param);
                 if (result != null)
                 {
-                    return result.Status.Equals("100");
+                    return result.Status.Equals(((int)RalbeVikResultCode.RALBEVIK_SUCCESS).ToString());
                 }
 
                 return false;
