@@ -25,13 +25,13 @@ namespace SydaTia.ServiceLogic
         /// <param name="statusCode"></param>
         public static bool ModifyUserInfo(string newName, string email, out string statusCode)
         {
-            using (var base_service = new BaseService<ResultWithData<DataModel>>("appapi/modifyUserInfoStrict"))
+            using (var service = new BaseService<ResultWithData<DataModel>>("appapi/modifyUserInfoStrict"))
             {
                 var modifyUserInfoModel = new ModifyUserInfoModel(App.UserName, App.Password);
                 modifyUserInfoModel.NickName = newName;
                 modifyUserInfoModel.Email = email;
 
-                var result = base_service.PostData(modifyUserInfoModel);
+                var result = service.PostData(modifyUserInfoModel);
 
                 if (result != null)
                     statusCode = result.Status;
@@ -48,7 +48,7 @@ namespace SydaTia.ServiceLogic
         /// <param name="newPW"></param>
         public bool ChangePassword(string oldPW, string newPW)
         {
-            using (var base_service = new BaseService<ResultWithData<DataModel>>("appapi/changePassword"))
+            using (var service = new BaseService<ResultWithData<DataModel>>("appapi/changePassword"))
             {
                 var changePasswordModel = new ChangePasswordModel(App.UserName, App.Password);
 
@@ -56,7 +56,7 @@ namespace SydaTia.ServiceLogic
                 changePasswordModel.OldPassword = BaseTokenDataModel.MD5Hash(oldPW);
                 changePasswordModel.NewPassword = newPW;
 
-                if (base_service.PostData(changePasswordModel).HandleResult())
+                if (service.PostData(changePasswordModel).HandleResult())
                 {
                     App.Password = BaseTokenDataModel.MD5Hash(newPW);
                     var autoLoginFlag = (!string.IsNullOrEmpty(Properties.Settings.Default.StoredUserName)
@@ -79,16 +79,16 @@ namespace SydaTia.ServiceLogic
         /// <param name="imagePath"></param>
         public string UploadUserLogo(string imagePath)
         {
-            using (var base_service = new BaseService<ResultWithData<ImageDataModel>>("appapi/uploadUserLogo"))
+            using (var service = new BaseService<ResultWithData<ImageDataModel>>("appapi/uploadUserLogo"))
             {
-                var checkingResult = new UploadUserLogoModel(App.UserName, App.Password);
+                var postModel = new UploadUserLogoModel(App.UserName, App.Password);
 
                 ResultWithData<ImageDataModel> response = null;
                 using (var fStream = File.Open(CompressImageToAvalialeSize(imagePath), FileMode.Open, FileAccess.Read, FileShare.Read))
                 {
-                    var token = checkingResult.Token;
-                    var timeStamp = checkingResult.TimeStamp;
-                    response = base_service.UploadFile(fStream, checkingResult.LoginName, token, timeStamp);
+                    var token = postModel.Token;
+                    var timeStamp = postModel.TimeStamp;
+                    response = service.UploadFile(fStream, postModel.LoginName, token, timeStamp);
                 }
 
                 if (response.HandleResult())
@@ -105,11 +105,10 @@ namespace SydaTia.ServiceLogic
         /// </summary>
         public string GetUserLogo()
         {
-            using (var base_service = new BaseService<ResultWithData<ImageDataModel>>("appapi/getUserLogo"))
+            using (var service = new BaseService<ResultWithData<ImageDataModel>>("appapi/getUserLogo"))
             {
                 var postModel = new BaseTokenDataModel(App.UserName, App.Password);
-                ResultWithData<ImageDataModel> response = null;
-                response = base_service.GetData(postModel);
+                ResultWithData<ImageDataModel> response = service.GetData(postModel);
 
                 if (response.HandleResult())
                 {
@@ -126,7 +125,7 @@ namespace SydaTia.ServiceLogic
         /// <param name="vModel"></param>
         public bool ModifyConfRoom(ZSConfModel vModel)
         {
-            using (var base_service = new BaseService<SimpleResult>("appapi/zsconfModify"))
+            using (var service = new BaseService<SimpleResult>("appapi/zsconfModify"))
             {
                 var postModel = new ZSConfDataModel(App.UserName, App.Password)
                 {
@@ -137,7 +136,7 @@ namespace SydaTia.ServiceLogic
                     MeetingNumber = vModel.MeetingNumber
                 };
 
-                return base_service.PostData(postModel).HandleResult();
+                return service.PostData(postModel).HandleResult();
             }
         }
 
@@ -181,13 +180,13 @@ namespace SydaTia.ServiceLogic
         }
 
         //图片压缩时获取编码信息
-        public static bool GetPicThumbnail(string sFile, string outPath, int flag)
+        public static bool GetPicThumbnail(string sFile, string outPath, int quality)
         {
             System.Drawing.Image im = System.Drawing.Image.FromFile(sFile);
             ImageFormat tFormat = im.RawFormat;
             EncoderParameters ep = new EncoderParameters();
             long[] qy = new long[1];
-            qy[0] = flag;//设置压缩的比例1-100 
+            qy[0] = quality;//设置压缩的比例1-100 
             EncoderParameter eParam = new EncoderParameter(System.Drawing.Imaging.Encoder.Quality, qy);
             ep.Param[0] = eParam;
             try
