@@ -129,9 +129,9 @@ namespace SydaTia.ServiceLogic
             {
                 var postModel = new ZSConfDataModel(App.UserName, App.Password)
                 {
-                    OptionJbh = vModel.OptionJbh ? 1 : 0,
-                    OptionVideoHost = vModel.OptionVideoHost ? 1 : 2,
-                    OptionVideoParticipants = vModel.OptionVideoParticipants ? 1 : 2,
+                    OptionJbh = (int)(vModel.OptionJbh ? OptionJbhStatus.Yes : OptionJbhStatus.No),
+                    OptionVideoHost = (int)(vModel.OptionVideoHost ? OptionVideoHostStatus.Yes : OptionVideoHostStatus.No),
+                    OptionVideoParticipants = (int)(vModel.OptionVideoParticipants ? OptionVideoParticipantsStatus.Yes : OptionVideoParticipantsStatus.No),
                     HostKey = vModel.HostKey,
                     MeetingNumber = vModel.MeetingNumber
                 };
