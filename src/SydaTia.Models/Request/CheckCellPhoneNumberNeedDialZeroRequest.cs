@@ -27,8 +27,7 @@ namespace SydaTia.Models.Request
                     this.CellPhoneNumber,
                     this.TimeStamp
                     );
-                var hashResult= MD5Hash(textToHash);
-                return hashResult;
+                return MD5Hash(textToHash);
             }
         }
         private string MD5Hash(string text)

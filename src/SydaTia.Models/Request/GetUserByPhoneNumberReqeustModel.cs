@@ -19,12 +19,12 @@ namespace SydaTia.Models.Request
         { 
             get 
             {
-                string token = string.Format(
+                string textToHash = string.Format(
                     System.Globalization.CultureInfo.InvariantCulture, 
                     "{0}|YOUR_PHONE_LOOKUP_KEY|{1}", 
                     this.PhoneNumber, 
                     this.TimeStamp);
-                return TokenUtility.MD5Hash(token);
+                return TokenUtility.MD5Hash(textToHash);
             } 
         }
     }
