@@ -1,6 +1,6 @@
 namespace SydaTia.Models.Response
 {
-    public class SimpleResult1
+    public class ConfRemaindTimeResult
     {
         #region Properties
 
