@@ -23,7 +23,7 @@ namespace SydaTia
                 SimpleResult result = service.PostData(data);
                 if (result != null)
                 {
-                    if (result.Status == "100")
+                    if (result.Status == ((int)RalbeVikResultCode.RALBEVIK_SUCCESS).ToString())
                     {
                         message = string.Empty;
                         return true;
@@ -62,7 +62,7 @@ namespace SydaTia
                 ConcurrentMeetingLeftTimeModel result = service.PostData(model);
                 if (result != null)
                 {
-                    if (result.Status == "100")
+                    if (result.Status == ((int)RalbeVikResultCode.RALBEVIK_SUCCESS).ToString())
                     {
                         leftSeconds = result.LeftTime.GetValueOrDefault();
                         return true;
@@ -88,7 +88,7 @@ namespace SydaTia
             {
                 GetContactsModel model = new GetContactsModel(App.UserName, App.Password);
                 ResultWithListData<OrganizationStructure> result = service.PostData(model);
-                if (result != null && result.Status == "100")
+                if (result != null && result.Status == ((int)RalbeVikResultCode.RALBEVIK_SUCCESS).ToString())
                 {
                     return result.Data;
                 }
@@ -107,7 +107,7 @@ namespace SydaTia
             {
                 GetContactsModel model = new GetContactsModel(App.UserName, App.Password);
                 ResultWithListData<ContactsItemModel> result = service.PostData(model);
-                if (result != null && result.Status == "100")
+                if (result != null && result.Status == ((int)RalbeVikResultCode.RALBEVIK_SUCCESS).ToString())
                 {
                     return result.Data;
                 }
@@ -127,7 +127,7 @@ namespace SydaTia
                 model.PageIndex = PageIndex;
                 model.DeptId = DeptId;
                 ContactListModel result = service.PostData(model);
-                if (result != null && result.Status == "100")
+                if (result != null && result.Status == ((int)RalbeVikResultCode.RALBEVIK_SUCCESS).ToString())
                 {
                     return result;
                 }
@@ -147,7 +147,7 @@ namespace SydaTia
                 model.PageIndex = pageIndex;
                 model.KeyWords = searchText;
                 ContactListModel result = service.PostData(model);
-                if (result != null && result.Status == "100")
+                if (result != null && result.Status == ((int)RalbeVikResultCode.RALBEVIK_SUCCESS).ToString())
                 {
                     return result;
                 }
@@ -168,7 +168,7 @@ namespace SydaTia
                 GetUserNameByImIdModel model = new GetUserNameByImIdModel(App.UserName, App.Password);
                 model.Accid = imAccountId;
                 ResultWithData<ImUserNameModel> result = service.PostData(model);
-                if (result != null && result.Status == "100")
+                if (result != null && result.Status == ((int)RalbeVikResultCode.RALBEVIK_SUCCESS).ToString())
                 {
                     return result.Data;
                 }
@@ -192,7 +192,7 @@ namespace SydaTia
                 model.BeforeTime = spanStartAhead;
                 model.ConfNumber = meetingNumber;
                 LeftConcurrentCountModel result = service.PostData(model);
-                if (result != null && result.Status == "100")
+                if (result != null && result.Status == ((int)RalbeVikResultCode.RALBEVIK_SUCCESS).ToString())
                 {
                     return result.LeftConcurrentCount;
                 }
@@ -212,7 +212,7 @@ namespace SydaTia
                 model.MeetingNumber = meetingNumber;
                 model.HostId = hostId;
                 LeftConcurrentCountModel result = service.PostData(model);
-                if (result != null && result.Status == "100")
+                if (result != null && result.Status == ((int)RalbeVikResultCode.RALBEVIK_SUCCESS).ToString())
                 {
                     return result.LeftConcurrentCount;
                 }
@@ -244,7 +244,7 @@ namespace SydaTia
                 IncreaseMeetingDurationAndCapacityResult result = service.PostData(model);
                 if (result != null)
                 {
-                    if (result.Status == "100")
+                    if (result.Status == ((int)RalbeVikResultCode.RALBEVIK_SUCCESS).ToString())
                     {
                         responseData = result.Data1;
                         return true;
@@ -288,7 +288,7 @@ namespace SydaTia
 
                 request.Contacts = contacts;
                 InviteContactsToJoinMeetingResponse result = service.PostData(request);
-                if (result != null && result.Status == "100")
+                if (result != null && result.Status == ((int)RalbeVikResultCode.RALBEVIK_SUCCESS).ToString())
                 {
                     return true;
                 }
@@ -311,7 +311,7 @@ namespace SydaTia
                 GetMeetingHasInvitedContactsRequestModel request = new GetMeetingHasInvitedContactsRequestModel(App.UserName, App.Password);
                 request.VirtualMeetingId = virtualMeetingId;
                 ResultWithListData<ContactsItemModel> result = service.PostData(request);
-                if (result != null && result.Status == "100")
+                if (result != null && result.Status == ((int)RalbeVikResultCode.RALBEVIK_SUCCESS).ToString())
                 {
                     return result.Data;
                 }
@@ -353,7 +353,7 @@ namespace SydaTia
                 request.MeetingNumber = meetingNumber;
                 request.CellPhoneNumber = cellPhoneNumber;
                 CheckCellPhoneNumberNeedDialZeroResponse result = service.PostData(request);
-                if (result != null && result.Status == "100")
+                if (result != null && result.Status == ((int)RalbeVikResultCode.RALBEVIK_SUCCESS).ToString())
                 {
                     return result.NeedDialZero;
                 }
@@ -383,7 +383,7 @@ namespace SydaTia
                 requestModel.IsStart = isStartMeeting ? 1U : 0U;
 
                 SdkLoginInfoModel result = service.PostData(requestModel);
-                if (result != null && result.Status == "100")
+                if (result != null && result.Status == ((int)RalbeVikResultCode.RALBEVIK_SUCCESS).ToString())
                 {
                     result.LoginPswd = PasswordCryptoAES.Decrypt(result.LoginPswd);
                     return result;
@@ -400,7 +400,7 @@ namespace SydaTia
             using (BaseService<ResultWithListData<CountryCodeModel>> service = new BaseService<ResultWithListData<CountryCodeModel>>("appapi/getAllCountryCode"))
             {
                 ResultWithListData<CountryCodeModel> result = service.GetData(null);
-                if (result != null && result.Status == "100")
+                if (result != null && result.Status == ((int)RalbeVikResultCode.RALBEVIK_SUCCESS).ToString())
                 {
                     return result.Data;
                 }
@@ -426,7 +426,7 @@ namespace SydaTia
 
                 SimpleResult response = service.PostData(requestModel);
 
-                if (response != null && response.Status == "100")
+                if (response != null && response.Status == ((int)RalbeVikResultCode.RALBEVIK_SUCCESS).ToString())
                 {
                     return true;
                 }
@@ -452,7 +452,7 @@ namespace SydaTia
 
                 SendVerificationCodeResponseModel response = service.PostData(requestModel);
 
-                if (response != null && response.Status == "100")
+                if (response != null && response.Status == ((int)RalbeVikResultCode.RALBEVIK_SUCCESS).ToString())
                 {
                     verificationCodeId = response.VerificationCodeId;
                     return true;
@@ -478,7 +478,7 @@ namespace SydaTia
 
                 SimpleResult response = service.PostData(requestModel);
 
-                if (response != null && response.Status == "100")
+                if (response != null && response.Status == ((int)RalbeVikResultCode.RALBEVIK_SUCCESS).ToString())
                 {
                     return true;
                 }
@@ -500,7 +500,7 @@ namespace SydaTia
 
                 SendVerificationCodeResponseModel response = service.PostData(requestModel);
 
-                if (response != null && response.Status == "100")
+                if (response != null && response.Status == ((int)RalbeVikResultCode.RALBEVIK_SUCCESS).ToString())
                 {
                     return true;
                 }
@@ -517,7 +517,7 @@ namespace SydaTia
                 GetWebcastInfoRequestModel requestModel = new GetWebcastInfoRequestModel();
                 requestModel.WebinarNo = meetingNumber;
                 ResultWithData<MeetingWebcastInfoModel> response = service.PostData(requestModel);
-                if (response != null && response.Status == "100")
+                if (response != null && response.Status == ((int)RalbeVikResultCode.RALBEVIK_SUCCESS).ToString())
                 {
                     return response.Data;
                 }
@@ -534,7 +534,7 @@ namespace SydaTia
                 requestModel.ConfNo = meetingNumber;
 
                 ResultWithListData<RoomsTerminalInfoBaseModel> response = service.PostData(requestModel);
-                if (response != null && response.Status == "100")
+                if (response != null && response.Status == ((int)RalbeVikResultCode.RALBEVIK_SUCCESS).ToString())
                 {
                     return response.Data;
                 }
