@@ -154,7 +154,7 @@ namespace SydaTia
                         }
                         else
                         {
-                            if (ProtocolData.ProtocolType == 2)
+                            if (ProtocolData.ProtocolType == ProtocolType.Join)
                             {
                                 if (string.IsNullOrEmpty(ProtocolData.UName))
                                 {
