@@ -131,7 +131,7 @@ namespace SydaTia
 
                         if (IsOpenAPIUserMeeting)
                         {
-                            Window window = Application.Current.MainWindow as Window;
+                            Window window = Application.Current.MainWindow;
 
                             if (window is MainWindow)
                             {
