@@ -103,7 +103,7 @@ namespace SydaTia
 
                 if (ret != 0)
                 {
-                    IntPtr ptr = RalbeVikHttpClientWrapper.UnsafeNativeMethods.ErrorCodeToMessage((int)ret);
+                    IntPtr ptr = RalbeVikHttpClientWrapper.UnsafeNativeMethods.ErrorCodeToMessage(ret);
                     string errorMsg = string.Empty;
                     if (ptr != null && ptr != IntPtr.Zero)
                         errorMsg = Marshal.PtrToStringAnsi(ptr);
@@ -236,7 +236,7 @@ namespace SydaTia
 
                     if (ret != 0)
                     {
-                        IntPtr ptr = RalbeVikHttpClientWrapper.UnsafeNativeMethods.ErrorCodeToMessage((int)ret);
+                        IntPtr ptr = RalbeVikHttpClientWrapper.UnsafeNativeMethods.ErrorCodeToMessage(ret);
                         string errorMsg = string.Empty;
                         if (ptr != null && ptr != IntPtr.Zero)
                             errorMsg = Marshal.PtrToStringAnsi(ptr);
