@@ -28,8 +28,7 @@ namespace SydaTia
                         byte[] inputbuffer = new UTF8Encoding().GetBytes(toEncrypt);
                         byte[] outputBuffer = transform.TransformFinalBlock(inputbuffer, 0, inputbuffer.Length);
 
-                        var encrypted = Convert.ToBase64String(outputBuffer, 0, outputBuffer.Length);
-                        return encrypted;
+                        return Convert.ToBase64String(outputBuffer, 0, outputBuffer.Length);
                     }
                 }
             }
@@ -62,9 +61,7 @@ namespace SydaTia
 
                         byte[] decryptedBytes = transform.TransformFinalBlock(inputbuffer, 0, inputbuffer.Length);
 
-                        var decryptedstring = Encoding.UTF8.GetString(decryptedBytes);
-
-                        return decryptedstring;
+                        return Encoding.UTF8.GetString(decryptedBytes);
                     }
                 }
             }
