@@ -99,22 +99,22 @@ namespace SydaTia
             logger.Debug("Enter Into SignalExternalCommandLineArgs -- process...");
             if (args.Count > 0)
             {
-                string remainArgs = string.Empty;
+                string urlArg = string.Empty;
                 foreach (string arg in args)
                 {
                     if (arg.StartsWith("--url", StringComparison.OrdinalIgnoreCase))
                     {
-                        remainArgs = arg;
+                        urlArg = arg;
                     }
                 }
 
 
-                if (!string.IsNullOrEmpty(remainArgs))
+                if (!string.IsNullOrEmpty(urlArg))
                 {
-                    ParseParameters(remainArgs);
+                    ParseParameters(urlArg);
 
                     // 记录进入会议操作
-                    OperationLog.LogAsync("PROTOCAL_MEETING_JOIN_START", remainArgs);
+                    OperationLog.LogAsync("PROTOCAL_MEETING_JOIN_START", urlArg);
                     try
                     {
                         logger.Debug("SignalExternalCommandLineArgs -- start/join meeting.");
