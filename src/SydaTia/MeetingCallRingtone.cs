@@ -14,10 +14,10 @@ namespace SydaTia
         {
             if (ringtonePlayer == null)
             {
-                Stream callRingtonePlayer = Assembly.GetExecutingAssembly().GetManifestResourceStream("SydaTia.AudioFiles.meeting_call_ringtone.wav");
-                if (callRingtonePlayer != null)
+                Stream ringtoneStream = Assembly.GetExecutingAssembly().GetManifestResourceStream("SydaTia.AudioFiles.meeting_call_ringtone.wav");
+                if (ringtoneStream != null)
                 {
-                    ringtonePlayer = new SoundPlayer(callRingtonePlayer);
+                    ringtonePlayer = new SoundPlayer(ringtoneStream);
                     ringtonePlayer.Load();
                 }
                 else
