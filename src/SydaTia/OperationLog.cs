@@ -45,13 +45,13 @@ namespace SydaTia
                 IMLogModel imLogModel = new IMLogModel();
                 imLogModel.CalledUsers = new List<string>();
                 imLogModel.CalledUsers = relatedUsers;
-                string updateLogContent = JsonConvert.SerializeObject(imLogModel,
+                string eventDetail = JsonConvert.SerializeObject(imLogModel,
                     new JsonSerializerSettings()
                     {
                         Formatting = Newtonsoft.Json.Formatting.None,
                         TypeNameHandling = TypeNameHandling.None
                     });
-                LogAsync(eventType, updateLogContent);
+                LogAsync(eventType, eventDetail);
             }
             catch(Exception e)
             {
