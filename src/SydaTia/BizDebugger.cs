@@ -41,15 +41,15 @@ namespace SydaTia
                 return;
             }
 
-            TimeSpan n = DateTime.Now.Subtract(lastTime);
+            TimeSpan elapsed = DateTime.Now.Subtract(lastTime);
             String msg = String.Empty;
             if (string.IsNullOrEmpty(_prefix))
             {
-                msg = "RalbeVikVideoDebugger: " + message + ":" + n.TotalMilliseconds.ToString() + "\n";
+                msg = "RalbeVikVideoDebugger: " + message + ":" + elapsed.TotalMilliseconds.ToString() + "\n";
             }
             else
             {
-                msg = "RalbeVikVideoDebugger: " + _prefix + "--" + message + ":" + n.TotalMilliseconds.ToString() + "\n";
+                msg = "RalbeVikVideoDebugger: " + _prefix + "--" + message + ":" + elapsed.TotalMilliseconds.ToString() + "\n";
             }
 
             System.Diagnostics.Debugger.Log(0, "RalbeVikVideoDebugger", msg);

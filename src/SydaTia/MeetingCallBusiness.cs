@@ -271,16 +271,16 @@ namespace SydaTia
         {
             try
             {
-                MeetingCallStatusListItemModel q = CallStatusList.First(p => p.ImAccid == ImAccid);
+                MeetingCallStatusListItemModel item = CallStatusList.First(p => p.ImAccid == ImAccid);
                 
                 MeetingCallCommand cmd = new MeetingCallCommand();
 
-                q.Status = CallStatus.Canceled;
+                item.Status = CallStatus.Canceled;
                 cmd.SenderID = App.IMAccount;
                 cmd.ReceiverID = ImAccid;
-                cmd.SessionID = q.SessionID;
+                cmd.SessionID = item.SessionID;
                 cmd.CommandType = CallType.CSC;
-                cmd.MeetingID = q.MeetingID;
+                cmd.MeetingID = item.MeetingID;
 
                 NIM.TalkAPI.SendMessage(MeetingCallBusiness.CreateTextMessage(cmd));
             }

@@ -22,14 +22,14 @@ namespace SydaTia
         /// </summary>
         public static string FormatMeetingContentByLocalTime(string sourceContent, DateTime? theTime, bool getLocalTime = true)
         {
-            DateTime tempTime = DateTime.MinValue;
+            DateTime startTime = DateTime.MinValue;
             if (getLocalTime)
             {
-                tempTime = theTime == null ? DateTime.Now : theTime.Value.ToLocalTime();
+                startTime = theTime == null ? DateTime.Now : theTime.Value.ToLocalTime();
             }
             else
             {
-                tempTime = theTime == null ? DateTime.Now : theTime.Value;
+                startTime = theTime == null ? DateTime.Now : theTime.Value;
             }
 
             string timeZoneName = TimeZoneInfo.Local.DisplayName;
@@ -39,7 +39,7 @@ namespace SydaTia
                 timeZoneName = timeZoneName.Substring(0, index + 1);
             }
 
-            string theTimeStr = tempTime.ToString() + " " + timeZoneName;
+            string theTimeStr = startTime.ToString() + " " + timeZoneName;
             return sourceContent.Replace("${startTime}", theTimeStr);
         }
 

@@ -273,14 +273,14 @@ namespace SydaTia
         private System.Collections.Generic.List<byte> Data = new System.Collections.Generic.List<byte>();
 
 
-        public void AddData(byte[] vs)
+        public void AddData(byte[] bytes)
         {
-            if (vs == null)
+            if (bytes == null)
             {
                 return;
             }
 
-            this.Data.AddRange(vs);
+            this.Data.AddRange(bytes);
         }
 
         public byte[] GetData()
