@@ -202,7 +202,7 @@ namespace SydaTia
                 //时间段延长
                 selectTimePeriod.StartTime = selectTimePeriod.StartTime.AddMinutes(-StartAhead);
                 //是否已将所有选择按钮设置为可用
-                Boolean is_bountOv = false;
+                Boolean allSelectBtnEnabled = false;
 
                 foreach (RoomBasicMeetingListDataModel r in roomList_match_room_capacity)
                 {
@@ -211,7 +211,7 @@ namespace SydaTia
                     {
                         SetAllSelectBtnEnabled();
                         //所有时间均可选，结束循环。
-                        is_bountOv = true;
+                        allSelectBtnEnabled = true;
                         break;
                     }
 
@@ -242,7 +242,7 @@ namespace SydaTia
                     }
                 }
 
-                if (is_bountOv)
+                if (allSelectBtnEnabled)
                 {
                     break;
                 }
