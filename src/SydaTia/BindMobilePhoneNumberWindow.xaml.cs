@@ -199,8 +199,7 @@ namespace SydaTia
             }
 
             string strCountdown = this.TryFindResource("BindMobilePhoneNumberWindow_ResendVerificationCodeCountdownTemplate").ToString();// "重新发送({0})";
-            string strCountdown_ = string.Format(System.Globalization.CultureInfo.InvariantCulture, strCountdown, this.LeftSecondsCanResend);
-            this.ResendCountdownTextBlock.Text = strCountdown_;
+            this.ResendCountdownTextBlock.Text = string.Format(System.Globalization.CultureInfo.InvariantCulture, strCountdown, this.LeftSecondsCanResend);
         }
 
         private void ShowFloatTips(string message)
