@@ -97,7 +97,7 @@ namespace SydaTia
         {
             LoadSenderInfo();
             timerToClose = new DispatcherTimer();
-            timerToClose.Interval = new TimeSpan(0, 0, 60);
+            timerToClose.Interval = new TimeSpan(0, 0, MeetingCallBusiness.kCallTimeout_s);
             timerToClose.Tick += TimerToClose_Tick;
             timerToClose.Start();
 
