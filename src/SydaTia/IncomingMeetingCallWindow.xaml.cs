@@ -116,11 +116,10 @@ namespace SydaTia
         {
             set
             {
-                var name = value;
-                textBlockInviteTips.Text = name + TryFindResource("MeetingCallWindow_InviteTemplate").ToString();
-                if (string.IsNullOrEmpty(name))
+                textBlockInviteTips.Text = value + TryFindResource("MeetingCallWindow_InviteTemplate").ToString();
+                if (string.IsNullOrEmpty(value))
                     return;
-                this.textAvatar.Text = name.Substring(0, 1).ToUpperInvariant();
+                this.textAvatar.Text = value.Substring(0, 1).ToUpperInvariant();
             }
         }
 
