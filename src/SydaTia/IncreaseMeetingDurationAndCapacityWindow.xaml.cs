@@ -131,7 +131,7 @@ namespace SydaTia
                     ApplyDurationIncreaseBtn.IsEnabled = true;
                 }
 
-                int new_duration = CurrentDuration + (int)((Duration + 0.5) * 60);
+                int new_duration = CurrentDuration + (int)((Duration + kDurationStep) * 60);
                 if (new_duration > 1440)
                 {
                     IncreaseDurationValueBtn.IsEnabled = false;
