@@ -487,8 +487,8 @@ namespace SydaTia
             if (Capacity + CurrentCapacity > MeetingMaxCapacity)
             {
                 //参数不合法
-                var successPromptTemplate = this.TryFindResource("IncreaseMeetingDurationAndCapacityWindow_CapacityExpansionPrompt").ToString();
-                var content = string.Format(CultureInfo.InvariantCulture, successPromptTemplate, MeetingMaxCapacity - CurrentCapacity);
+                var expansionPromptTemplate = this.TryFindResource("IncreaseMeetingDurationAndCapacityWindow_CapacityExpansionPrompt").ToString();
+                var content = string.Format(CultureInfo.InvariantCulture, expansionPromptTemplate, MeetingMaxCapacity - CurrentCapacity);
                 ShowMessageBox(content);
                 return;
             }
