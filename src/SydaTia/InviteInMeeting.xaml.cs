@@ -535,17 +535,17 @@ namespace SydaTia
                 {
                     if (isHost)
                     {
-                        SafeNativeMethods.SetIncreaseDurationAndCapacityButtonVisibility(1);
+                        SafeNativeMethods.SetIncreaseDurationAndCapacityButtonVisibility(SafeNativeMethods.INCREASEDURATIONANDCAPACITYBTN_VISIBLE);
                         App.PrepareConcurrentMeetingPrompt();
                     }
                     else
                     {
-                        SafeNativeMethods.SetIncreaseDurationAndCapacityButtonVisibility(0);
+                        SafeNativeMethods.SetIncreaseDurationAndCapacityButtonVisibility(SafeNativeMethods.INCREASEDURATIONANDCAPACITYBTN_INVISIBLE);
                     }
                 }
                 else
                 {
-                    SafeNativeMethods.SetIncreaseDurationAndCapacityButtonVisibility(0);
+                    SafeNativeMethods.SetIncreaseDurationAndCapacityButtonVisibility(SafeNativeMethods.INCREASEDURATIONANDCAPACITYBTN_INVISIBLE);
                     if (App.ConfRemaindTimer != null && App.ConfRemaindTimer.IsEnabled)
                     {
                         App.ConfRemaindTimer.Stop();
