@@ -1064,7 +1064,7 @@ namespace SydaTia
 
         #endregion
         #region Room system support
-        private void textBox2_TextChanged(object sender, TextChangedEventArgs e)
+        private void txtCode_TextChanged(object sender, TextChangedEventArgs e)
         {
             checkRoomSysInput();
         }
