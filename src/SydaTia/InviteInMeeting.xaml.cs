@@ -856,8 +856,8 @@ namespace SydaTia
                 return;
             }
             string meetingParas = this.MeetingID + ";" + language;
-            Action<Object> dele = new Action<Object>(cb);
-            Task.Factory.StartNew(dele, meetingParas); 
+            Action<Object> openEmailInvitation = new Action<Object>(OpenEmailInvitation);
+            Task.Factory.StartNew(openEmailInvitation, meetingParas); 
         }
 
         /// <summary>
@@ -1259,7 +1259,7 @@ namespace SydaTia
         #endregion
         
         #region email sending related functions
-        private void cb(Object meetingParas)
+        private void OpenEmailInvitation(Object meetingParas)
         {
             string[] p = (meetingParas as string).Split(';');
             string location;
