@@ -445,7 +445,7 @@ namespace SydaTia
                 throw new RalbeVikUIBizException(this.TryFindResource("common_connectionFailed").ToString());
             }
 
-            Action dele = new Action(() => {
+            Action loadUI = new Action(() => {
                 // init meeting password
                 if (!String.IsNullOrEmpty(Meeting.Password))
                 {
@@ -561,7 +561,7 @@ namespace SydaTia
                     }
                 }
             });
-            this.Dispatcher.BeginInvoke(dele, null);
+            this.Dispatcher.BeginInvoke(loadUI, null);
         }
 
         private void InitCountryList()
