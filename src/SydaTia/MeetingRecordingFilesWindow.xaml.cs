@@ -73,7 +73,7 @@ namespace SydaTia
 
         private void Window_Closed(object sender, EventArgs e)
         {
-            Window win = Instance.Owner as Window;
+            Window win = Instance.Owner;
             if(win != null)
             {
                 win.Activate();
