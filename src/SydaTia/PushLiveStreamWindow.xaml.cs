@@ -61,7 +61,7 @@ namespace SydaTia
             }
 
 			int ret = SafeNativeMethods.StartPushLiveStream(this.LiveStreamUrlTextBox.Text, key, this.LiveStreamWatchUrlTextBox.Text);
-			if (ret != 0) {
+			if (ret != (int)SafeNativeMethods.StartPushLiveStreamResult.SUCCESS) {
 				string retStr = ret.ToString(CultureInfo.InvariantCulture);
 				LogManager.GetCurrentClassLogger().Error("failed to push live stream, error = " + retStr);
 				App.ShowSDKStyleMessageBox(this.TryFindResource("PushLiveStreamWindow_FailedToPushLiveStream").ToString() + retStr, 10);
