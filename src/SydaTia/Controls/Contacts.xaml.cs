@@ -120,7 +120,7 @@ namespace SydaTia.Controls
         /// <summary>
         /// 起始部门ID
         /// </summary>
-        private const uint kShiftRootDepartmentId = 0;
+        private const uint kRootDepartmentId = 0;
 
         /// <summary>
         /// 通讯录列表缓存数据
@@ -388,7 +388,7 @@ namespace SydaTia.Controls
             else
             {
                 DepartmentPathToolContainer.Visibility = System.Windows.Visibility.Collapsed;
-                GetContactListDataFromServer(0, 0);
+                GetContactListDataFromServer(kRootDepartmentId, 0);
             }
         }
 
@@ -2103,19 +2103,19 @@ namespace SydaTia.Controls
 
         private void btnLoadMoreContacts_Click(object sender, RoutedEventArgs e)
         {
-            uint index = 0;
+            uint deptId = kRootDepartmentId;
             if (CurrentDepartment != null)
             {
-                index = CurrentDepartment.Id;
+                deptId = CurrentDepartment.Id;
             }
 
-            if (!CachedContactListData.ContainsKey(index))
+            if (!CachedContactListData.ContainsKey(deptId))
             {
                 NLog.LogManager.GetCurrentClassLogger().Error("load more cliced, but no cached data.");
                 return;
             }
 
-            var data = CachedContactListData[index];
+            var data = CachedContactListData[deptId];
             if (data.CachedPages >= data.TotalPages)
             {
                 NLog.LogManager.GetCurrentClassLogger().Error("load more cliced, cached data is incorrect.");
@@ -2124,7 +2124,7 @@ namespace SydaTia.Controls
 
             IsLoadingContacts = true;
 
-            GetContactListDataFromServer(index, data.CachedPages + 1);
+            GetContactListDataFromServer(deptId, data.CachedPages + 1);
         }
 
         private void btnLoadMoreSearchResult_Click(object sender, RoutedEventArgs e)
