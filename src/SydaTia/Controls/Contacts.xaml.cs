@@ -383,7 +383,7 @@ namespace SydaTia.Controls
                 }
 
                 AddChildDepartmentToContactListUI();
-                GetContactListDataFromServer((uint)CurrentDepartment.Id, 0);
+                GetContactListDataFromServer(CurrentDepartment.Id, 0);
             }
             else
             {
