@@ -315,7 +315,7 @@ namespace SydaTia.Controls
                     try
                     {
                         // 加载可更改会议室的信息
-                        if (RoomsCapacityList == null && App.AccountType == SydaTia.ViewModels.AccountType.ShareUser)
+                        if (RoomsCapacityList == null && App.AccountType == SydaTia.ViewModels.AccountType.Shared)
                         {
                             RoomsCapacityList = App.ConferenceService.GetMeetingRoomsAvailability(DateTime.Now, 15, 0);
                         }
@@ -1148,7 +1148,7 @@ namespace SydaTia.Controls
             }
             else
             {
-                if (App.AccountType == AccountType.ShareUser)
+                if (App.AccountType == AccountType.Shared)
                 {
                     ShareTypeUserSelectRoomLayer.Visibility = System.Windows.Visibility.Visible;
                     ShareTypeUserSelectRoomControl.MinimumParticipantCount = SelectedContactCollection.Count + 1;
@@ -1411,7 +1411,7 @@ namespace SydaTia.Controls
 
                         // 呼叫预置的联系人可能增加会议中的参加人员，需要判断参加会议人数的容量，否则浪费了带宽
                         int confCapacity;
-                        if (App.AccountType == AccountType.ShareUser || App.AccountType == AccountType.Exclusive)
+                        if (App.AccountType == AccountType.Shared || App.AccountType == AccountType.Exclusive)
                         {
                             confCapacity = App.CurrentMeetingCapacity;
                         }
@@ -1437,7 +1437,7 @@ namespace SydaTia.Controls
                         {
                             confCapacity = App.PrivateMeetingRoomCapacity;
                         }
-                        else if (App.AccountType == AccountType.ShareUser)
+                        else if (App.AccountType == AccountType.Shared)
                         {
                             if (RoomsCapacityList != null && RoomsCapacityList.Count > 0)
                             {

@@ -54,7 +54,7 @@ namespace SydaTia.Controls
 			minuteInput.SelectItemIndex(0);
 			UpdateRoomsAvailabilityWhenDurationChange = true;
 			//设置控件可见状态
-			if (App.AccountType == ViewModels.AccountType.SharedUser)
+			if (App.AccountType == ViewModels.AccountType.Shared)
 			{
 				SharedUserCapacityContainer.Visibility = Visibility.Visible;
 				ConcurrentCapacityContainer.Visibility = Visibility.Hidden;
@@ -285,7 +285,7 @@ namespace SydaTia.Controls
 					StartTime = System.DateTime.Now,
 				};
 				appointmentDetails.EndTime = appointmentDetails.StartTime.AddHours(hourInput.SelectedNumber).AddMinutes(minuteInput.SelectedNumber);
-				if (App.AccountType == ViewModels.AccountType.SharedUser)//使用独占资源开启快速会议
+				if (App.AccountType == ViewModels.AccountType.Shared)//使用独占资源开启快速会议
 				{
 					if (availableParties.SelectedIndex < 0)//没有可用的会议室
 					{
@@ -348,7 +348,7 @@ namespace SydaTia.Controls
 				}
 				else //错误弹框
 				{
-					if (App.AccountType == ViewModels.AccountType.SharedUser)
+					if (App.AccountType == ViewModels.AccountType.Shared)
 					{
 						mainWindow.ShowMessageBox(this.FindResource("ReserveRoomError").ToString(), messageBoxText);
 					}
@@ -466,7 +466,7 @@ namespace SydaTia.Controls
 		/// </summary>
 		private void UpdateMeetingRoomsCapacityInfo()
 		{
-			if (App.AccountType == ViewModels.AccountType.SharedUser)//使用独占资源开启快速会议
+			if (App.AccountType == ViewModels.AccountType.Shared)//使用独占资源开启快速会议
 			{
 				this.UpdateAvailableRooms();
 			}
