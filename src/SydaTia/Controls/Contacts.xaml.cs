@@ -1072,8 +1072,8 @@ namespace SydaTia.Controls
             {
                 if (!EnableCallWhenInMeeting)
                 {
-                    string canNotCallInMeetingFormat = TryFindResource("Contacts_CanNotCallInMeeting").ToString();
-                    ShowFloatTips(canNotCallInMeetingFormat);
+                    string canNotCallInMeetingErrorMessage = TryFindResource("Contacts_CanNotCallInMeeting").ToString();
+                    ShowFloatTips(canNotCallInMeetingErrorMessage);
 
                     return;
                 }
@@ -1194,13 +1194,13 @@ namespace SydaTia.Controls
                     {
                         if (leftCount > 1)
                         {
-                            string temp = string.Format(System.Globalization.CultureInfo.InvariantCulture, leftConcurrencyResourseInsufficientFormat, leftCount - 1);
-                            ShowFloatTips(temp);
+                            string errorMessage = string.Format(System.Globalization.CultureInfo.InvariantCulture, leftConcurrencyResourseInsufficientFormat, leftCount - 1);
+                            ShowFloatTips(errorMessage);
                         }
                         else
                         {
-                            string temp = string.Format(System.Globalization.CultureInfo.InvariantCulture, leftConcurrencyResourseInsufficientFormat, 0);
-                            ShowFloatTips(temp);
+                            string errorMessage = string.Format(System.Globalization.CultureInfo.InvariantCulture, leftConcurrencyResourseInsufficientFormat, 0);
+                            ShowFloatTips(errorMessage);
                         }
 
                         return;
@@ -1424,8 +1424,8 @@ namespace SydaTia.Controls
                         if (SelectedContactCollection.Count + SafeNativeMethods.GetParticipantCount() + 1 > confCapacity)
                         {
                             // 超过了会议人数限制的话，禁止继续加入参加会议的人员。
-                            string reachInviteLimitPrompted = TryFindResource("Contacts_MeetingRoomIsFull").ToString();
-                            ShowFloatTips(reachInviteLimitPrompted);
+                            string meetingRoomIsFullPrompt = TryFindResource("Contacts_MeetingRoomIsFull").ToString();
+                            ShowFloatTips(meetingRoomIsFullPrompt);
                             return;
                         }
                     }
@@ -1456,8 +1456,8 @@ namespace SydaTia.Controls
 
                         if (SelectedContactCollection.Count + 1 + 1 > confCapacity)
                         {
-                            string reachInviteLimitPrompted = TryFindResource("Contacts_MeetingRoomIsFull").ToString();
-                            ShowFloatTips(reachInviteLimitPrompted);
+                            string meetingRoomIsFullPrompt = TryFindResource("Contacts_MeetingRoomIsFull").ToString();
+                            ShowFloatTips(meetingRoomIsFullPrompt);
                             return;
                         }
                     }
