@@ -814,9 +814,9 @@ namespace SydaTia
             mainWnd.HideLoadingBox();
         }
 
-        private void timeInput_SelectedTimeChanged(DateTime obj)
+        private void timeInput_SelectedTimeChanged(DateTime selectedTime)
         {
-            this.datePicker.SetDate(obj);
+            this.datePicker.SetDate(selectedTime);
             UpdateMeetingRoomsCapacityInfo();
         }
 
@@ -1023,18 +1023,18 @@ namespace SydaTia
 
             int lastSelectedCapIndex = this.CapacityWithAvailabilityComboBox.SelectedIndex;
             this.CapacityWithAvailabilityComboBox.Items.Clear();
-            foreach (RoomCapacityModel temp in this.RoomsCapacityList)
+            foreach (RoomCapacityModel room in this.RoomsCapacityList)
             {
                 string item = null;
-                if (temp.AvailableCount > 0)
+                if (room.AvailableCount > 0)
                 {
                     string roomVacant = this.FindResource("RoomVacant").ToString();
-                    item = string.Format("{0} {1}", temp.Capacity, roomVacant);
+                    item = string.Format("{0} {1}", room.Capacity, roomVacant);
                 }
                 else
                 {
                     string roomEngaged = this.FindResource("RoomEngaged").ToString();
-                    item = string.Format("{0} {1}", temp.Capacity, roomEngaged);
+                    item = string.Format("{0} {1}", room.Capacity, roomEngaged);
                 }
                 this.CapacityWithAvailabilityComboBox.Items.Add(item);
             }
@@ -1156,15 +1156,15 @@ namespace SydaTia
             {
                 //选择时间为当天则，可预约时段为当前时间至次日23时59分59秒
                 availableTimeBeginTime = DateTime.Now;
-                var temp = DateTime.Now.AddDays(1);
-                availableTimeEndTime = new DateTime(temp.Year, temp.Month, temp.Day, 23, 59, 59);
+                var nextDay = DateTime.Now.AddDays(1);
+                availableTimeEndTime = new DateTime(nextDay.Year, nextDay.Month, nextDay.Day, 23, 59, 59);
             }
             else
             {
                 //选择时间为次日及以后则，可预约时段为会议开始当天预约提前量前的0时，至次日23时59分59秒
                 availableTimeBeginTime = new DateTime(this.timeInput.SelectedTime.Year, this.timeInput.SelectedTime.Month, this.timeInput.SelectedTime.Day);
-                var temp = availableTimeBeginTime.AddDays(1);
-                availableTimeEndTime = new DateTime(temp.Year, temp.Month, temp.Day, 23, 59, 59);
+                var nextDay = availableTimeBeginTime.AddDays(1);
+                availableTimeEndTime = new DateTime(nextDay.Year, nextDay.Month, nextDay.Day, 23, 59, 59);
                 availableTimeBeginTime = availableTimeBeginTime.AddMinutes(-startAheadTimeSpan);
             }
 
