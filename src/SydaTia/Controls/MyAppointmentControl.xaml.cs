@@ -229,8 +229,8 @@ namespace SydaTia.Controls
                             {
                                 var errorRes = string.Empty;
 
-                                if ((int)App.AccountType == (int)AccountType.Exclusive
-                                    || (int)App.AccountType == (int)AccountType.Concurrent
+                                if (App.AccountType == AccountType.Exclusive
+                                    || App.AccountType == AccountType.Concurrent
                                     )
                                 {
                                     if (appointment.StartTime.AddMinutes(-appointment.SpanStartAhead) > DateTime.Now)
