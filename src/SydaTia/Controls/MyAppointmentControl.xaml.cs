@@ -87,13 +87,13 @@ namespace SydaTia.Controls
                     MyAppointment.Add(appointment);
                 }
 
-                var appointmentDateGroup = from a in MyAppointment
-                                           group a by a.StartTime.Date into g
-                                           select g;
-                var appointmentDateGroup2 = from a in MyAppointment
-                                            group a by a.EndTime.Date into g
-                                            select g;
-                var appointmentDates = appointmentDateGroup.Union(appointmentDateGroup2);
+                var appointmentStartDateGroup = from a in MyAppointment
+                                                group a by a.StartTime.Date into g
+                                                select g;
+                var appointmentEndDateGroup = from a in MyAppointment
+                                              group a by a.EndTime.Date into g
+                                              select g;
+                var appointmentDates = appointmentStartDateGroup.Union(appointmentEndDateGroup);
                 meetingCalendar.AppointmentDates = new ObservableCollection<DateTime>(
                     (from g in appointmentDates
                     select g.Key).Distinct());
@@ -217,8 +217,8 @@ namespace SydaTia.Controls
 
                             if (appointment.EnableWatermark && (App.VideoSdkLoginStatus != LoginStatus.Online))
                             {
-                                var str = TryFindResource("MeetingTips_NeedReLoginToStartMeeting").ToString();
-                                (Application.Current.MainWindow as MainWindow).ShowMessageBox(str, "");
+                                var errorMessage = TryFindResource("MeetingTips_NeedReLoginToStartMeeting").ToString();
+                                (Application.Current.MainWindow as MainWindow).ShowMessageBox(errorMessage, "");
 
                                 break;
                             }
