@@ -211,8 +211,8 @@ namespace SydaTia.Controls
 		{
 			bool bIsAlphabetic = IsAlphabetic(e.Text);
 			bool bInvalidInput = false;
-			int okLen = textHostPassword.Text.Length - textHostPassword.SelectionLength + e.Text.Length;
-			if (!bIsAlphabetic || okLen > 10)
+			int inputLength = textHostPassword.Text.Length - textHostPassword.SelectionLength + e.Text.Length;
+			if (!bIsAlphabetic || inputLength > 10)
 			{
 				bInvalidInput = true;
 			}
@@ -233,20 +233,20 @@ namespace SydaTia.Controls
 
 		private void PasteMeetingPswdHandler(object sender, DataObjectPastingEventArgs e)
 		{
-			bool bIsAlphabetic = false;
+			bool needAccept = false;
 			if (e.DataObject.GetDataPresent(typeof(String)))
 			{
 				String TextInput = e.DataObject.GetData(typeof(String)) as String;
 				if (IsAlphabetic(TextInput))
 				{
-					bIsAlphabetic = true;
+					needAccept = true;
 				}
-				if (bIsAlphabetic && (textHostPassword.Text.Length - textHostPassword.SelectionLength + TextInput.Length) > 10)
+				if (needAccept && (textHostPassword.Text.Length - textHostPassword.SelectionLength + TextInput.Length) > 10)
 				{
-					bIsAlphabetic = false;
+					needAccept = false;
 				}
 			}
-			if (!bIsAlphabetic)
+			if (!needAccept)
 			{
 				e.CancelCommand();
 				ShowMeetingPswdPrompt();
@@ -372,38 +372,38 @@ namespace SydaTia.Controls
 			int durationMinutes = hourInput.SelectedNumber * 60 + minuteInput.SelectedNumber;
 			RoomsCapacityList = App.ConferenceService.GetMeetingRoomsAvailability(System.DateTime.Now, durationMinutes, 0);
 			//更新会议坐席选项下拉框
-			int firstIndex = availableParties.SelectedIndex;
+			int lastSelectedCapIndex = availableParties.SelectedIndex;
 			availableParties.Items.Clear();
 			foreach (var room in RoomsCapacityList)
 			{
 				string capacityString = "";
 				if (room.AvailableCount > 0)
 				{
-					var completedString = this.FindResource("RoomVacant").ToString();
-					capacityString = string.Format( "{0} {1}", room.Capacity, completedString);
+					var roomVacant = this.FindResource("RoomVacant").ToString();
+					capacityString = string.Format( "{0} {1}", room.Capacity, roomVacant);
 				}
 				else
 				{
-					var showString = this.FindResource("RoomEngaged").ToString();
-					capacityString = string.Format( "{0} {1}", room.Capacity, showString);
+					var roomEngaged = this.FindResource("RoomEngaged").ToString();
+					capacityString = string.Format( "{0} {1}", room.Capacity, roomEngaged);
 				}
 				availableParties.Items.Add(capacityString);
 			}
 			if (RoomsCapacityList.Count > 0)
 			{
-				if (firstIndex < 0)
+				if (lastSelectedCapIndex < 0)
 				{
 					availableParties.SelectedIndex = 0;
 				}
 				else
 				{
-					availableParties.SelectedIndex = firstIndex;
+					availableParties.SelectedIndex = lastSelectedCapIndex;
 				}
 			}
 		}
 
 
-		private void ConfDurationChanged(int num)
+		private void ConfDurationChanged(int selectedNumber)
 		{
 			if ((hourInput.SelectedNumber * 60 + minuteInput.SelectedNumber) == 0)
 			{
