@@ -94,7 +94,7 @@ namespace SydaTia.Controls
 
         #region meeting participant count and duration
 
-        private void ConfDurationChanged(int obj)
+        private void ConfDurationChanged(int selectedNumber)
         {
             UpdateAvailableRooms();
         }
@@ -140,28 +140,28 @@ namespace SydaTia.Controls
 
         void PreviewMeetingTopicTextInput(string TextInput, TextCompositionEventArgs e, bool CheckLength)
         {
-            char[] separator = { '\\', '/', ':', '*', '?', '"', '<', '>', '|' };
-            bool IsEdited = false;
-            bool IsLengthChecked = false;
+            char[] invalidCharacters = { '\\', '/', ':', '*', '?', '"', '<', '>', '|' };
+            bool containInvalidCharacter = false;
+            bool moreThan128Char = false;
 
-            foreach (char t in separator)
+            foreach (char t in invalidCharacters)
             {
                 if (TextInput.IndexOf(t) >= 0)
                 {
-                    IsEdited = true;
+                    containInvalidCharacter = true;
                     break;
                 }
             }
             if (CheckLength && txtTopic.Text.Length - txtTopic.SelectionLength + TextInput.Length > 128)
             {
-                IsLengthChecked = true;
+                moreThan128Char = true;
                 MeetingTopicPromptTextBlock.Text = this.FindResource("appointment_MeetingTopicLengthPrompt").ToString();
             }
-            if (IsEdited)
+            if (containInvalidCharacter)
             {
                 MeetingTopicPromptTextBlock.Text = this.FindResource("appointment_InvalidCharacterInMeetingTopic").ToString();
             }
-            if (IsEdited || IsLengthChecked)
+            if (containInvalidCharacter || moreThan128Char)
             {
                 e.Handled = true;
                 MeetingTopicPrompt.Visibility = Visibility.Visible;
@@ -248,20 +248,20 @@ namespace SydaTia.Controls
         {
             // only when this is allowed will the text actually be pasted
             // e.CancelCommand() prevents the text from being pasted
-            bool IsAlpha = false;
+            bool needAccept = false;
 
             if (e.DataObject.GetDataPresent(typeof(string)))
             {
                 string TextInput = e.DataObject.GetData(typeof(string)) as string;
                 if (IsAlphabetic(TextInput))
-                    IsAlpha = true;
+                    needAccept = true;
 
-                if (IsAlpha == true && textHostPassword.Text.Length - textHostPassword.SelectionLength + TextInput.Length > 10)
+                if (needAccept == true && textHostPassword.Text.Length - textHostPassword.SelectionLength + TextInput.Length > 10)
                 {
-                    IsAlpha = false;
+                    needAccept = false;
                 }
             }
-            if (!IsAlpha)
+            if (!needAccept)
             {
                 e.CancelCommand();
                 ShowMeetingPswdPrompt();
@@ -276,23 +276,23 @@ namespace SydaTia.Controls
             int conferenceDuration = hourInput.SelectedNumber * 60 + minuteInput.SelectedNumber;
             RoomsCapacityList = App.ConferenceService.GetMeetingRoomsAvailability(DateTime.Now, conferenceDuration, 0);
 
-            var tmpIndex = availableParties.SelectedIndex;
+            var lastSelectedCapIndex = availableParties.SelectedIndex;
 
             availableParties.Items.Clear();
             foreach (RoomCapacityModel item in RoomsCapacityList)
             {
-                string tmpString;
+                string capacityString;
                 if (item.AvailableCount > 0)
                 {
-                    string s = this.FindResource("RoomVacant").ToString();
-                    tmpString = string.Format("{0} {1}", item.Capacity, s);
+                    string roomVacant = this.FindResource("RoomVacant").ToString();
+                    capacityString = string.Format("{0} {1}", item.Capacity, roomVacant);
                 }
                 else
                 {
-                    string m = this.FindResource("RoomEngaged").ToString();
-                    tmpString = string.Format("{0} {1}", item.Capacity, m);
+                    string roomEngaged = this.FindResource("RoomEngaged").ToString();
+                    capacityString = string.Format("{0} {1}", item.Capacity, roomEngaged);
                 }
-                availableParties.Items.Add(tmpString);
+                availableParties.Items.Add(capacityString);
             }
 
             if (RoomsCapacityList.Count > 0)
@@ -317,13 +317,13 @@ namespace SydaTia.Controls
                 }
                 else
                 {
-                    if (tmpIndex < 0)
+                    if (lastSelectedCapIndex < 0)
                     {
                         availableParties.SelectedIndex = 0;
                     }
                     else
                     {
-                        availableParties.SelectedIndex = tmpIndex;
+                        availableParties.SelectedIndex = lastSelectedCapIndex;
                     }
                 }
             }
