@@ -11,9 +11,7 @@ namespace SydaTia.Converters
     {
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            var TheValue = (AppointmentTypeEnum)value;
-
-            switch (TheValue)
+            switch ((AppointmentTypeEnum)value)
             {
                 case AppointmentTypeEnum.Selection:
                     return new SolidColorBrush(Color.FromArgb(0xFF, 94, 198, 116));
