@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using System.Windows.Media.Animation;
-using SydaTia.Models.Response;
 
 namespace SydaTia
 {
@@ -122,7 +121,6 @@ namespace SydaTia
             set
             {
                 SetValue(ParentMenuSelectedItemIndexProperty, value);
-                LoginDataModel data = new LoginDataModel();
 
                 if (MenuItemIndexChanged != null)
                 {
