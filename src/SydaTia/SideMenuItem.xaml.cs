@@ -97,44 +97,44 @@ namespace SydaTia
         /// </summary>
         private void InitBinding()
         {
-            MultiBinding mb = new MultiBinding();
-            Binding b1 = new Binding("AvatarName")
+            MultiBinding avatarBinding = new MultiBinding();
+            Binding avatarNameBinding = new Binding("AvatarName")
             {
                 Source = this
             };
-            Binding b2 = new Binding("IsActive")
+            Binding avatarIsActiveBinding = new Binding("IsActive")
             {
                 Source = this
             };
-            mb.Bindings.Add(b1);
-            mb.Bindings.Add(b2);
-            mb.Converter = new MenuItemAvatarConverter();
-            avatar.SetBinding(Border.BackgroundProperty, mb);
-            MultiBinding mb1 = new MultiBinding();
-            Binding b11 = new Binding("MenuItemType")
+            avatarBinding.Bindings.Add(avatarNameBinding);
+            avatarBinding.Bindings.Add(avatarIsActiveBinding);
+            avatarBinding.Converter = new MenuItemAvatarConverter();
+            avatar.SetBinding(Border.BackgroundProperty, avatarBinding);
+            MultiBinding foregroundBinding = new MultiBinding();
+            Binding menuItemTypeBinding = new Binding("MenuItemType")
             {
                 Source = this,
                 Mode = BindingMode.OneWay
             };
-            Binding b12 = new Binding("IsActive")
+            Binding isActiveBinding = new Binding("IsActive")
             {
                 Source = this,
                 Mode = BindingMode.OneWay
             };
-            mb1.Bindings.Add(b12);
-            mb1.Bindings.Add(b11);
-            mb1.Converter = new MenuItemForeColorConverter();
-            menuText.SetBinding(TextBlock.ForegroundProperty, mb1);
-            MultiBinding mb2 = new MultiBinding();
-            mb2.Bindings.Add(b12);
-            mb2.Bindings.Add(b11);
-            mb2.Converter = new MenuItemBgColorConverter();
-            this.SetBinding(BackgroundProperty, mb2);
-            MultiBinding mb3 = new MultiBinding();
-            mb3.Bindings.Add(b12);
-            mb3.Bindings.Add(b11);
-            mb3.Converter = new MenuItemBorderColorConverter();
-            this.SetBinding(BorderBrushProperty, mb3);
+            foregroundBinding.Bindings.Add(isActiveBinding);
+            foregroundBinding.Bindings.Add(menuItemTypeBinding);
+            foregroundBinding.Converter = new MenuItemForeColorConverter();
+            menuText.SetBinding(TextBlock.ForegroundProperty, foregroundBinding);
+            MultiBinding backgroundBinding = new MultiBinding();
+            backgroundBinding.Bindings.Add(isActiveBinding);
+            backgroundBinding.Bindings.Add(menuItemTypeBinding);
+            backgroundBinding.Converter = new MenuItemBgColorConverter();
+            this.SetBinding(BackgroundProperty, backgroundBinding);
+            MultiBinding borderBrushBinding = new MultiBinding();
+            borderBrushBinding.Bindings.Add(isActiveBinding);
+            borderBrushBinding.Bindings.Add(menuItemTypeBinding);
+            borderBrushBinding.Converter = new MenuItemBorderColorConverter();
+            this.SetBinding(BorderBrushProperty, borderBrushBinding);
         }
         #endregion
         #region Event Handler

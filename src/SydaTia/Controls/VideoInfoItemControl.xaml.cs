@@ -25,14 +25,14 @@ namespace SydaTia.Controls
             BizDebugger.Instance.Debug("Start init VideoInfoItemControl");
             InitializeComponent();
             this.AvatarName = "VideoFileIcon";
-            var _Multi = new MultiBinding();
-            Binding _BindingToAvatarName = new Binding("AvatarName") { Source = this };
-            Binding _BindingToIsActive = new Binding("IsActive") { Source = this };
-            _Multi.Bindings.Add(_BindingToAvatarName);
-            _Multi.Bindings.Add(_BindingToIsActive);
+            var avatarBinding = new MultiBinding();
+            Binding avatarNameBinding = new Binding("AvatarName") { Source = this };
+            Binding isActiveBinding = new Binding("IsActive") { Source = this };
+            avatarBinding.Bindings.Add(avatarNameBinding);
+            avatarBinding.Bindings.Add(isActiveBinding);
 
-            _Multi.Converter = new MenuItemAvatarConverter();
-            avatar.SetBinding(Border.BackgroundProperty, _Multi);
+            avatarBinding.Converter = new MenuItemAvatarConverter();
+            avatar.SetBinding(Border.BackgroundProperty, avatarBinding);
         }
         public string FileName
         {
