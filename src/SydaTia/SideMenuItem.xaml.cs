@@ -181,7 +181,7 @@ namespace SydaTia
         #endregion
         #endregion
 
-        public void SetAvatarMargin(double marginValue)
+        public void SetMenuTextTopMargin(double marginValue)
         {
             menuText.Margin = new Thickness(menuText.Margin.Left, marginValue, menuText.Margin.Right, menuText.Margin.Bottom);
         }
