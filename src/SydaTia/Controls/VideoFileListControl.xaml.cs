@@ -52,7 +52,7 @@ namespace SydaTia.Controls
                     infoControl.FileName = item.RecordName;
                     infoControl.FullName = item.RecordPath;
                     infoControl.TimeDescription = item.RecordTime;
-                    infoControl.MainWindow = ContainerWindow;
+                    infoControl.ContainerWindow = ContainerWindow;
                     lastGroupControl.VideoInfoItemContainer.Children.Add(infoControl);
                     this.NoFilesContainer.Visibility = Visibility.Collapsed;
                 }   

@@ -75,11 +75,11 @@ namespace SydaTia.Controls
             this.contextMenuPopup.IsOpen = true;
         }
 
-        public IVideoFileListControlContainer MainWindow { get; set; }
+        public IVideoFileListControlContainer ContainerWindow { get; set; }
 
         private void ContextMenuItemControl_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            this.MainWindow.ShowLoadingBox();
+            this.ContainerWindow.ShowLoadingBox();
             switch ((sender as Control).Tag.ToString())
             {
                 case "openDir":
@@ -89,7 +89,7 @@ namespace SydaTia.Controls
                     }
                     catch
                     {
-                        this.MainWindow.ShowMessageBox(FindResource("FailedOpenFolder").ToString(), "");
+                        this.ContainerWindow.ShowMessageBox(FindResource("FailedOpenFolder").ToString(), "");
                     }
                     break;
                 case "soundOnly":
@@ -99,21 +99,21 @@ namespace SydaTia.Controls
                         if (!playRst)
                         {
                             this.contextMenuPopup.IsOpen = false;
-                            this.MainWindow.ShowMessageBox(FindResource("videoList_fileNotFound").ToString(), "");
+                            this.ContainerWindow.ShowMessageBox(FindResource("videoList_fileNotFound").ToString(), "");
                         }
                     }
                     catch (Exception ex)
                     {
                         LogManager.GetCurrentClassLogger().Error(ex);
-                        this.MainWindow.ShowMessageBox(TryFindResource("videoList_FailedToPlayAudio").ToString(), "");
+                        this.ContainerWindow.ShowMessageBox(TryFindResource("videoList_FailedToPlayAudio").ToString(), "");
                     }
                     break;
                 case "del":
                     this.contextMenuPopup.IsOpen = false;
-                    this.MainWindow.ShowDelVideoFileConfirm(this.FullName);
+                    this.ContainerWindow.ShowDelVideoFileConfirm(this.FullName);
                     break;
             }
-            this.MainWindow.HideLoadingBox();
+            this.ContainerWindow.HideLoadingBox();
         }
 
         private void userControl_MouseDoubleClick(object sender, MouseButtonEventArgs e)
@@ -123,13 +123,13 @@ namespace SydaTia.Controls
                 var playRst = App.RecordService.PlayVideo(this.FullName);
                 if (!playRst)
                 {
-                    this.MainWindow.ShowMessageBox(FindResource("videoList_fileNotFound").ToString(), "");
+                    this.ContainerWindow.ShowMessageBox(FindResource("videoList_fileNotFound").ToString(), "");
                 }
             }
             catch (Exception ex)
             {
                 LogManager.GetCurrentClassLogger().Error(ex);
-                this.MainWindow.ShowMessageBox(TryFindResource("videoList_FailedToPlayVideo").ToString(), "");
+                this.ContainerWindow.ShowMessageBox(TryFindResource("videoList_FailedToPlayVideo").ToString(), "");
             }
         }
     }
