@@ -44,20 +44,20 @@ namespace SydaTia.Controls
             }
             
             _TimeBlockList.Clear();
-            var now = startDate.Date;
+            var day = startDate.Date;
             // 往前2天
             for (int i = BEFORE_DAYS; i > 0; i--)
             {
-                now = startDate.AddDays(-1 * i);
-                GenerateTimeBlock(now);
+                day = startDate.AddDays(-1 * i);
+                GenerateTimeBlock(day);
             }
 
             // 往后1天
-            now = startDate.Date;
+            day = startDate.Date;
             for (int i = 0; i < 2; i++)
             {
-                now = startDate.AddDays(i);
-                GenerateTimeBlock(now);
+                day = startDate.AddDays(i);
+                GenerateTimeBlock(day);
             }
 
             // Set Start time
@@ -65,20 +65,20 @@ namespace SydaTia.Controls
             UpdateSelectionStatus(clearData);
         }
 
-        private void GenerateTimeBlock(DateTime now)
+        private void GenerateTimeBlock(DateTime day)
         {
             TimeBlock timeBlock = null;
             for (int i = 0; i < 24; i++)
             {
                 for (int j = 0; j < 4; j++)
                 {
-                    if (new DateTime(now.Year, now.Month, now.Day, i, j * 15, 0) >= DateTime.Now)
+                    if (new DateTime(day.Year, day.Month, day.Day, i, j * 15, 0) >= DateTime.Now)
                     {
                         timeBlock = new TimeBlock()
                         {
                             DisplayText = j == 0 ? i.ToString() : "",
                             Status = AppointmentTypeEnum.None,
-                            Time = new DateTime(now.Year, now.Month, now.Day, i, j * 15, 0)
+                            Time = new DateTime(day.Year, day.Month, day.Day, i, j * 15, 0)
                         };
 
                         _TimeBlockList.Add(timeBlock);
@@ -113,15 +113,15 @@ namespace SydaTia.Controls
             foreach (var appoint in AppointmentList)
             {
                 var quarters = DisplayTimeList.Where(v => v.Time >= appoint.StartTime && v.Time < appoint.EndTime);
-                AppointmentTypeEnum ept = AppointmentTypeEnum.Occupied;
+                AppointmentTypeEnum status = AppointmentTypeEnum.Occupied;
                 if (appoint.IsMe)
                 {
-                    ept = AppointmentTypeEnum.OccupiedByMe;
+                    status = AppointmentTypeEnum.OccupiedByMe;
                 }
 
                 foreach (var q in quarters)
                 {
-                    q.Status = ept;
+                    q.Status = status;
                     q.Tip = appoint.StartTime.ToString("HH:mm") + " - " + appoint.EndTime.ToString("HH:mm") + Environment.NewLine + appoint.ConfName + Environment.NewLine + appoint.HostName;
                 }
             }
@@ -129,10 +129,10 @@ namespace SydaTia.Controls
 
         public ObservableCollection<TimeBlock> DisplayTimeList
         {
-            get { return (ObservableCollection<TimeBlock>)GetValue(TimeListProperty); }
+            get { return (ObservableCollection<TimeBlock>)GetValue(DisplayTimeListProperty); }
             set 
             {
-                SetValue(TimeListProperty, value);
+                SetValue(DisplayTimeListProperty, value);
                 // do the mapping between timeList and appointmentList
                 if (value.Count(tb => tb.BlockVisibility == Visibility.Hidden) < 2)
                 {
@@ -142,15 +142,15 @@ namespace SydaTia.Controls
                 foreach (var appoint in AppointmentList)
                 {
                     var quarters = value.Where(v => v.Time >= appoint.StartTime && v.Time < appoint.EndTime);
-                    AppointmentTypeEnum ept = AppointmentTypeEnum.Occupied;
+                    AppointmentTypeEnum status = AppointmentTypeEnum.Occupied;
                     if (appoint.IsMe)
                     {
-                        ept = AppointmentTypeEnum.OccupiedByMe;
+                        status = AppointmentTypeEnum.OccupiedByMe;
                     }
 
                     foreach (var q in quarters)
                     {
-                        q.Status = ept;
+                        q.Status = status;
                         q.Tip = appoint.StartTime.ToString("HH:mm") + " - " + appoint.EndTime.ToString("HH:mm") + Environment.NewLine + appoint.ConfName + Environment.NewLine + appoint.HostName;
                     }
                 }
@@ -178,7 +178,7 @@ namespace SydaTia.Controls
                 _Mode = value;
             }
         }
-        public static readonly DependencyProperty TimeListProperty =
+        public static readonly DependencyProperty DisplayTimeListProperty =
             DependencyProperty.Register("DisplayTimeList", typeof(ObservableCollection<TimeBlock>), typeof(TimePicker), new PropertyMetadata(new ObservableCollection<TimeBlock>()));
 
         public static readonly DependencyProperty AppointmentListProperty = DependencyProperty.Register("AppointmentList", typeof(ObservableCollection<Appointment>), typeof(TimePicker), new PropertyMetadata(new ObservableCollection<Appointment>()));
@@ -188,13 +188,13 @@ namespace SydaTia.Controls
             get { return _StartTime; }
             set
             {
-                bool firstTime = _StartTime != value;
+                bool startTimeChanged = _StartTime != value;
                 _StartTime = value;
 
                 // The start time must bigger than now.
                 var times = _TimeBlockList.Where(tb => tb.Time >= value).Take(33);
 
-                if (firstTime)
+                if (startTimeChanged)
                 {
                     dateList.ColumnDefinitions.Clear();
                     dateList.Children.Clear();
@@ -208,7 +208,7 @@ namespace SydaTia.Controls
                         t.Status = AppointmentTypeEnum.Disabled;
                     }
 
-                    if (firstTime)
+                    if (startTimeChanged)
                     {
                         dateList.ColumnDefinitions.Add(new ColumnDefinition());
                         if ((iIndex == 0 && (t.Time.Hour != 23 || (t.Time.Hour == 23 && t.Time.Minute <= 15))) || ( t.Time.Hour == 0 && t.Time.Minute == 0 ))
@@ -269,12 +269,12 @@ namespace SydaTia.Controls
             {
                 BizDebugger.Instance.Debug("AddSelectionPeriodTime 1.3:" + blockTime.ToString("HH:mm"));
                 // we select the second item, then get the final time
-                DateTime ft = _SelectionPeriod[0];
+                DateTime firstBlockTime = _SelectionPeriod[0];
                 var time = blockTime;
-                if (ft >= blockTime)
+                if (firstBlockTime >= blockTime)
                 {
                     BizDebugger.Instance.Debug("AddSelectionPeriodTime 1.4:");
-                    var overlaps = AppointmentList.Where(a => a.EndTime <= ft && a.StartTime >= blockTime) ;
+                    var overlaps = AppointmentList.Where(a => a.EndTime <= firstBlockTime && a.StartTime >= blockTime) ;
 
                     if (overlaps.Any())
                     {
@@ -285,7 +285,7 @@ namespace SydaTia.Controls
                 }
                 else
                 {
-                    var overlaps = AppointmentList.Where(a => a.EndTime <= blockTime && a.StartTime >= ft);
+                    var overlaps = AppointmentList.Where(a => a.EndTime <= blockTime && a.StartTime >= firstBlockTime);
                     BizDebugger.Instance.Debug("AddSelectionPeriodTime 1.6:");
 
                     if (overlaps.Any())
