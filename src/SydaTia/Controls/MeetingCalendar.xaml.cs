@@ -24,16 +24,16 @@ namespace SydaTia.Controls
 
         private void RanderDays()
         {
-            DateTime theFirstDayTime = new DateTime(CurrentDate.Year, CurrentDate.Month, 1);
+            DateTime day = new DateTime(CurrentDate.Year, CurrentDate.Month, 1);
             int rowIndex = 1;
-            int columnIndex = (int)theFirstDayTime.DayOfWeek;
+            int columnIndex = (int)day.DayOfWeek;
             for (var i = calendarItemContainer.Children.Count - 1; i >= 0; i--)
             {
                 if (calendarItemContainer.Children[i] is Button)
                     calendarItemContainer.Children.RemoveAt(i);
             }
 
-            if (theFirstDayTime.Year == DateTime.Now.Year && theFirstDayTime.Month == DateTime.Now.Month)
+            if (day.Year == DateTime.Now.Year && day.Month == DateTime.Now.Month)
             {
                 this.subMonthBtn.Visibility = Visibility.Collapsed;
             }
@@ -42,11 +42,11 @@ namespace SydaTia.Controls
                 this.subMonthBtn.Visibility = Visibility.Visible;
             }
 
-            while (theFirstDayTime.Year == CurrentDate.Year && theFirstDayTime.Month == CurrentDate.Month && rowIndex < calendarItemContainer.RowDefinitions.Count)
+            while (day.Year == CurrentDate.Year && day.Month == CurrentDate.Month && rowIndex < calendarItemContainer.RowDefinitions.Count)
             {
                 var btnItem = new Button();
-                btnItem.Tag = theFirstDayTime.Date;
-                if (AppointmentDates.Contains(theFirstDayTime.Date) && theFirstDayTime.Date >= DateTime.Now.Date)
+                btnItem.Tag = day.Date;
+                if (AppointmentDates.Contains(day.Date) && day.Date >= DateTime.Now.Date)
                 {
                     btnItem.DataContext = Visibility.Visible;
                 }
@@ -55,35 +55,35 @@ namespace SydaTia.Controls
                     btnItem.DataContext = Visibility.Collapsed;
                 }
                 btnItem.Style = this.Resources["CalendarItemWithStatusStyle"] as Style;
-                if (theFirstDayTime.DayOfWeek == DayOfWeek.Saturday || theFirstDayTime.DayOfWeek == DayOfWeek.Sunday)
+                if (day.DayOfWeek == DayOfWeek.Saturday || day.DayOfWeek == DayOfWeek.Sunday)
                 {
                     btnItem.Foreground = new SolidColorBrush(Color.FromArgb(255, 177, 177, 177));
                 }
-                if (theFirstDayTime.Date != DateTime.Now.Date)
+                if (day.Date != DateTime.Now.Date)
                 {
                     btnItem.BorderBrush = null;
                 }
-                if (theFirstDayTime.Date == SelectedDate.Date)
+                if (day.Date == SelectedDate.Date)
                 {
                     this.selectedItem = btnItem;
                     this.selectedItem.BorderBrush = new SolidColorBrush(Color.FromArgb(255, 0, 97, 228));
                 }
-                btnItem.Content = theFirstDayTime.Day.ToString();
+                btnItem.Content = day.Day.ToString();
 
-                if (theFirstDayTime.Date < DateTime.Now.Date)
+                if (day.Date < DateTime.Now.Date)
                 {
                     btnItem.IsEnabled = false;
                 }
                 this.calendarItemContainer.Children.Add(btnItem);
                 Grid.SetColumn(btnItem, columnIndex + 1);
                 Grid.SetRow(btnItem, rowIndex);
-                if (theFirstDayTime.DayOfWeek == DayOfWeek.Saturday)
+                if (day.DayOfWeek == DayOfWeek.Saturday)
                 {
                     rowIndex++;
                 }
 
-                theFirstDayTime = theFirstDayTime.AddDays(1);
-                columnIndex = (int)theFirstDayTime.DayOfWeek;
+                day = day.AddDays(1);
+                columnIndex = (int)day.DayOfWeek;
             }
         }
 
