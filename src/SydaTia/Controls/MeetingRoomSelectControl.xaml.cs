@@ -122,7 +122,7 @@ namespace SydaTia.Controls
                 this.meetingList.Children.Clear();
                 if (meetingRooms != null && meetingRooms.Data != null && meetingRooms.Data.Any())
                 {
-                    ObservableCollection<Appointment> appointment;
+                    ObservableCollection<Appointment> appointments;
                     MeetingRoom thisRoom = null;
                     Appointment meeting = null;
                     foreach (var theRoom in meetingRooms.Data)
@@ -136,7 +136,7 @@ namespace SydaTia.Controls
 
                         if (theRoom.Confs.Any())
                         {
-                            appointment = new ObservableCollection<Appointment>();
+                            appointments = new ObservableCollection<Appointment>();
                             foreach (var detail in theRoom.Confs)
                             {
                                 meeting = new Appointment
@@ -147,10 +147,10 @@ namespace SydaTia.Controls
                                     HostName = detail.HostName,
                                     IsMe = detail.IsMe
                                 };
-                                appointment.Add(meeting);
+                                appointments.Add(meeting);
                                 allAppointment.Add(meeting);
                             }
-                            thisRoom.AppointmentList = appointment;
+                            thisRoom.AppointmentList = appointments;
                         }
 
                         MeetingItemControl item = new MeetingItemControl
@@ -218,7 +218,7 @@ namespace SydaTia.Controls
 
         public event Action<MeetingRoom, List<DateTime>, DateTime> MeetingRoomSelected;
 
-        private void TimePicker_SelectedTimeBlockChanged(DateTime arg1, DateTime arg2, TimePicker sender)
+        private void TimePicker_SelectedTimeBlockChanged(DateTime startTime, DateTime endTime, TimePicker sender)
         {
             foreach (var item in this.meetingList.Children)
             {
