@@ -45,7 +45,7 @@ namespace SydaTia.Controls
             this.ConfModel = new ZSConfModel();
             DataObject.AddPastingHandler(txtPW, PasteHandler);
 
-            App.ExclusiveUserQuickStartBtn = this.button;
+            App.ExclusiveUserQuickStartBtn = this.quickStartBtn;
         }
 
         public void Init()
@@ -64,7 +64,7 @@ namespace SydaTia.Controls
                 this.txtPW.Text = this.FindResource("myExclusiveMeeting_meetingPW").ToString();
             }
             this.hostVideo.IsChecked = ConfModel.OptionVideoHost;
-            this.video.IsChecked = ConfModel.OptionVideoParticipants;
+            this.participantVideo.IsChecked = ConfModel.OptionVideoParticipants;
             this.beforeHost.IsChecked = ConfModel.OptionJbh;
         }
 
@@ -72,7 +72,7 @@ namespace SydaTia.Controls
         {
             ConfModel.OptionJbh = beforeHost.IsChecked == true;
             ConfModel.OptionVideoHost = hostVideo.IsChecked == true;
-            ConfModel.OptionVideoParticipants = video.IsChecked == true;
+            ConfModel.OptionVideoParticipants = participantVideo.IsChecked == true;
             if (txtPW.Text.Equals(this.FindResource("myExclusiveMeeting_meetingPW").ToString()))
             {
                 ConfModel.HostKey = string.Empty;
@@ -83,7 +83,7 @@ namespace SydaTia.Controls
             }
         }
 
-        private void button_Click(object sender, RoutedEventArgs e)
+        private void quickStartBtn_Click(object sender, RoutedEventArgs e)
         {
             var mw = this.Tag as MainWindow;
 
@@ -126,8 +126,8 @@ namespace SydaTia.Controls
 
         private bool IsAlphabetic(string s)
         {
-            var Hex = new Regex("^[a-zA-Z0-9]+$");
-            return Hex.IsMatch(s);
+            var regex = new Regex("^[a-zA-Z0-9]+$");
+            return regex.IsMatch(s);
         }
 
         private void txtPW_PreviewTextInput(object sender, TextCompositionEventArgs e)
