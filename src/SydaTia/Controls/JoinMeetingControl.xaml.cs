@@ -105,7 +105,7 @@ namespace SydaTia.Controls
         {
         }
 
-        private void button_Click(object sender, RoutedEventArgs e)
+        private void joinBtn_Click(object sender, RoutedEventArgs e)
         {
             var mainwindow = this.Tag as MainWindow;
             if ((string.IsNullOrEmpty(txtMeetingID.Text) || txtMeetingID.Text == this.FindResource("joinMeeting_meetingID").ToString()) ||
@@ -179,7 +179,7 @@ namespace SydaTia.Controls
             if (ActionMode == ActionMode.ShareScreen)
             {
                 TurnOffAudioCheckBox.Visibility = TurnOffVideoCheckBox.Visibility = Visibility.Hidden;
-                button.Content = this.TryFindResource("joinMeeting_shareScreen").ToString();
+                joinBtn.Content = this.TryFindResource("joinMeeting_shareScreen").ToString();
             }
         }
 
@@ -241,12 +241,12 @@ namespace SydaTia.Controls
             if (this.ActionMode == ActionMode.JoinMeeting)
             {
                 NativeMethods.OutputDebugStringW("Start init JoinMeetingControl, joinmeeting");
-                App.JoinBtnInMainWindow = this.button;
+                App.JoinBtnInMainWindow = this.joinBtn;
             }
             else
             {
                 NativeMethods.OutputDebugStringW("Start init JoinMeetingControl, ShareScreen");
-                App.ShareScreenButtonInMainWindow = this.button;
+                App.ShareScreenButtonInMainWindow = this.joinBtn;
             }
         }
         #endregion
