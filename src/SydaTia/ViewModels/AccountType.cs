@@ -11,16 +11,6 @@ namespace SydaTia.ViewModels
         Shared = 0,
 
         /// <summary>
-        /// 同 Shared（快速会议中的写法）
-        /// </summary>
-        SharedUser = Shared,
-
-        /// <summary>
-        /// 同 Shared（通讯录中的写法）
-        /// </summary>
-        ShareUser = Shared,
-
-        /// <summary>
         /// 独享账号：拥有专属会议室
         /// </summary>
         Exclusive = 1,
