@@ -5,7 +5,7 @@ namespace SydaTia.Extensions
     /// <summary>
     /// 带数据（data1）的返回结果
     /// </summary>
-    public class BaseResultWithData1<T> : ConfRemaindTimeResult
+    public class BaseResultWithData1<T> : SimpleResult
     {
         #region Properties
         public T Data1 { get; set; }
