@@ -1023,13 +1023,13 @@ namespace SydaTia
         {
             BaseService<ConfRemaindTimerDataModel> confRemaindTimerWebService = new BaseService<ConfRemaindTimerDataModel>("appapi/getConfRemaindTime");
 
-            ConfRemaindModels models = new ConfRemaindModels()
+            ConfRemaindModels model = new ConfRemaindModels()
             {
                 meetingNumber = meetingNo,
                 isStart = isStart
             };
 
-            var response = confRemaindTimerWebService.PostData(models);
+            var response = confRemaindTimerWebService.PostData(model);
 
             if (response == null)
             {
@@ -2963,12 +2963,12 @@ namespace SydaTia
                 return;
             }
 
-            if ((Application.Current as App).MainWindow == null)
+            if (Application.Current.MainWindow == null)
             {
                 return;
             }
 
-            (Application.Current as App).MainWindow.Activate();
+            Application.Current.MainWindow.Activate();
 
             if (handler is LoginWindow)
             {
